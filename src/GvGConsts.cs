@@ -1,0 +1,62 @@
+using UnityEngine;
+
+public class GvGConsts {
+
+
+	public static string PhotonSettingVersion = "1.0";
+
+	//システム情報のキー
+	public class Key
+	{
+		public static string yearSeason = "yearSeasonGvG";
+		public static string newEntryUserGvG = "newEntryUserGvG";
+	}
+
+	public class Kunkou
+	{
+		public static int normal = 5;
+		public static int shiro = 30;
+		public static int toride = 5;
+		public static int soudaisyo = 30;
+	}
+
+	public class BusyoParam
+	{
+		public class AddUnit
+		{
+			public static int hp = 10;
+			public static int normal = 1;
+		}
+		public class UseKunkou
+		{
+			public static int hp = 10;
+			public static int atk = 10;
+			public static int dfc = 10;
+			public static int spd = 500;
+			public static int senpouLv = 25;
+			public static int sakuLv = 25;
+		}
+	}
+
+	// 同盟と三銭 武将ダマの係数
+	public class DoumeiSansenBusyoDama
+	{
+		public static int min = 1;
+		public static int max = 10;
+		public static int getRandomNum() { return UnityEngine.Random.Range(min, max + 1); }
+	}
+
+	public enum OBJTYPE
+	{
+		BUSYO,
+		KENGOU,
+		GOKUI,
+	}
+
+	//デバッグフラグ
+	public static bool isDebugMovableBusyoPlayer = false;
+
+	public GvGConsts()
+	{
+	}
+}
