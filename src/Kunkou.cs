@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Kunkou : MonoBehaviour
+{
+	public bool engunFlg;	//援軍かどうか
+}

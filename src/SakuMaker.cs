@@ -1,0 +1,72 @@
+using UnityEngine;
+
+/// <summary>
+/// 部隊を出す策。値は GvGSakuInstantiate が入れる。出た部隊（剣豪・伏兵・鉄砲傭兵）の設定もここで行う。
+/// </summary>
+public class SakuMaker : MonoBehaviour
+{
+	public enum TypeHukuhei {
+		Hukuhei,
+		TeppouYouhei,
+		SenpouRourakuPlayer,
+		SenpouRourakuEnemy,
+	}
+
+	public int sakuId;
+	public int sakuEffect;
+	public Vector2 vect;
+	public string sakuHeisyu;
+	public float sakuHeiSts;
+	public int sakuBusyoId;
+	public float sakuBusyoSpeed;
+	public string kengouCd;
+	public int kengouQty;
+	public bool isMineInGvG;	//自分が使った策か
+	public bool isGvGAttack;	//攻撃側の策か
+
+	// 剣豪（値は makeSakuKengou が送った順）
+	public static void initKengouForGvG(GameObject obj, Vector2 pos, string kengouName, int kengouHp, int kengouAtk, int kengouSpd, int kengouDfc, bool isEnemy) {
+		obj.name = "kengou";
+		obj.transform.position = pos;
+		setupUnit(obj, !isEnemy, "KB", kengouHp, kengouAtk, kengouDfc, kengouSpd / 10f);
+	}
+
+	// 極意の剣豪の名乗り
+	public static void initGokuiSakuMessage(GameObject obj, GameObject kengouObj, string kengouName) {
+		Message.MakeKassenMessageTouchable(kengouName);
+	}
+
+	// 伏兵（値は makeHukuhei が送った順）
+	public static void initHukuheiAfter(GameObject obj, string tag, float sakuHeiSts, float sakuBusyoSpeed, string sakuHeisyu, int sakuBusyoId, Vector2 sashimonoPos) {
+		setupUnit(obj, tag == Consts.TAG_PLAYER, sakuHeisyu, sakuHeiSts, sakuHeiSts, sakuHeiSts, sakuBusyoSpeed);
+	}
+
+	// 鉄砲傭兵
+	public static void initTeppouYohei(GameObject obj, float sakuHeiSts, float sakuBusyoSpeed, bool isPlayer) {
+		setupUnit(obj, isPlayer, "TP", sakuHeiSts, sakuHeiSts, sakuHeiSts, sakuBusyoSpeed);
+	}
+
+	// 出た兵を片方の側の部隊にする
+	public static void setupUnit(GameObject obj, bool isPlayer, string heisyu, float life, float atk, float dfc, float speed) {
+		obj.tag = isPlayer ? Consts.TAG_PLAYER : Consts.TAG_ENEMY;
+		obj.layer = LayerMask.NameToLayer(isPlayer ? Consts.LAYER_PLAYER : Consts.LAYER_ENEMY);
+		UnitHP hp = isPlayer ? (UnitHP)obj.GetComponent<PlayerHP>() : obj.GetComponent<EnemyHP>();
+		hp.life = life;
+		hp.initLife = life;
+		hp.dfc = dfc;
+		obj.GetComponent<Heisyu>().heisyu = heisyu;
+		UnitMover mover = obj.GetComponent<UnitMover>();
+		mover.heisyu = heisyu;
+		mover.speed = speed;
+		if (heisyu == "TP" || heisyu == "YM") {
+			AttackLong attack = obj.GetComponent<AttackLong>();
+			attack.attack = atk;
+			string side = isPlayer ? "Prefabs/Player/Player" : "Prefabs/Enemy/Enemy";
+			attack.bullet = Resources.Load(side + (heisyu == "YM" ? "Arrow" : "Bullet")) as GameObject;
+		} else if (isPlayer) {
+			obj.GetComponent<PlayerAttack>().attack = atk;
+		} else {
+			obj.GetComponent<EnemyAttack>().attack = atk;
+		}
+	}
+}
