@@ -788,22 +788,22 @@ public class GvGDataStore : MonoBehaviour
 		int location = getColumnValue(obj, GvGPlayer.Column.location, 0);
 
 		GvGPlayer gvgPlayer = new GvGPlayer(
-			objectId:obj.ObjectId, 
-			userId:Convert.ToString(obj[GvGPlayer.Column.userId]),
-			userName:Convert.ToString(obj[GvGPlayer.Column.userName]),
-			gvgDaimyoId:Convert.ToInt32(obj[GvGPlayer.Column.gvgDaimyoId]),
-			gvgBusyoId:Convert.ToInt32(obj[GvGPlayer.Column.gvgBusyoId]),
-			hp:Convert.ToInt32(obj[GvGPlayer.Column.hp]),
-			hpNow:Convert.ToInt32(obj[GvGPlayer.Column.hpNow]),
-			atk:Convert.ToInt32(obj[GvGPlayer.Column.atk]),
-			dfc:Convert.ToInt32(obj[GvGPlayer.Column.dfc]),
-			spd:Convert.ToInt32(obj[GvGPlayer.Column.spd]),
-			senpouLv:Convert.ToInt32(obj[GvGPlayer.Column.senpouLv]),
-			sakuLv:Convert.ToInt32(obj[GvGPlayer.Column.sakuLv]),
-			kunkou:Convert.ToInt32(obj[GvGPlayer.Column.kunkou]),
-			kunkouAcm:Convert.ToInt32(obj[GvGPlayer.Column.kunkouAcm]),
-			lastLogin:Convert.ToDateTime(obj[GvGPlayer.Column.lastLogin]),
-			kassenKuniId: kassenKuniId,
+			ObjectId:obj.ObjectId, 
+			UserId:Convert.ToString(obj[GvGPlayer.Column.userId]),
+			UserName:Convert.ToString(obj[GvGPlayer.Column.userName]),
+			GvGDaimyoId:Convert.ToInt32(obj[GvGPlayer.Column.gvgDaimyoId]),
+			GvGBusyoId:Convert.ToInt32(obj[GvGPlayer.Column.gvgBusyoId]),
+			HP:Convert.ToInt32(obj[GvGPlayer.Column.hp]),
+			HPNow:Convert.ToInt32(obj[GvGPlayer.Column.hpNow]),
+			ATK:Convert.ToInt32(obj[GvGPlayer.Column.atk]),
+			DFC:Convert.ToInt32(obj[GvGPlayer.Column.dfc]),
+			SPD:Convert.ToInt32(obj[GvGPlayer.Column.spd]),
+			SenpouLv:Convert.ToInt32(obj[GvGPlayer.Column.senpouLv]),
+			SakuLv:Convert.ToInt32(obj[GvGPlayer.Column.sakuLv]),
+			Kunkou:Convert.ToInt32(obj[GvGPlayer.Column.kunkou]),
+			KunkouAcm:Convert.ToInt32(obj[GvGPlayer.Column.kunkouAcm]),
+			LastLogin:Convert.ToDateTime(obj[GvGPlayer.Column.lastLogin]),
+			KassenKuniId: kassenKuniId,
 			stagePlaceId : stagePlaceId,
 			stageJinkeiId : stageJinkeiId,
 			betray : betray,
@@ -1301,24 +1301,24 @@ public class GvGDataStore : MonoBehaviour
 
 	private static GvGShiro createGvGShiro(NCMBObject obj) {
 		return new GvGShiro(
-			objectId:obj.ObjectId, 
-			gvgKuniId:Convert.ToInt32(obj[GvGShiro.Column.gvgKuniId]),
-			gvgStageId:Convert.ToInt32(obj[GvGShiro.Column.gvgStageId]), 
-			hp:Convert.ToInt32(obj[GvGShiro.Column.hp]), 
-			atk:Convert.ToInt32(obj[GvGShiro.Column.atk]), 
-			dfc:Convert.ToInt32(obj[GvGShiro.Column.dfc]));
+			ObjectId:obj.ObjectId, 
+			GvGKuniId:Convert.ToInt32(obj[GvGShiro.Column.gvgKuniId]),
+			GvGStageId:Convert.ToInt32(obj[GvGShiro.Column.gvgStageId]), 
+			HP:Convert.ToInt32(obj[GvGShiro.Column.hp]), 
+			ATK:Convert.ToInt32(obj[GvGShiro.Column.atk]), 
+			DFC:Convert.ToInt32(obj[GvGShiro.Column.dfc]));
 	}
 
 	private static GvGToride createGvGToride(NCMBObject obj) {
 		return new GvGToride(
-			objectId:obj.ObjectId, 
-			gvgKuniId:Convert.ToInt32(obj[GvGToride.Column.gvgKuniId]),
-			gvgStageId:Convert.ToInt32(obj[GvGToride.Column.gvgStageId]), 
-			gvgTorideId:Convert.ToInt32(obj[GvGToride.Column.gvgTorideId]),
-			gvgTorideName:Convert.ToString(obj[GvGToride.Column.gvgTorideName]),
-			hp: Convert.ToInt32(obj[GvGToride.Column.hp]), 
-			atk:Convert.ToInt32(obj[GvGToride.Column.atk]), 
-			dfc:Convert.ToInt32(obj[GvGToride.Column.dfc])
+			ObjectId:obj.ObjectId, 
+			GvGKuniId:Convert.ToInt32(obj[GvGToride.Column.gvgKuniId]),
+			GvGStageId:Convert.ToInt32(obj[GvGToride.Column.gvgStageId]), 
+			GvGTorideId:Convert.ToInt32(obj[GvGToride.Column.gvgTorideId]),
+			GvGTorideName:Convert.ToString(obj[GvGToride.Column.gvgTorideName]),
+			HP: Convert.ToInt32(obj[GvGToride.Column.hp]), 
+			ATK:Convert.ToInt32(obj[GvGToride.Column.atk]), 
+			DFC:Convert.ToInt32(obj[GvGToride.Column.dfc])
 		);
 	}
 
@@ -1815,7 +1815,7 @@ public class GvGDataStore : MonoBehaviour
 	}
 
 	public static void InsertBouryakuAsync(string userId, string targetUserId, GvGBouryaku.Type bouryakuId,
-		int fromDaimyoId, int toDaimyoId, int score, int location) {
+		int fromDaimyoId, int toDaimyoId, int score, int location = 0) {
 		NCMBObject gvgBouryakuClass = new NCMB.NCMBObject(GvGBouryaku.Table);
 		DateTime now = DateTime.Now;
 		gvgBouryakuClass["userId"] = userId;
@@ -2174,7 +2174,7 @@ public class GvGDataStore : MonoBehaviour
 
 		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
 		gvgPlayerQuery.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, daimyoId);
-		if (type != GvGGaikou.Type.None) {
+		if (type != GvGGaikou.Type.Dummy) {
 			if (type != GvGGaikou.Type.All) {
 				gvgPlayerQuery.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
 			}
@@ -2704,7 +2704,7 @@ public class GvGDataStore : MonoBehaviour
 
 		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
 		gvgPlayerQuery.Limit = MAX_QUERY_LIMIT;
-		if (type != GvGBouryaku.Type.None) {
+		if (type != GvGBouryaku.Type.Dummy) {
 			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)type);
 		}
 		if (fromDaimyoId != 0) {
@@ -3070,12 +3070,12 @@ public class GvGDataStore : MonoBehaviour
 
 	private static GvGReward createGvGReward(NCMBObject obj) {
 		return new GvGReward(
-			objectId:obj.ObjectId, 
-			rankFrom:Convert.ToInt32(obj[GvGReward.Column.rankFrom]),
-			rankTo:Convert.ToInt32(obj[GvGReward.Column.rankTo]), 
-			grp:(GvGReward.GrpTyp)Convert.ToInt32(obj[GvGReward.Column.grp]), 
-			qty:Convert.ToInt32(obj[GvGReward.Column.qty]),
-			rank : (GvGReward.RankTyp)Convert.ToInt32(obj[GvGReward.Column.rank]));
+			ObjectId:obj.ObjectId, 
+			RankFrom:Convert.ToInt32(obj[GvGReward.Column.rankFrom]),
+			RankTo:Convert.ToInt32(obj[GvGReward.Column.rankTo]), 
+			Grp:(GvGReward.GrpTyp)Convert.ToInt32(obj[GvGReward.Column.grp]), 
+			Qty:Convert.ToInt32(obj[GvGReward.Column.qty]),
+			Rank : (GvGReward.RankTyp)Convert.ToInt32(obj[GvGReward.Column.rank]));
 	}
 
 	// 同盟の大名一覧を取得する

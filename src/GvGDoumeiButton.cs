@@ -1,5 +1,4 @@
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;//チートストッパー
 
 public class GvGDoumeiButton : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using Photon;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using PreviewLabs;
@@ -340,7 +339,7 @@ public class GvGGameScene : MonoBehaviour
                     }
                     break;
                 case STATUS.CompleteStart:
-                    if (GvGTimer.getInstance().Phase == GvGTimer.PHASE.DEPLOY)
+                    if (GvGTimer.getInstance().Phase == GvGTimer.PHASE.INITIALIZE)
                     {
                         Debug.LogError("call GvGTimer.NotifyInitialized");
                         GvGTimer.getInstance().NotifyInitialized();

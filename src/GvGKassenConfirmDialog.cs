@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using NCMB.Tasks;
 using NCMB;
 
 /// <summary>

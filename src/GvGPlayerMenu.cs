@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using UnityEngine;
-using Stores;
 
 /// <summary>
 /// Tab button handler for the player menu; each tab object is matched by its GameObject name, so

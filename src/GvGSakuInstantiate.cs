@@ -1,5 +1,4 @@
 using UnityEngine;
-using Stores;
 
 public class GvGSakuInstantiate : Photon.PunBehaviour
 {

@@ -55,7 +55,7 @@ public class GvGSceneRPC : Photon.MonoBehaviour
     [PunRPC]
 	public void makeSakuKengou(long playerId , string userId, string prefabPath, Vector2 vect, string kengouName, int kengouHp, int kengouAtk, int kengouSpd, int kengouDfc,bool isEnemy,bool isGokui) {
 			prefabPath = "gvgTestRoot";
-			object[] temp = new object[] { playerId, isGokui ? GvGConsts.OBJTYPE.KENGOU_GOKUI : GvGConsts.OBJTYPE.KENGOU, userId, vect, kengouName, kengouHp, kengouAtk, kengouSpd, kengouDfc, isEnemy };
+			object[] temp = new object[] { playerId, isGokui ? GvGConsts.OBJTYPE.GOKUI : GvGConsts.OBJTYPE.KENGOU, userId, vect, kengouName, kengouHp, kengouAtk, kengouSpd, kengouDfc, isEnemy };
 			PhotonNetwork.InstantiateSceneObject (prefabPath, vect, Quaternion.identity, 0, temp);
 	}
     

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Stores;
 
 /// <summary>
 /// Shows the gain and cost for a slider pick and pushes them to whichever handler the button

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using JsonData;
 
 public class GvGTsuihouButton : MonoBehaviour
 {
