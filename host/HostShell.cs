@@ -1,0 +1,112 @@
+// The start's command shell: what a player does on the Unity host's screen, typed as commands.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class HostShell
+{
+	public const string Help = "commands: click PATH [Component.Method] | type PATH TEXT | add PATH Component | call Class.Method | wait SECONDS | show [PATH] | scene NAME | quit";
+
+	/// <summary>Finds an object by name or path: active ones first (GameObject.Find), then inactive ones.</summary>
+	public static GameObject Locate(string path)
+	{
+		GameObject g = GameObject.Find(path);
+		if (g != null) return g;
+		string[] parts = path.Trim('/').Split('/');
+		foreach (GameObject o in Engine.AllSceneObjects()) {
+			if (o.name != parts[parts.Length - 1]) continue;
+			Transform t = o.transform;
+			bool ok = true;
+			for (int i = parts.Length - 2; i >= 0 && ok; i--) { t = t.parent; ok = t != null && t.name == parts[i]; }
+			if (ok) return o;
+		}
+		return null;
+	}
+
+	/// <summary>Runs one command; returns false on quit. "wait" is returned to the caller through waitSeconds.</summary>
+	public static bool Execute(string line, out float waitSeconds)
+	{
+		waitSeconds = 0;
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#")) return true;
+		string[] w = line.Split(new[] { ' ' }, 2);
+		string cmd = w[0], rest = w.Length > 1 ? w[1].Trim() : "";
+		try {
+			switch (cmd) {
+			case "quit": return false;
+			case "wait": waitSeconds = float.Parse(rest, CultureInfo.InvariantCulture); break;
+			case "scene": Engine.BuildScene(rest); break;
+			case "show": Console.Write(Show(rest)); break;
+			case "click": {
+				string[] a = rest.Split(' ');
+				GameObject g = Locate(a[0]);
+				if (g == null) Console.WriteLine("no object " + a[0]);
+				else Engine.Click(g, a.Length > 1 ? a[1] : null);
+				break;
+			}
+			case "type": {
+				string[] a = rest.Split(new[] { ' ' }, 2);
+				GameObject g = Locate(a[0]);
+				if (g == null) { Console.WriteLine("no object " + a[0]); break; }
+				g.GetComponent<InputField>().text = a.Length > 1 ? a[1] : "";
+				break;
+			}
+			case "add": {
+				string[] a = rest.Split(' ');
+				GameObject g = Locate(a[0]) ?? new GameObject(a[0]);
+				Type t = Engine.FindType(a[1]);
+				if (t == null) Console.WriteLine("no component " + a[1]);
+				else g.AddComponent(t);
+				break;
+			}
+			case "call": {
+				int dot = rest.LastIndexOf('.');
+				Type t = Engine.FindType(rest.Substring(0, dot));
+				MethodInfo m = t == null ? null : t.GetMethod(rest.Substring(dot + 1), BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
+				if (m == null) Console.WriteLine("no public static " + rest + "()");
+				else Engine.Post(() => m.Invoke(null, null));
+				break;
+			}
+			default: Console.WriteLine(Help); break;
+			}
+		} catch (Exception e) {
+			Console.WriteLine(cmd + ": " + e.Message);
+		}
+		return true;
+	}
+
+	/// <summary>The subtree under PATH (or the whole scene): names, active state, texts, slider values.</summary>
+	public static string Show(string path)
+	{
+		StringBuilder sb = new StringBuilder();
+		if (path.Length > 0) {
+			GameObject g = Locate(path);
+			if (g == null) return "no object " + path + "\n";
+			Dump(g.transform, 0, sb);
+		} else {
+			foreach (GameObject g in Engine.AllSceneObjects().Where(o => o.transform.parent == null)) Dump(g.transform, 0, sb);
+		}
+		return sb.ToString();
+	}
+
+	private static void Dump(Transform t, int depth, StringBuilder sb)
+	{
+		GameObject g = t.gameObject;
+		sb.Append(new string(' ', depth * 2)).Append(g.name);
+		if (!g.activeSelf) sb.Append(" (inactive)");
+		foreach (Component c in g.GetComponents<Component>()) {
+			if (c is Text tx && tx.text.Length > 0) sb.Append(" \"").Append(tx.text.Replace("\n", "\\n")).Append('"');
+			else if (c is InputField f) sb.Append(" [input \"").Append(f.text).Append("\"]");
+			else if (c is TextMesh tm && tm.text.Length > 0) sb.Append(" \"").Append(tm.text).Append('"');
+			else if (c is Slider s) sb.Append(" [slider ").Append(s.value).Append('/').Append(s.maxValue).Append(']');
+			else if (c is Button b && !b.interactable) sb.Append(" [disabled]");
+		}
+		sb.Append('\n');
+		foreach (Transform c in t) Dump(c, depth + 1, sb);
+	}
+}
