@@ -20,6 +20,7 @@ namespace UnityEngine
 		private static ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
 		private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		private static readonly Dictionary<Tuple<Type, string>, MethodInfo> methodCache = new Dictionary<Tuple<Type, string>, MethodInfo>();
+		private static readonly HashSet<GameObject> kept = new HashSet<GameObject>();
 		private static string pendingScene;
 		private static bool building;
 
@@ -49,7 +50,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject g in roots.ToArray()) Kill(g, false);
-			roots.Clear(); behaviours.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+			roots.Clear(); kept.Clear(); behaviours.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			posted = new ConcurrentQueue<Action>();
 			Errors.Clear();
 			pendingScene = null;
@@ -103,11 +104,11 @@ namespace UnityEngine
 		/// <summary>Stand-in only: builds a registered scene now, dropping the current one.</summary>
 		public static void BuildScene(string name)
 		{
-			foreach (GameObject g in roots.ToArray()) Kill(g, true);
-			roots.Clear();
+			foreach (GameObject g in roots.ToArray()) if (!kept.Contains(g)) { roots.Remove(g); Kill(g, true); }
+			kept.RemoveWhere(g => g.destroyed);
 			behaviours.RemoveAll(b => b.destroyed);
-			coroutines.Clear();
-			invokes.Clear();
+			coroutines.RemoveAll(c => c.owner.destroyed);
+			invokes.RemoveAll(i => i.Item1.destroyed);
 			ActiveSceneName = name;
 			Action build;
 			if (!scenes.TryGetValue(name, out build)) {
@@ -120,6 +121,7 @@ namespace UnityEngine
 		}
 
 		internal static void RequestLoad(string name) { pendingScene = name; }
+		internal static void Keep(GameObject g) { kept.Add(g); }
 
 		/// <summary>A UI click as Unity's EventSystem does it: the Button's listeners, else the handler wired in the
 		/// prefab, i.e. a public parameterless OnClick()/onClick() of its components, or the one named "Type.Method".</summary>

@@ -26,6 +26,12 @@ namespace UnityEngine
 		internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
 		public static void Destroy(Object o) { if (!IsNull(o)) Engine.QueueDestroy(o); }
+		public static void DontDestroyOnLoad(Object o)
+		{
+			GameObject g = o as GameObject ?? ((Component)o).gameObject;
+			while (g.transform.parent != null) g = g.transform.parent.gameObject;
+			Engine.Keep(g);
+		}
 		public static void DestroyImmediate(Object o) { if (!IsNull(o)) Engine.DestroyNow(o); }
 
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null, false); }
