@@ -5,13 +5,13 @@ using UnityEngine;
 
 /// <summary>
 /// GvGの時計と合戦時間 (gvgKassenTime の開始時刻と長さ)
-/// 必要になった時にそのシーンに作られる。読み込んだ合戦時間はシーンをまたいで持ち、作られるたびに読み直す
+/// 必要になった時に作られ、シーンを移っても残る (合戦時間は作られた時に一度読む)
 /// </summary>
 public class GvGMainTimer : MonoBehaviour
 {
 	private static GvGMainTimer instance;
-	private static List<GvGKassenTime> kassenTimeList = new List<GvGKassenTime>(); // 開始時刻順
-	private static bool isInitialized = false;
+	private List<GvGKassenTime> kassenTimeList = new List<GvGKassenTime>(); // 開始時刻順
+	private bool isInitialized = false;
 
 	public bool isDebugEnableKassenAnytime = false; // いつでも合戦できる (デバッグ)
 	public float debugKassenRemainSecond = 0; // その時の合戦の残り秒数 (デバッグ)
@@ -19,7 +19,9 @@ public class GvGMainTimer : MonoBehaviour
 	public static GvGMainTimer getInstance()
 	{
 		if (instance == null) {
-			instance = new GameObject("GvGMainTimer").AddComponent<GvGMainTimer>();
+			GameObject obj = new GameObject("GvGMainTimer");
+			DontDestroyOnLoad(obj);
+			instance = obj.AddComponent<GvGMainTimer>();
 		}
 		return instance;
 	}
