@@ -18,6 +18,11 @@ public abstract class UnitHP : Photon.MonoBehaviour
 	// 近接の攻撃力（兵が減ると下がる）
 	protected abstract float MeleeAttack { get; set; }
 
+	// 側はタグで決まる（PlayerHP は Player、EnemyHP は Enemy）
+	protected void Awake() {
+		tag = this is PlayerHP ? Consts.TAG_PLAYER : Consts.TAG_ENEMY;
+	}
+
 	protected void Start() {
 		// 先頭の兵は満タンから
 		childHPTmp = childQty > 0 ? childHP : 0;
@@ -85,11 +90,21 @@ public abstract class UnitHP : Photon.MonoBehaviour
 		MeleeAttack = attack;
 		removeChild();
 		updateMyHP();
+		deadIfZero();
 	}
 
 	protected void notifyLife(float life) {
 		this.life = life;
 		updateMyHP();
+		deadIfZero();
+	}
+
+	// 死んだ部隊はこのクライアントでも消す
+	void deadIfZero() {
+		if (life <= 0f) {
+			gameObject.SetActive(false);
+			Destroy(gameObject);
+		}
 	}
 
 	// 問い合わせたプレイヤーにだけ今の値を送る（マスター）
