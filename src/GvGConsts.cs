@@ -53,6 +53,46 @@ public class GvGConsts {
 		GOKUI,
 	}
 
+	//天候
+	public enum Weather
+	{
+		SUNNY = 1,
+		RAIN,
+		SNOW,
+	}
+
+	//季節 (yearSeasonGvG の季節番号)
+	public enum Season
+	{
+		SPRING = 1,
+		SUMMER,
+		AUTUMN,
+		WINTER,
+	}
+
+	//合戦マップの特殊オブジェクト (0はなし)
+	public enum MapSpecial
+	{
+		TRAIN = 1,
+		TRAIN2,
+	}
+
+	//策ID
+	public enum Saku
+	{
+		TANTAN = 1,
+		REN,
+		HUKUHEI,
+		HIYA,
+		YOUHEI,
+	}
+
+	//新規エントリー
+	public enum NewEntryStatus
+	{
+		done = 1,
+	}
+
 	//デバッグフラグ
 	public static bool isDebugMovableBusyoPlayer = false;
 

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// シナリオ (id は 0 から)。
+/// </summary>
+public class Scenario {
+
+	private static Entity_scenario_mst.Param getScenario(int scenarioId){
+		Entity_scenario_mst scenarioMst = Resources.Load("Data/scenario_mst") as Entity_scenario_mst;
+		return scenarioMst.param[scenarioId];
+	}
+
+	//開始年
+	public static int getYear(int scenarioId){
+		return getScenario(scenarioId).year;
+	}
+
+	public static string getName(int scenarioId){
+		Entity_scenario_mst.Param scenario = getScenario(scenarioId);
+		return (PreviewLabs.PlayerPrefs.GetInt("langId") == 2) ? scenario.nameEng : scenario.name;
+	}
+
+	public static int getNextScenarioId(int scenarioId){
+		return getScenario(scenarioId).nextId;
+	}
+}
