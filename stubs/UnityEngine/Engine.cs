@@ -57,6 +57,7 @@ namespace UnityEngine
 			FrameCount = 0;
 			Time.reset();
 			Resources.clearCache();
+			PhotonServer.reset();
 		}
 
 		/// <summary>Runs one frame of dt seconds.</summary>

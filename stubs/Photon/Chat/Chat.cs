@@ -1,0 +1,41 @@
+// Plain stand-in for Photon Chat (c. 2017; ExitGames.Client.Photon.Chat: IChatClientListener, ChatChannel,
+// ChatState, AuthenticationValues), written from the game's calls.
+using System.Collections.Generic;
+
+namespace ExitGames.Client.Photon.Chat
+{
+	public interface IChatClientListener
+	{
+		void DebugReturn(DebugLevel level, string message);
+		void OnChatStateChange(ChatState state);
+		void OnConnected();
+		void OnDisconnected();
+		void OnGetMessages(string channelName, string[] senders, object[] messages);
+		void OnPrivateMessage(string sender, object message, string channelName);
+		void OnStatusUpdate(string user, int status, bool gotMessage, object message);
+		void OnSubscribed(string[] channels, bool[] results);
+		void OnUnsubscribed(string[] channels);
+	}
+
+	public class ChatChannel
+	{
+		internal ChatChannel() { }
+
+		public readonly List<object> Messages = new List<object>();
+	}
+
+	// この代替は状態の変化を知らせない
+	public enum ChatState
+	{
+	}
+
+	public class AuthenticationValues
+	{
+		internal readonly string userId;
+
+		public AuthenticationValues(string userId)
+		{
+			this.userId = userId;
+		}
+	}
+}

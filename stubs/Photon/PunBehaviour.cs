@@ -1,0 +1,17 @@
+// Plain stand-in for Photon PUN classic 1.x (Photon.MonoBehaviour, Photon.PunBehaviour), written from the game's calls.
+
+namespace Photon
+{
+	public class MonoBehaviour : UnityEngine.MonoBehaviour
+	{
+		public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
+	}
+
+	public class PunBehaviour : MonoBehaviour
+	{
+		// PhotonNetwork.Instantiate/InstantiateSceneObject が生成直後に呼ぶ
+		public virtual void OnPhotonInstantiate(PhotonMessageInfo info)
+		{
+		}
+	}
+}

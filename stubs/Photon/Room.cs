@@ -1,0 +1,45 @@
+// Plain stand-in for Photon PUN classic 1.x (RoomInfo, Room, RoomOptions, TypedLobby, ServerSettings,
+// DisconnectCause), written from the game's calls.
+using System.Collections.Generic;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
+
+public class RoomInfo
+{
+	public string Name { get; internal set; }
+}
+
+public class Room : RoomInfo
+{
+	internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
+	internal readonly Hashtable customProperties = new Hashtable();
+	internal bool visible;
+	internal int maxPlayers, lastActorId;
+	internal bool full { get { return maxPlayers > 0 && players.Count >= maxPlayers; } }
+
+	public void SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)
+	{
+		foreach (var p in propertiesToSet) customProperties[p.Key] = p.Value;
+	}
+}
+
+public class RoomOptions
+{
+	public bool isVisible { get; set; } = true;
+	// 0 は人数制限なし
+	public int maxPlayers { get; set; }
+}
+
+public class TypedLobby
+{
+	public static readonly TypedLobby Default = new TypedLobby();
+}
+
+public class ServerSettings
+{
+	public string ChatAppID;
+}
+
+// この代替は接続が切れないので値はない
+public enum DisconnectCause
+{
+}
