@@ -1,19 +1,19 @@
 using UnityEngine;
 
 /// <summary>
-/// メッセージのポップアップを一定時間後に消す。無効にすると消えずに残る。
+/// メッセージなどの uGUI を一定時間出した後に消す。止めて出したままにする時は enabled = false にする
 /// </summary>
 public class FadeuGUI : MonoBehaviour
 {
-	// 消えるまでの秒数
-	public float fadeTime = 3.0f;
+	private const float SHOW_SEC = 2.0f;
+
 	private float time = 0;
 
-	void Update ()
+	void Update()
 	{
 		time += Time.deltaTime;
-		if (time >= fadeTime) {
-			Destroy (gameObject);
+		if (time >= SHOW_SEC) {
+			Destroy(gameObject);
 		}
 	}
 }
