@@ -3,22 +3,51 @@ using System;
 using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using PlayerPrefs = PreviewLabs.PlayerPrefs;
 
 public static class HostSetup
 {
-	/// <summary>Reads settings and the profile, registers the scenes and enters GvG.</summary>
+	/// <summary>Reads the settings and the profile into the prefs, registers the scenes and enters GvG from mainStage.</summary>
 	public static void Start(string profilePath)
 	{
 		string dir = AppContext.BaseDirectory;
 		JsonObject settings = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "hostsettings.json"))).AsObject();
 		Application.version = Environment.GetEnvironmentVariable("GVG_APP_VERSION") ?? (string)settings["version"];
 		Application.identifier = (string)settings["identifier"];
+		profilePath = profilePath ?? Path.Combine(dir, "profile.json");
+		if (Environment.GetEnvironmentVariable("GVG_PREFS") == null) {
+			PlayerPrefs.Path = Path.GetFileNameWithoutExtension(profilePath) + ".prefs";
+		}
+		LoadProfile(profilePath);
 		Scenes.Register();
+		Enter();
+	}
+
+	/// <summary>What the rest of the game holds before GvG starts: copied into the prefs where a key is absent.</summary>
+	public static void LoadProfile(string profilePath)
+	{
+		JsonObject profile = JsonNode.Parse(File.ReadAllText(profilePath)).AsObject();
+		foreach (var pair in profile) {
+			if (PlayerPrefs.HasKey(pair.Key)) continue;
+			if (pair.Value.GetValueKind() == System.Text.Json.JsonValueKind.Number) PlayerPrefs.SetInt(pair.Key, (int)pair.Value);
+			else PlayerPrefs.SetString(pair.Key, (string)pair.Value);
+		}
+		PlayerPrefs.Flush();
+	}
+
+	/// <summary>Enters GvG as the rest of the game does: the version check, then gvgMain when the app is latest.</summary>
+	public static void Enter()
+	{
 		Engine.BuildScene("mainStage");
+		GvGVersionChecker.CheckLatestVersion(isLatest => {
+			if (isLatest) SceneManager.LoadScene("gvgMain");
+		});
 	}
 
 	public static void Quit()
 	{
 		Engine.SendToAll("OnApplicationQuit");
+		PlayerPrefs.Flush();
 	}
 }

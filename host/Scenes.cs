@@ -1,11 +1,165 @@
-// The scenes the host builds from the objects their code finds by name or path (no scene files exist).
+// The scenes the host builds (no scene files exist): each from the objects its code finds by name or path, with
+// the project's components and the Inspector references the code expects.
+using System;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
+using GameChat;
 
 public static class Scenes
 {
 	public static void Register()
 	{
-		Engine.RegisterScene("mainStage", () => { });
-		Engine.RegisterScene("pvp", () => { });
+		Engine.RegisterScene("gvgMain", BuildGvGMain);
+		Engine.RegisterScene("mainStage", () => { Obj("Canvas").AddComponent<Canvas>(); });
+		Engine.RegisterScene("pvp", () => { new GameObject("SEController").AddComponent<AudioSource>(); });
+	}
+
+	/// <summary>An object of the scene; a placeholder grows the children and components its prefab would have.</summary>
+	public static GameObject Obj(string name, GameObject parent = null, bool placeholder = true, bool active = true)
+	{
+		GameObject g = new GameObject(name) { IsPlaceholder = placeholder };
+		if (parent != null) g.transform.SetParent(parent.transform, false);
+		if (!active) g.SetActive(false);
+		return g;
+	}
+
+	/// <summary>A prefab the Inspector hands to a component (a blank placeholder asset, not in the scene).</summary>
+	public static GameObject Prefab(string path) { return (GameObject)Resources.Load(path); }
+
+	/// <summary>Sets an Inspector reference (a public or [SerializeField] field).</summary>
+	public static void Wire(object component, string field, object value)
+	{
+		component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+	}
+
+	private static GameObject SEController(int count)
+	{
+		GameObject se = Obj("SEController", null, false);
+		for (int i = 0; i < count; i++) se.AddComponent<AudioSource>();
+		return se;
+	}
+
+	/// <summary>The map of provinces: header, map, alert buttons, sub menus and chat.</summary>
+	public static void BuildGvGMain()
+	{
+		GameObject store = GameObject.Find("GvGDataStore");
+		if (store == null) {
+			store = Obj("GvGDataStore", null, false);
+			store.AddComponent<GvGDataStore>();
+			UnityEngine.Object.DontDestroyOnLoad(store);
+		}
+		SEController(10);
+		GameObject canvas = Obj("Canvas", null, false);
+		canvas.AddComponent<Canvas>();
+		GameObject panel = Obj("Panel", canvas, false);
+		panel.AddComponent<Image>();
+		Obj("Button", panel).AddComponent<Button>();
+		GameObject kuniMap = Obj("KuniMap", panel, false);
+		KuniInfo kuniInfo = new KuniInfo();
+		for (int id = 1; id <= kuniInfo.getCount(); id++) Obj(id.ToString(), kuniMap, false).AddComponent<Image>();
+		Obj("KuniIconView", panel, false);
+		GameObject hyourou = Obj("Hyourou", panel);
+		hyourou.transform.Find("HyourouCurrentValue").GetComponent<Text>();
+		hyourou.transform.Find("Timer/TimerValue").GetComponent<Text>();
+		GameObject header = Obj("Header", panel, true, false);
+		Obj("Year", panel);
+		Obj("KassenTime", panel);
+		Obj("QA", panel);
+		GameObject roomView = Obj("RoomView", panel);
+		Obj("Content", roomView, false).AddComponent<GvGUpdateChecker>();
+		GameObject left = Obj("SubButtonViewLeft", panel, true, false);
+		foreach (string name in new[] { "Player", "Daimyo", "Bouryaku", "Gaikou" }) {
+			GvGSubMenu sub = Obj(name, left).AddComponent<GvGSubMenu>();
+			sub.BoardOriginal = Prefab("Prefabs/GvG/SubMenu/" + name);
+		}
+		GameObject right = Obj("SubButtonViewRight", panel);
+		Obj("Notification", right).AddComponent<GvGNotificationButton>();
+		Obj("Gaikou", right);
+		GameObject chat = Obj("Chat", panel, true, false);
+		chat.AddComponent<Button>();
+		chat.AddComponent<GvGAlertImage>().image = chat.transform.Find("Alert").gameObject;
+		Obj("ExpPopup", panel).AddComponent<GvGPopup>();
+		GameObject back = Obj("Back", panel);
+		ChatController chatController = BuildChatWindow(canvas);
+
+		GvGController controller = Obj("GvGController", null, false).AddComponent<GvGController>();
+		controller.GvGDataStoreObj = store;
+		controller.Header = header;
+		controller.SubButtonViewLeft = left;
+		controller.SubButtonViewRight = right;
+		controller.Chat = chat.GetComponent<Button>();
+		controller.RoomView = roomView;
+		controller.Back = back;
+		controller.ChatController = chatController;
+		Obj("GvGSyncDataManager", null, false).AddComponent<GvGSyncDataManager>();
+	}
+
+	/// <summary>"Canvas/ChatWindow": ChatController with the chat views it is wired to; off until the chat starts.</summary>
+	private static ChatController BuildChatWindow(GameObject canvas)
+	{
+		GameObject window = Obj("ChatWindow", canvas, true, false);
+		window.AddComponent<ChatNetworkClient>();
+		ChatSwitcher switcher = window.AddComponent<ChatSwitcher>();
+		window.AddComponent<ChatMessageStateManager>();
+		ChatController controller = window.AddComponent<ChatController>();
+		GameObject content = Obj("Content", window);
+		GameObject chatHeader = Obj("Header", Obj("ChatView", content));
+
+		ChatWindowView view = Obj("ChatWindowView", content).AddComponent<ChatWindowView>();
+		Wire(view, "_messageCellParentTransform", Obj("Messages", view.gameObject, false).transform);
+		GameObject cell = Prefab("Prefabs/Chat/ChatCell");
+		ChatCellView cellView = cell.GetComponent<ChatCellView>() ?? cell.AddComponent<ChatCellView>();
+		foreach (string f in new[] { "_messageText", "_userNameText", "_sendTimeText" }) Wire(cellView, f, cell.transform.Find(f.Substring(1)).GetComponent<Text>());
+		foreach (string f in new[] { "_kamonImage", "_daimyoImage" }) Wire(cellView, f, cell.transform.Find(f.Substring(1)).GetComponent<Image>());
+		Wire(view, "_chatCellViewPrefab", cellView);
+		Wire(view, "_scrollRect", view.transform.Find("ScrollRect").GetComponent<ScrollRect>());
+		Wire(view, "_backButton", view.transform.Find("BackButton").GetComponent<Button>());
+		Wire(view, "_backButtonText", view.transform.Find("BackButton/Text").GetComponent<Text>());
+
+		ChatSelectView select = Obj("ChatSelectView", content).AddComponent<ChatSelectView>();
+		Wire(select, "_content", Obj("List", select.gameObject, false).transform);
+		Wire(select, "_chatSelectCellViewPrefab", SelectCell("Prefabs/Chat/ChatSelectCell"));
+		Wire(select, "_chatSelectCellBouryakuViewPrefab", SelectCell("Prefabs/Chat/ChatSelectCellBouryaku"));
+		Wire(select, "_chatSelectCellNegotiationPrefab", SelectCell("Prefabs/Chat/ChatSelectCellNegotiation"));
+		Wire(select, "_scrollRect", select.transform.Find("ScrollRect").GetComponent<ScrollRect>());
+		Wire(select, "_guildChatSelectButton", select.transform.Find("GuildChat").GetComponent<Button>());
+		Wire(select, "_headerText", select.transform.Find("HeaderText").GetComponent<Text>());
+		Wire(switcher, "_chatSelectView", select);
+
+		InputChatMessageView input = Obj("InputChatMessageView", window).AddComponent<InputChatMessageView>();
+		Wire(input, "_messageInputField", input.transform.Find("InputField").GetComponent<InputField>());
+		Wire(input, "_backgroundButton", input.transform.Find("Background").GetComponent<Button>());
+		Wire(input, "_sendButton", input.transform.Find("Send").GetComponent<Button>());
+
+		Wire(controller, "_chatWindowView", view);
+		Wire(controller, "_chatChangeButtonPrivateChat", ChatButton(chatHeader, "ChangeChatButtonPrivate"));
+		Wire(controller, "_chatChangeButtonBouryakuChat", ChatButton(chatHeader, "ChangeChatButtonBouryaku"));
+		Wire(controller, "_chatChangeButtonNegotiationChat", ChatButton(chatHeader, "ChangeChatButtonNegotiation"));
+		Wire(controller, "_daimyoIconImage", content.transform.Find("DaimyoIcon").GetComponent<Image>());
+		Wire(controller, "_chatNameText", content.transform.Find("ChatName").GetComponent<Text>());
+		Wire(controller, "_onlineStatusText", content.transform.Find("OnlineStatus").GetComponent<Text>());
+		Wire(controller, "_inputChatMessageView", input);
+		Wire(controller, "_openInputChatMessageViewButton", content.transform.Find("OpenInput").GetComponent<Button>());
+		Wire(controller, "_backgroundCloseButton", window.transform.Find("BackgroundClose").GetComponent<Button>());
+		Wire(controller, "_contentRoot", content);
+		return controller;
+	}
+
+	private static Button ChatButton(GameObject header, string name)
+	{
+		GameObject b = header.transform.Find(name).gameObject;
+		b.AddComponent<GvGAlertImage>().image = b.transform.Find("Alert").gameObject;
+		return b.AddComponent<Button>();
+	}
+
+	private static ChatSelectCellView SelectCell(string path)
+	{
+		GameObject cell = Prefab(path);
+		ChatSelectCellView v = cell.GetComponent<ChatSelectCellView>();
+		Wire(v, "_userNameText", cell.transform.Find("UserName").GetComponent<Text>());
+		Wire(v, "_kamonImage", cell.transform.Find("Kamon").GetComponent<Image>());
+		Wire(v, "_onlineStatusText", cell.transform.Find("OnlineStatus").GetComponent<Text>());
+		return v;
 	}
 }
