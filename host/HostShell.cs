@@ -13,10 +13,21 @@ public static class HostShell
 	public const string Help = "commands: click PATH [Component.Method] | type PATH TEXT | add PATH Component | call Class.Method | wait SECONDS | show [PATH] | scene NAME | quit";
 
 	/// <summary>Finds an object by name or path: active ones first (GameObject.Find), then inactive ones.</summary>
-	public static GameObject Locate(string path)
+	public static GameObject Locate(string path, bool grow = false)
 	{
+		if (path.Contains("[")) return Walk(path.Trim('/').Split('/'));
 		GameObject g = GameObject.Find(path);
 		if (g != null) return g;
+		if (grow) {
+			// a prefab's own buttons that the code never looks up: its placeholder grows them
+			string[] p = path.Split('/');
+			for (int n = p.Length - 1; n > 0; n--) {
+				GameObject head = Locate(string.Join("/", p, 0, n));
+				if (head == null) continue;
+				if (!head.IsPlaceholder) return null;
+				return head.transform.Find(string.Join("/", p, n, p.Length - n)).gameObject;
+			}
+		}
 		string[] parts = path.Trim('/').Split('/');
 		foreach (GameObject o in Engine.AllSceneObjects()) {
 			if (o.name != parts[parts.Length - 1]) continue;
@@ -26,6 +37,22 @@ public static class HostShell
 			if (ok) return o;
 		}
 		return null;
+	}
+
+	// a path with "Name[i]": the i-th (from 0) of the children that share that name
+	private static GameObject Walk(string[] parts)
+	{
+		IEnumerable<Transform> level = Engine.AllSceneObjects().Where(o => o.transform.parent == null).Select(o => o.transform);
+		Transform cur = null;
+		foreach (string part in parts) {
+			string name = part;
+			int index = 0, b = part.IndexOf('[');
+			if (b >= 0) { name = part.Substring(0, b); index = int.Parse(part.Substring(b + 1, part.Length - b - 2)); }
+			cur = level.Where(t => t.name == name).Skip(index).FirstOrDefault();
+			if (cur == null) return null;
+			level = cur.Cast<Transform>();
+		}
+		return cur.gameObject;
 	}
 
 	/// <summary>Runs one command; returns false on quit. "wait" is returned to the caller through waitSeconds.</summary>
@@ -44,14 +71,14 @@ public static class HostShell
 			case "show": Console.Write(Show(rest)); break;
 			case "click": {
 				string[] a = rest.Split(' ');
-				GameObject g = Locate(a[0]);
+				GameObject g = Locate(a[0], true);
 				if (g == null) Console.WriteLine("no object " + a[0]);
 				else Engine.Click(g, a.Length > 1 ? a[1] : null);
 				break;
 			}
 			case "type": {
 				string[] a = rest.Split(new[] { ' ' }, 2);
-				GameObject g = Locate(a[0]);
+				GameObject g = Locate(a[0], true);
 				if (g == null) { Console.WriteLine("no object " + a[0]); break; }
 				g.GetComponent<InputField>().text = a.Length > 1 ? a[1] : "";
 				break;

@@ -71,13 +71,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in pendingStart.ToArray()) {
 				if (mb.destroyed) { pendingStart.Remove(mb); continue; }
 				if (!mb.enabled || !mb.gameObject.activeInHierarchy) continue;
-				pendingStart.Remove(mb);
-				mb.started = true;
-				MethodInfo m = FindMethod(mb.GetType(), "Start");
-				if (m != null) {
-					object r = Call(mb, m, null);
-					if (r is IEnumerator e) StartCoroutine(mb, e);
-				}
+				RunStart(mb);
 			}
 			foreach (MonoBehaviour mb in behaviours.ToArray()) {
 				if (mb.destroyed || !mb.started || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
@@ -100,6 +94,24 @@ namespace UnityEngine
 				pendingScene = null;
 				BuildScene(s);
 			}
+		}
+
+		private static void RunStart(MonoBehaviour mb)
+		{
+			pendingStart.Remove(mb);
+			mb.started = true;
+			MethodInfo m = FindMethod(mb.GetType(), "Start");
+			if (m != null) {
+				object r = Call(mb, m, null);
+				if (r is IEnumerator e) StartCoroutine(mb, e);
+			}
+		}
+
+		// a click reaches an object that has been on screen: its components have started
+		private static void EnsureStarted(GameObject go)
+		{
+			foreach (Component c in go.components.ToArray())
+				if (c is MonoBehaviour mb && mb.awoken && !mb.started && !mb.destroyed && mb.enabled) RunStart(mb);
 		}
 
 		/// <summary>Stand-in only: builds a registered scene now, dropping the current one.</summary>
@@ -132,6 +144,7 @@ namespace UnityEngine
 				string[] p = handler.Split('.');
 				Type t = FindType(p[0]);
 				Component c = t == null ? null : go.GetComponent(t);
+				EnsureStarted(go);
 				MethodInfo m = c == null ? null : FindMethod(c.GetType(), p[1]);
 				if (m == null) { Debug.Log("click: no " + handler + " on " + go.name); return false; }
 				Call(c, m, m.GetParameters().Length == 0 ? null : new object[m.GetParameters().Length]);
@@ -141,6 +154,7 @@ namespace UnityEngine
 			if (b != null && (!b.enabled || !b.interactable)) { Debug.Log("click: " + go.name + " is not interactable"); return false; }
 			if (b != null && b.onClick.Count > 0) { Guard(() => b.onClick.Invoke()); return true; }
 			bool done = false;
+			EnsureStarted(go);
 			foreach (Component c in go.components.ToArray()) {
 				if (!(c is MonoBehaviour) || c.destroyed) continue;
 				MethodInfo m = c.GetType().GetMethod("OnClick", Type.EmptyTypes) ?? c.GetType().GetMethod("onClick", Type.EmptyTypes);

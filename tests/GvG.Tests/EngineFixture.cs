@@ -1,16 +1,61 @@
-// Shared set-up: the engine stand-in, the NCMB store and the prefs reset to the host's start state.
+// The start as the tests drive it: a fresh store and prefs, the host's scenes and entry, frames of simulated time.
 using System;
+using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [CollectionDefinition("engine", DisableParallelization = true)]
 public class EngineCollection { }
 
-public static class Frames
+public static class GameHost
 {
+	/// <summary>Starts the program as the host does, on a fresh NCMB store (from the seed) and fresh prefs.</summary>
+	public static void Start(string profile = "profile.json", bool enter = true)
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "gvgtest-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		Engine.Reset();
+		NCMB.NCMBStore.Path = Path.Combine(dir, "ncmb-store.json");
+		PreviewLabs.PlayerPrefs.Path = Path.Combine(dir, "test.prefs");
+		PreviewLabs.PlayerPrefs.DeleteAll();
+		foreach (Type t in new[] { typeof(Hyourou), typeof(BusyoDama) })
+			t.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		UnityEngine.Random.Generator = new System.Random(1);
+		HostSetup.LoadProfile(Path.Combine(AppContext.BaseDirectory, profile));
+		Scenes.Register();
+		if (enter) HostSetup.Enter();
+	}
+
+	/// <summary>Switches the prefs to another player's (the store stays shared), as a second host would.</summary>
+	public static void UsePrefs(string name)
+	{
+		PreviewLabs.PlayerPrefs.Path = Path.Combine(Path.GetDirectoryName(NCMB.NCMBStore.Path), name + ".prefs");
+		foreach (Type t in new[] { typeof(Hyourou), typeof(BusyoDama) })
+			t.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+	}
+
 	/// <summary>Runs frames of simulated time.</summary>
 	public static void Run(float seconds, float dt = 0.1f)
 	{
 		for (float t = 0; t < seconds; t += dt) Engine.Step(dt);
 	}
+
+	public static GameObject Find(string path) { return HostShell.Locate(path); }
+
+	public static void Click(string path, string handler = null)
+	{
+		GameObject g = HostShell.Locate(path, true);
+		Assert.True(g != null, "no object " + path);
+		Engine.Click(g, handler);
+	}
+
+	public static void Type(string path, string text)
+	{
+		HostShell.Locate(path, true).GetComponent<UnityEngine.UI.InputField>().text = text;
+	}
+
+	public static string Show(string path = "") { return HostShell.Show(path); }
+
+	public static string Text(string path) { return Find(path).GetComponent<UnityEngine.UI.Text>().text; }
 }

@@ -64,7 +64,18 @@ namespace UnityEngine.UI
 
 	public partial class InputField : Selectable
 	{
-		public string text { get; set; } = "";
+		private string value = "";
+		/// <summary>The typed text; as in Unity, its child "Text" (the text component) shows it.</summary>
+		public string text
+		{
+			get { return value; }
+			set {
+				this.value = value ?? "";
+				Transform t = gameObject == null ? null : transform.Find("Text");
+				Text shown = t == null ? null : t.GetComponent<Text>();
+				if (shown != null) shown.text = this.value;
+			}
+		}
 	}
 
 	public partial class Slider : Selectable

@@ -1,0 +1,71 @@
+// The start (host/): enter GvG, first entry, the map, hyourou.
+using System.Linq;
+using NCMB;
+using UnityEngine;
+using Xunit;
+
+[Collection("engine")]
+public class EntryTests
+{
+	const string Board = "Canvas/Panel/FirstGvGBoard(Clone)";
+
+	static void PickBusyoAndDaimyo()
+	{
+		GameHost.Click(Board + "/Busyo", "GvGStart.OnClick");
+		GameHost.Run(0.5f);
+		GameHost.Click("Canvas/Panel/FirstGvGBoardBusyoSelect(Clone)/ScrollView/Content/BusyoSlot[1]", "GvGStart.OnClick");
+		GameHost.Click("Canvas/Panel/FirstGvGBoardBusyoSelect(Clone)/BusyoSelect", "GvGStart.OnClick");
+		GameHost.Click(Board + "/Daimyo", "GvGStart.OnClick");
+		GameHost.Run(0.5f);
+		GameHost.Click("Canvas/Panel/FirstGvGBoardDaimyoSelect(Clone)/ScrollView/Content/DaimyoSlot[2]", "GvGStart.OnClick");
+		GameHost.Click("Canvas/Panel/FirstGvGBoardDaimyoSelect(Clone)/DaimyoSelect", "GvGStart.OnClick");
+		GameHost.Run(0.5f);
+	}
+
+	[Fact]
+	public void FirstEntryStoresThePlayerAndOpensTheMap()
+	{
+		GameHost.Start();
+		GameHost.Run(2);
+		Assert.Equal("藤吉郎", GameHost.Find(Board + "/InputField").GetComponent<UnityEngine.UI.InputField>().text);
+		PickBusyoAndDaimyo();
+		GameHost.Type(Board + "/InputField", "真田源五郎");
+		GameHost.Click(Board + "/Start", "GvGStart.OnClick");
+		GameHost.Run(1);
+		GameHost.Click("Canvas/Panel/FirstGvGBoardConfirm(Clone)/ConfirmYes", "GvGStart.OnClick");
+		GameHost.Run(4);
+
+		GvGPlayer me = GvGDataStore.getInstance().MyGvGPlayer;
+		Assert.Equal("真田源五郎", me.UserName);
+		Assert.Equal(14, me.GvGBusyoId);
+		Assert.NotEqual(0, me.Location);
+		Assert.Equal("真田源五郎", GameHost.Text("Canvas/Panel/Header/Name/Value"));
+		Assert.Equal(new KuniInfo().getKuniName(me.Location, 1), GameHost.Text("Canvas/Panel/Header/Location/Value"));
+		// 自国と隣国が開く (甲斐・信濃の武田家)
+		Assert.True(GameHost.Find("Canvas/Panel/KuniIconView/2").GetComponent<GvGMenu>().gvgOpenKuniFlg);
+		Assert.False(GameHost.Find("Canvas/Panel/KuniIconView/1").GetComponent<GvGMenu>().gvgOpenKuniFlg);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void EntryRefusesAnEmptyNameAUsedNameAndAMissingBusyo()
+	{
+		GameHost.Start();
+		GameHost.Run(2);
+		GameHost.Type(Board + "/InputField", "");
+		GameHost.Click(Board + "/Start", "GvGStart.OnClick");
+		GameHost.Run(0.5f);
+		Assert.Contains(Message.GetMessage(289), GameHost.Show("Canvas/Panel"));
+
+		GameHost.Type(Board + "/InputField", "新参者");
+		GameHost.Click(Board + "/Start", "GvGStart.OnClick");
+		GameHost.Run(0.5f);
+		Assert.Contains(Message.GetMessage(287), GameHost.Show("Canvas/Panel"));
+
+		GameHost.Type(Board + "/InputField", "柴田勝家");
+		GameHost.Click(Board + "/Start", "GvGStart.OnClick");
+		GameHost.Run(0.5f);
+		Assert.Contains(Message.GetMessage(478), GameHost.Show("Canvas/Panel"));
+		Assert.Equal(0, GvGDataStore.getInstance().gvgMyPlayerCount);
+	}
+}
