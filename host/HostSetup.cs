@@ -20,6 +20,12 @@ public static class HostSetup
 			PlayerPrefs.Path = Path.GetFileNameWithoutExtension(profilePath) + ".prefs";
 		}
 		LoadProfile(profilePath);
+		// 合戦時間外でも合戦する (GvGMainTimer のデバッグ設定): GVG_KASSEN_SECONDS = その合戦の残り秒数
+		string kassenSeconds = Environment.GetEnvironmentVariable("GVG_KASSEN_SECONDS");
+		if (kassenSeconds != null) {
+			GvGMainTimer.getInstance().isDebugEnableKassenAnytime = true;
+			GvGMainTimer.getInstance().debugKassenRemainSecond = float.Parse(kassenSeconds);
+		}
 		Scenes.Register();
 		Enter();
 	}

@@ -11,6 +11,7 @@ public static class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene("gvgMain", BuildGvGMain);
+		Engine.RegisterScene("gvgKassen", BuildGvGKassen);
 		Engine.RegisterScene("mainStage", () => { Obj("Canvas").AddComponent<Canvas>(); });
 		Engine.RegisterScene("pvp", () => { new GameObject("SEController").AddComponent<AudioSource>(); });
 	}
@@ -161,5 +162,78 @@ public static class Scenes
 		Wire(v, "_kamonImage", cell.transform.Find("Kamon").GetComponent<Image>());
 		Wire(v, "_onlineStatusText", cell.transform.Find("OnlineStatus").GetComponent<Text>());
 		return v;
+	}
+
+	/// <summary>The battle: GameScene and timer (PhotonViews), HP bars, saku list, buttons, camera; the data store and
+	/// GvGMainTimer come over from gvgMain. Also the battle prefabs' components (the Inspector's part).</summary>
+	public static void BuildGvGKassen()
+	{
+		KassenPrefabs();
+		Obj("Main Camera", null, false).tag = "MainCamera";
+		SEController(13);
+		Obj("BGMController", null, false).AddComponent<AudioSource>();
+		GameObject canvas = Obj("Canvas", null, false);
+		canvas.AddComponent<Canvas>();
+		GameObject timer = Obj("timer", canvas, false);
+		timer.AddComponent<GvGTimer>().enabled = false;
+		timer.AddComponent<PhotonView>();
+		Obj("timerText", timer, false).AddComponent<Text>();
+		foreach (string side in new[] { "player", "enemy" }) {
+			GameObject bar = Obj(side + "Hp", canvas, false);
+			bar.tag = side == "player" ? "PlayerBar" : "EnemyBar";
+			bar.AddComponent<GvGHPCounter>();
+			Obj("HpText", bar, false).AddComponent<Text>();
+		}
+		Obj("Content", Obj("ScrollView", canvas, false), false);
+		Obj("GiveupBtn", canvas, false).AddComponent<GvGExitButton>();
+		Obj("AutoBtn", canvas);
+		GameObject cameraMove = Obj("CameraMove", canvas, false);
+		Obj("Right", cameraMove, false).AddComponent<MoveCamera>();
+		Obj("Left", cameraMove, false).AddComponent<MoveCamera>();
+		GameObject scene = Obj("GameScene", null, false);
+		GvGGameScene gameScene = scene.AddComponent<GvGGameScene>();
+		gameScene.wallPrefab = Prefab("Prefabs/PreKassen/wall");
+		gameScene.treePrefab = Prefab("Prefabs/PreKassen/tree");
+		scene.AddComponent<GvGSceneRPC>();
+		scene.AddComponent<PhotonView>();
+	}
+
+	// 合戦のプレハブ: PhotonNetwork が読む物 (型つきで読むのでキャッシュも別) と、その部隊・建物・弾
+	private static void KassenPrefabs()
+	{
+		GameObject root = (GameObject)Resources.Load("gvgTestRoot", typeof(GameObject));
+		if (!root.IsPlaceholder) return;
+		root.IsPlaceholder = false;
+		foreach (Type t in new[] { typeof(Rigidbody2D), typeof(PolygonCollider2D), typeof(Heisyu), typeof(UnitMover),
+			typeof(PlayerHP), typeof(PlayerAttack), typeof(AttackLong), typeof(SenpouController), typeof(GvGAvator) }) root.AddComponent(t);
+		foreach (string side in new[] { "Player", "Enemy" }) {
+			foreach (string kind in new[] { "Bullet", "Arrow" }) {
+				GameObject bullet = Prefab("Prefabs/" + side + "/" + side + kind);
+				bullet.IsPlaceholder = false;
+				bullet.tag = side + "Bullet";
+				bullet.AddComponent<Bullet>();
+				bullet.AddComponent<Rigidbody2D>();
+			}
+		}
+		foreach (string back in new[] { "back", "backSChn" }) Prefab("Prefabs/PostKassen/" + back).transform.Find("winlose").GetComponent<TextMesh>();
+		foreach (string heisyu in new[] { "KB", "YR", "TP", "YM" }) Prefab("Prefabs/Player/" + heisyu).tag = Consts.TAG_PLAYER_CHILD;
+		// 策: 当たって効く物 (SakuCollider) と部隊を出す物 (SakuMaker; 5 は体力のある囮)
+		foreach (string dir in new[] { "sakuEvent", "sakuEventEng", "sakuEventSChn" }) {
+			for (int id = 1; id <= 5; id++) {
+				GameObject saku = (GameObject)Resources.Load("Prefabs/Saku/" + dir + "/" + id, typeof(GameObject));
+				if (id == 5) saku.transform.Find(Consts.Name.BusyoDtlPlayer);
+				saku.IsPlaceholder = false;
+				saku.AddComponent(id == 3 || id == 5 ? typeof(SakuMaker) : typeof(SakuCollider));
+				if (id == 5) saku.AddComponent<PlayerHP>();
+				saku.AddComponent<GvGSakuInstantiate>();
+			}
+		}
+		foreach (string name in new[] { "eShiro", "eToride" }) {
+			GameObject building = (GameObject)Resources.Load("Prefabs/Kassen/" + name, typeof(GameObject));
+			if (name == "eToride") building.transform.Find(Consts.Name.BusyoDtlEnemy);
+			building.IsPlaceholder = false;
+			foreach (Type t in new[] { typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(EnemyHP), typeof(GvGShiroInstance) }) building.AddComponent(t);
+			building.AddComponent<AttackLongBuilding>().bullet = Prefab("Prefabs/Enemy/EnemyBullet");
+		}
 	}
 }

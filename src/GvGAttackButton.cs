@@ -45,6 +45,11 @@ public class GvGAttackButton : MonoBehaviour
 			btn.GetComponent<GvGAttackButton>().OnClick();
 			return;
 		}
+		if (kuniId == 0) {
+			// 国メニューの出陣: 国と大名はメニューから、自分の大名の合戦
+			GvGMenuInfo info = GvGMenuInfo.getInfo();
+			setInfo(info.kuniId, info.daimyoId, 0, GvGDataStore.getInstance().MyGvGPlayer.GvGDaimyoId);
+		}
 		// 同盟の合戦には同盟大名として参戦する
 		GvGPlayer myGvGPlayer = GvGDataStore.getInstance().MyGvGPlayer;
 		int myDaimyoId = myGvGPlayer.GvGDaimyoId;
@@ -71,7 +76,10 @@ public class GvGAttackButton : MonoBehaviour
 		showWaitPanel(true);
 		GvGDataStore gvgDataStore = GvGDataStore.getInstance();
 		gvgDataStore.KassenKuniId = kuniId;
-		gvgDataStore.getKassenPlayerList(kuniId, daimyoId, gvgDataStore.MyGvGPlayer.KassenDoumeiDaimyoId, (NCMBException e, List<GvGPlayer> list) => {
+		// 国の大名 (同盟参戦なら同盟大名) でなければ攻撃側
+		GvGPlayer me = gvgDataStore.MyGvGPlayer;
+		me.IsAttack = daimyoId != (me.KassenDoumeiDaimyoId != 0 ? me.KassenDoumeiDaimyoId : me.GvGDaimyoId);
+		gvgDataStore.getKassenPlayerList(kuniId, daimyoId, me.KassenDoumeiDaimyoId, (NCMBException e, List<GvGPlayer> list) => {
 			if (e != null) {
 				cancel();
 				return;

@@ -14,6 +14,19 @@ public class Saku : MonoBehaviour {
 	public int sakuBusyoId;
 	public float sakuBusyoSpeed;
 
+	//合戦の策スロットを押す: 次に触った所で使う (GvGGameScene.Update)
+	public void OnClick(){
+		GvGGameScene scene = GvGGameScene.getInstance();
+		scene.sakuFlg = true;
+		scene.sakuBtn = gameObject;
+		scene.sakuId = sakuId;
+		scene.sakuEffect = sakuEffect;
+		scene.sakuHeisyu = sakuHeisyu;
+		scene.sakuHeiSts = sakuHeiSts;
+		scene.sakuBusyoId = sakuBusyoId;
+		scene.sakuBusyoSpeed = sakuBusyoSpeed;
+	}
+
 	public string getSakuName(int sakuId, int langId){
 		Entity_saku_mst.Param saku = getSakuMst().param[sakuId-1];
 		return (langId == 2) ? saku.nameEng : saku.name;

@@ -1,0 +1,308 @@
+// 合戦 (gvgKassen): 出陣, 時間切れと結果, 国の奪取, 次の城, 退却と討死・復活, 調略と策, 部屋の出入りとマスター交代.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using NCMB;
+using UnityEngine;
+using Xunit;
+
+[Collection("engine")]
+public class KassenTests
+{
+	static readonly List<string> log = new List<string>();
+
+	// 徳川家 (三河) の自分 (兵を hpNow まで回復済み) と, 今を含む合戦時間. 美濃 (織田家) を攻める
+	static void Enter(int hpNow = 1200)
+	{
+		GameHost.Start(enter: false);
+		log.Clear();
+		Debug.Output = s => log.Add(s);
+		DateTime start = DateTime.Now.AddMinutes(-1);
+		Save("gvgKassenTime", null, "startTime", start.Hour * 100 + start.Minute, "kassenMinutes", 60);
+		Save("gvgPlayer", null, "userId", "user0001aa", "userName", "真田源五郎", "gvgDaimyoId", 2, "gvgBusyoId", 14, "hp", 1200, "hpNow", 0,
+			"atk", 90, "dfc", 80, "spd", 80, "senpouLv", 1, "sakuLv", 1, "kunkou", 0, "kunkouAcm", 0, "lastLogin", DateTime.Now,
+			"kassenKuniId", 0, "inKassen", false, "isDead", false, "stagePlaceId", 0, "stageJinkeiId", 0, "betray", 0,
+			"kunkouKassen", 0, "rewardFlag", false, "kassenDoumeiDaimyoId", 0, "location", 3);
+		HostSetup.Enter();
+		GameHost.Run(3);
+		GvGDataStore.updateHpNow(GvGDataStore.getInstance().MyGvGPlayer.ObjectId, hpNow);
+	}
+
+	// 国メニューの出陣
+	static void Attack()
+	{
+		GameHost.Click("Canvas/Panel/KuniIconView/2", "GvGMenu.OnClick");
+		GameHost.Run(1);
+		GameHost.Click("Canvas/Panel/GvGMenu(Clone)/Attack", "GvGAttackButton.OnClick");
+	}
+
+	static void RunUntil(Func<bool> done, float seconds)
+	{
+		for (float t = 0; t < seconds && !done(); t += 0.5f) GameHost.Run(0.5f);
+		Assert.True(done(), "timed out");
+	}
+
+	static GvGTimer.PHASE Phase { get { return Engine.ActiveSceneName == "gvgKassen" ? GvGTimer.getInstance().Phase : GvGTimer.PHASE.INITIALIZE; } }
+
+	static void Save(string table, string objectId, params object[] kv)
+	{
+		NCMBObject o = new NCMBObject(table) { ObjectId = objectId };
+		for (int i = 0; i < kv.Length; i += 2) o[(string)kv[i]] = kv[i + 1];
+		o.SaveAsync();
+	}
+
+	static JsonObject[] Rows(string table, string key = null, object value = null)
+	{
+		JsonNode t = JsonNode.Parse(File.ReadAllText(NCMBStore.Path))[table];
+		return t == null ? new JsonObject[0] : t.AsArray().Select(n => n.AsObject()).Where(r => key == null || (r[key] != null && r[key].ToString() == value.ToString())).ToArray();
+	}
+
+	static JsonObject Row(string table, string key, object value) { return Rows(table, key, value).Single(); }
+
+	static string Id(string table, string key, object value) { return (string)Row(table, key, value)["objectId"]; }
+
+	static bool Logged(int messageId, params object[] args) { return log.Contains(string.Format(Message.GetMessage(messageId), args)); }
+
+	[Fact]
+	public void AttackOpensTheBattleAgainstTheProvincesCpuDefenders()
+	{
+		Enter();
+		Attack();
+		GameHost.Run(4);
+		Assert.Equal("gvgKassen", Engine.ActiveSceneName);
+		Assert.Equal(90, Hyourou.get());
+		Assert.Equal("Kassen2", PhotonNetwork.room.Name);
+		foreach (string busyo in new[] { "1", "5", "6" }) Assert.Equal("Enemy", GameObject.Find(busyo).tag);
+		foreach (string busyo in new[] { "2", "7", "8", "14" }) Assert.Equal("Player", GameObject.Find(busyo).tag);
+		Assert.Same(GameObject.Find("14"), GvGGameScene.getInstance().MyBusyoObject);
+		Assert.Equal(500f, GameObject.Find("shiro").GetComponent<EnemyHP>().life);
+		Assert.True(Logged(364, "稲葉山城"));
+		Assert.Equal(GvGTimer.PHASE.WAIT_START, Phase);
+		GameHost.Run(3);
+		Assert.Equal(GvGTimer.PHASE.BATTLE, Phase);
+		foreach (string user in new[] { "user0001aa", "cpu01001", "cpu02001" }) {
+			Assert.Equal(2, (int)Row("gvgPlayer", "userId", user)["kassenKuniId"]);
+			Assert.True((bool)Row("gvgPlayer", "userId", user)["inKassen"]);
+		}
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void AttackIsRefusedOrRefundedWhenTheProvinceCannotBeFought()
+	{
+		Enter();
+		// 建っている城がない (HP 500 未満): 335, 兵糧は戻り地図のまま
+		Save("gvgShiro", Id("gvgShiro", "gvgKuniId", 2), "hp", 100);
+		Attack();
+		GameHost.Run(2);
+		Assert.True(Logged(335));
+		Assert.Equal(100, Hyourou.get());
+		Assert.Equal("gvgMain", Engine.ActiveSceneName);
+
+		// 出陣の間に国の持ち主が変わった: 439, 兵糧を戻して4秒後に地図へ
+		Save("gvgShiro", Id("gvgShiro", "gvgKuniId", 2), "hp", 500);
+		Attack();
+		Save("gvgKuni", Id("gvgKuni", "gvgKuniId", 2), "gvgDaimyoId", 3);
+		GameHost.Run(2);
+		Assert.True(Logged(439));
+		Assert.Equal(100, Hyourou.get());
+		GameHost.Run(5);
+		Assert.Equal("gvgMain", Engine.ActiveSceneName);
+
+		// 兵糧が足りない: 出陣しない
+		Hyourou.set(5);
+		Attack();
+		GameHost.Run(2);
+		Assert.Equal("gvgMain", Engine.ActiveSceneName);
+		Assert.Equal(5, Hyourou.get());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TimeUpLosesTheAttackWritesTheBattleBackAndReturnsToTheMap()
+	{
+		Enter();
+		Save("gvgToride", null, "gvgKuniId", 2, "gvgStageId", 10, "gvgTorideId", 4, "gvgTorideName", "北砦", "hp", 800, "atk", 10, "dfc", 10);
+		GvGMainTimer.getInstance().isDebugEnableKassenAnytime = true;
+		GvGMainTimer.getInstance().debugKassenRemainSecond = 8;
+		string fortSaved = Row("gvgToride", "gvgKuniId", 2)["updateDate"].ToJsonString();
+		Attack();
+		RunUntil(() => GameObject.Find("winlose") != null, 20);
+		Assert.Equal(Message.GetMessage(286), GameObject.Find("winlose").GetComponent<TextMesh>().text);
+		Assert.Equal("美濃攻め 第1陣", GameHost.Text("Canvas/itemList(Clone)/stageName/stageNameValue"));
+		int life = int.Parse(GameHost.Text("Canvas/itemList(Clone)/life/lifeText"));
+		GameHost.Run(1);
+		// 兵力の書き戻し (城は最低500), CPUの育成 (勲功10で能力を上げる)
+		Assert.Equal(life, (int)Row("gvgPlayer", "userId", "user0001aa")["hpNow"]);
+		Assert.Equal(500, (int)Row("gvgShiro", "gvgKuniId", 2)["hp"]);
+		Assert.NotEqual(fortSaved, Row("gvgToride", "gvgKuniId", 2)["updateDate"].ToJsonString());
+		Assert.Contains(Rows("gvgPlayer", "kassenKuniId", 2), r => (int)r["kunkou"] == 90);
+		Assert.Equal(2, (int)Rows("gvgSyncData").Single()["kassen"]);
+		Assert.True(Logged(472));
+		GameHost.Run(3);
+		Assert.Equal("gvgMain", Engine.ActiveSceneName);
+		Assert.Equal(1, (int)Row("gvgKuni", "gvgKuniId", 2)["gvgDaimyoId"]);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TakingTheMainCastleGivesTheProvinceToTheAttackersClanAndEndsTheLastClan()
+	{
+		Enter();
+		// 織田家の国は美濃だけ. 本丸は atk/dfc 付き
+		Save("gvgKuni", Id("gvgKuni", "gvgKuniId", 1), "gvgDaimyoId", 2);
+		Save("gvgShiro", Id("gvgShiro", "gvgKuniId", 2), "atk", 5, "dfc", 5);
+		Attack();
+		RunUntil(() => GameObject.Find("winlose") != null, 60);
+		Assert.Equal(string.Format(Message.GetMessage(365), "稲葉山城"), GameObject.Find("winlose").GetComponent<TextMesh>().text);
+		RunUntil(() => Engine.ActiveSceneName == "gvgMain", 10);
+		Assert.Equal(2, (int)Row("gvgKuni", "gvgKuniId", 2)["gvgDaimyoId"]);
+		JsonObject castle = Row("gvgShiro", "gvgKuniId", 2);
+		Assert.Equal(new[] { 500, 0, 0 }, new[] { (int)castle["hp"], (int)castle["atk"], (int)castle["dfc"] });
+		Assert.Equal(1, (int)Rows("gvgInfo").Single()["mapUpdateCounter"]);
+		Assert.Equal(2, (int)Row("gvgPlayer", "userId", "user0001aa")["location"]);
+		Assert.Equal("{\"kuniId\":2,\"daimyoId\":2}", Row("gvgNotification", "stringId", 420)["dictionary"].ToJsonString());
+		// 国のなくなった織田家は滅び, 家臣は浪人に
+		Assert.Single(Rows("gvgNotification", "stringId", 446));
+		Assert.Empty(Rows("gvgPlayer", "gvgDaimyoId", 1));
+		Assert.Equal(0, (int)Row("gvgPlayer", "userId", "cpu01001")["gvgDaimyoId"]);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void WinningAnOuterCastleLeadsToTheNextWaveAgainstTheMainCastle()
+	{
+		Enter();
+		Save("gvgShiro", null, "gvgKuniId", 2, "gvgStageId", 9, "hp", 500, "atk", 0, "dfc", 0);
+		Attack();
+		RunUntil(() => Phase == GvGTimer.PHASE.WAIT_NEXT, 60);
+		Assert.Equal(9, GvGDataStore.getInstance().KassenShiro.GvGStageId);
+		Assert.Equal(string.Format(Message.GetMessage(365), "大垣城"), GameObject.Find("winlose").GetComponent<TextMesh>().text);
+		Assert.Contains(string.Format(Message.GetMessage(373), 19), GameHost.Show("Canvas"));
+		Assert.Empty(Rows("gvgShiro", "gvgStageId", 9));
+		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 40);
+		Assert.Equal(10, GvGDataStore.getInstance().KassenShiro.GvGStageId);
+		Assert.True(Logged(364, "稲葉山城"));
+		Assert.Equal(7, new[] { "1", "5", "6", "2", "7", "8", "14" }.Count(n => GameObject.Find(n) != null));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// 兵の少ない自分の武将を敵の城の前へ出して討死させる
+	static void DieInBattle()
+	{
+		Enter(hpNow: 5);
+		Attack();
+		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 10);
+		GvGGameScene.getInstance().MyBusyoObject.transform.position = GameObject.Find("shiro").transform.position;
+		RunUntil(() => GameObject.Find("DeadDialog(Clone)") != null, 10);
+		Assert.Equal(Message.GetMessage(384), GameHost.Text("DeadDialog(Clone)/TextMessage"));
+		Assert.True((bool)Row("gvgPlayer", "userId", "user0001aa")["isDead"]);
+	}
+
+	[Fact]
+	public void ADeadBusyoIsRevivedForBusyoDamaAndThePlayerLeavesTheBattle()
+	{
+		DieInBattle();
+		GameHost.Click("DeadDialog(Clone)/RebirthButton", "GvGDeadDialog.OnClickRebirth");
+		Assert.Equal(string.Format(Message.GetMessage(378), 1000), GameHost.Text("ConfirmDialog(Clone)/TextMessage"));
+		GameHost.Click("ConfirmDialog(Clone)/YesButton", "GvGKassenConfirmDialog.OnClickYes");
+		GameHost.Run(1);
+		Assert.Equal(900, BusyoDama.get());
+		Assert.Null(GameObject.Find("DeadDialog(Clone)"));
+		Assert.Equal("Player", GvGGameScene.getInstance().MyBusyoObject.tag);
+		Assert.False((bool)Row("gvgPlayer", "userId", "user0001aa")["isDead"]);
+
+		// 退却 (377): ひとりのマスターは合戦を終え, 参戦者の合戦の記録を消して地図へ
+		GameHost.Click("Canvas/GiveupBtn");
+		Assert.Equal(Message.GetMessage(377), GameHost.Text("ConfirmDialog(Clone)/TextMessage"));
+		GameHost.Click("ConfirmDialog(Clone)/YesButton", "GvGKassenConfirmDialog.OnClickYes");
+		Assert.True(Logged(401, "真田源五郎"));
+		GameHost.Run(4);
+		Assert.Equal("gvgMain", Engine.ActiveSceneName);
+		Assert.Empty(Rows("gvgPlayer", "inKassen", true));
+		Assert.Empty(Rows("gvgPlayer", "kassenKuniId", 2));
+		Assert.Equal(0, (int)Row("gvgPlayer", "userId", "user0001aa")["hpNow"]);
+		Assert.Equal(2, (int)Rows("gvgSyncData").Single()["kassen"]);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void RebirthWithoutEnoughBusyoDamaIsRefusedAndWatchingClosesTheDialog()
+	{
+		DieInBattle();
+		BusyoDama.set(50);
+		GameHost.Click("DeadDialog(Clone)/RebirthButton", "GvGDeadDialog.OnClickRebirth");
+		Assert.True(Logged(2));
+		Assert.Null(GameObject.Find("ConfirmDialog(Clone)"));
+		GameHost.Click("DeadDialog(Clone)/WatchButton", "GvGDeadDialog.OnClickWatch");
+		GameHost.Run(0.5f);
+		Assert.Null(GameObject.Find("DeadDialog(Clone)"));
+		Assert.Equal(50, BusyoDama.get());
+		Assert.Equal("gvgKassen", Engine.ActiveSceneName);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void InBattleTheBetrayalOfferSwitchesSidesAndASakuIsPlacedWhereTouched()
+	{
+		Enter();
+		Save("gvgBouryaku", null, "userId", "cpu01001", "targetUserId", "user0001aa", "bouryakuId", (int)GvGBouryaku.Type.Chouryaku,
+			"startDate", DateTime.Now, "fromGvGDaimyoId", 1, "toGvGDaimyoId", 2, "score", 100, "location", 2);
+		Attack();
+		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 10);
+		// 策: スロットを押して戦場を触ると, マスターがその場に策を出す
+		GameHost.Click("Canvas/ScrollView/Content/Slot(Clone)", "Saku.OnClick");
+		Input.Press(new Vector3(-60, 5, 0));
+		GameHost.Run(0.2f);
+		SakuMaker hukuhei = UnityEngine.Object.FindObjectsOfType<SakuMaker>().Single();
+		Assert.Equal(new object[] { 3, 3, true, true }, new object[] { hukuhei.sakuId, hukuhei.sakuEffect, hukuhei.isMineInGvG, hukuhei.isGvGAttack });
+		Assert.Equal(new Vector2(-60, 5), hukuhei.vect);
+		Assert.False(GvGGameScene.getInstance().sakuFlg);
+
+		// 調略 (織田家から): 寝返ると自分の武将は防衛側に
+		Assert.Equal(string.Format(Message.GetMessage(330), "織田"), GameHost.Text("Canvas/ScrollView/Content/Slot(Clone)/SlotChouryaku(Clone)/sakuIconText"));
+		GameHost.Click("Canvas/ScrollView/Content/Slot(Clone)/SlotChouryaku(Clone)", "GvGChouryakuButton.OnClick");
+		GameHost.Run(0.2f);
+		GameHost.Click("Canvas/BetrayConfirmBoard(Clone)/YesButton");
+		GameHost.Run(1);
+		GameObject me = GvGGameScene.getInstance().MyBusyoObject;
+		Assert.Equal("Enemy", me.tag);
+		Assert.NotNull(me.GetComponent<EnemyHP>());
+		Assert.True(Logged(363, "真田源五郎", "織田"));
+		Assert.Equal(1, GvGDataStore.getInstance().MyGvGPlayer.GvGDaimyoId);
+		Assert.False(GvGDataStore.getInstance().MyGvGPlayer.IsAttack);
+		Assert.Equal(1, (int)Row("gvgPlayer", "userId", "user0001aa")["gvgDaimyoId"]);
+		Assert.Single(Rows("gvgNotification", "stringId", 414));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ThePlayerBecomesMasterWhenTheMasterLeavesAndALeavingPlayersBusyoIsRemoved()
+	{
+		Enter();
+		// 部屋を先に作った別のクライアントがマスター: こちらは城の知らせを待つ
+		PhotonPlayer master = new PhotonPlayer { NickName = "user0002bb" };
+		Room room = PhotonServer.create("Kassen2", new RoomOptions { maxPlayers = 100 });
+		PhotonServer.join(room, master);
+		Attack();
+		GameHost.Run(4);
+		Assert.False(PhotonNetwork.isMasterClient);
+		Assert.Null(GameObject.Find("shiro"));
+		PhotonServer.leave(room, master);
+		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 10);
+		Assert.True(PhotonNetwork.isMasterClient);
+		Assert.NotNull(GameObject.Find("shiro"));
+
+		// 入って出た人の武将 (名前は userId) はマスターが消す
+		PhotonPlayer other = new PhotonPlayer { NickName = "cpu02002" };
+		PhotonServer.join(room, other);
+		GameHost.Run(0.5f);
+		PhotonServer.leave(room, other);
+		GameHost.Run(0.5f);
+		Assert.Null(GameObject.Find("7"));
+		Assert.NotNull(GameObject.Find("8"));
+		Assert.Empty(Engine.Errors);
+	}
+}
