@@ -20,7 +20,7 @@ public static class HostSetup
 			PlayerPrefs.Path = Path.GetFileNameWithoutExtension(profilePath) + ".prefs";
 		}
 		LoadProfile(profilePath);
-		// 合戦時間外でも合戦する (GvGMainTimer のデバッグ設定): GVG_KASSEN_SECONDS = その合戦の残り秒数
+		// battles outside the battle windows (GvGMainTimer's debug setting): GVG_KASSEN_SECONDS = seconds left in the battle
 		string kassenSeconds = Environment.GetEnvironmentVariable("GVG_KASSEN_SECONDS");
 		if (kassenSeconds != null) {
 			GvGMainTimer.getInstance().isDebugEnableKassenAnytime = true;

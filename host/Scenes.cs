@@ -169,7 +169,9 @@ public static class Scenes
 	public static void BuildGvGKassen()
 	{
 		KassenPrefabs();
-		Obj("Main Camera", null, false).tag = "MainCamera";
+		GameObject camera = Obj("Main Camera", null, false);
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
 		SEController(13);
 		Obj("BGMController", null, false).AddComponent<AudioSource>();
 		GameObject canvas = Obj("Canvas", null, false);
@@ -198,7 +200,8 @@ public static class Scenes
 		scene.AddComponent<PhotonView>();
 	}
 
-	// 合戦のプレハブ: PhotonNetwork が読む物 (型つきで読むのでキャッシュも別) と、その部隊・建物・弾
+	/// <summary>The battle prefabs, once per asset cache: real components instead of growing placeholders where the code
+	/// scans objects (the Photon ones are loaded typed, a separate cache entry), soldiers' tag, the result board's text.</summary>
 	private static void KassenPrefabs()
 	{
 		GameObject root = (GameObject)Resources.Load("gvgTestRoot", typeof(GameObject));
@@ -217,14 +220,17 @@ public static class Scenes
 		}
 		foreach (string back in new[] { "back", "backSChn" }) Prefab("Prefabs/PostKassen/" + back).transform.Find("winlose").GetComponent<TextMesh>();
 		foreach (string heisyu in new[] { "KB", "YR", "TP", "YM" }) Prefab("Prefabs/Player/" + heisyu).tag = Consts.TAG_PLAYER_CHILD;
-		// 策: 当たって効く物 (SakuCollider) と部隊を出す物 (SakuMaker; 5 は体力のある囮)
+		// saku effects: those that hit (SakuCollider) and those that make units (SakuMaker; 5 is a decoy with life)
 		foreach (string dir in new[] { "sakuEvent", "sakuEventEng", "sakuEventSChn" }) {
 			for (int id = 1; id <= 5; id++) {
 				GameObject saku = (GameObject)Resources.Load("Prefabs/Saku/" + dir + "/" + id, typeof(GameObject));
 				if (id == 5) saku.transform.Find(Consts.Name.BusyoDtlPlayer);
 				saku.IsPlaceholder = false;
 				saku.AddComponent(id == 3 || id == 5 ? typeof(SakuMaker) : typeof(SakuCollider));
-				if (id == 5) saku.AddComponent<PlayerHP>();
+				if (id == 5) {
+					saku.AddComponent<PlayerHP>();
+					saku.AddComponent<Rigidbody2D>();
+				}
 				saku.AddComponent<GvGSakuInstantiate>();
 			}
 		}

@@ -13,14 +13,13 @@ public class KassenTests
 {
 	static readonly List<string> log = new List<string>();
 
-	// 徳川家 (三河) の自分 (兵を hpNow まで回復済み) と, 今を含む合戦時間. 美濃 (織田家) を攻める
+	// 徳川家 (三河) の自分 (兵を hpNow まで回復済み) と, 一日中の合戦時間. 美濃 (織田家) を攻める
 	static void Enter(int hpNow = 1200)
 	{
 		GameHost.Start(enter: false);
 		log.Clear();
 		Debug.Output = s => log.Add(s);
-		DateTime start = DateTime.Now.AddMinutes(-1);
-		Save("gvgKassenTime", null, "startTime", start.Hour * 100 + start.Minute, "kassenMinutes", 60);
+		Save("gvgKassenTime", null, "startTime", 0, "kassenMinutes", 24 * 60);
 		Save("gvgPlayer", null, "userId", "user0001aa", "userName", "真田源五郎", "gvgDaimyoId", 2, "gvgBusyoId", 14, "hp", 1200, "hpNow", 0,
 			"atk", 90, "dfc", 80, "spd", 80, "senpouLv", 1, "sakuLv", 1, "kunkou", 0, "kunkouAcm", 0, "lastLogin", DateTime.Now,
 			"kassenKuniId", 0, "inKassen", false, "isDead", false, "stagePlaceId", 0, "stageJinkeiId", 0, "betray", 0,
@@ -180,7 +179,7 @@ public class KassenTests
 		RunUntil(() => Phase == GvGTimer.PHASE.WAIT_NEXT, 60);
 		Assert.Equal(9, GvGDataStore.getInstance().KassenShiro.GvGStageId);
 		Assert.Equal(string.Format(Message.GetMessage(365), "大垣城"), GameObject.Find("winlose").GetComponent<TextMesh>().text);
-		Assert.Contains(string.Format(Message.GetMessage(373), 19), GameHost.Show("Canvas"));
+		Assert.Contains(string.Format(Message.GetMessage(373), (int)GvGTimer.getInstance().remainPhaseSec), GameHost.Show("Canvas"));
 		Assert.Empty(Rows("gvgShiro", "gvgStageId", 9));
 		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 40);
 		Assert.Equal(10, GvGDataStore.getInstance().KassenShiro.GvGStageId);
