@@ -13,7 +13,7 @@ public class KassenTests
 {
 	static readonly List<string> log = new List<string>();
 
-	// 徳川家 (三河) の自分 (兵を hpNow まで回復済み) と, 一日中の合戦時間. 美濃 (織田家) を攻める
+	// 徳川家 (三河) の自分 (兵を hpNow まで回復済み) と, 一日中の合戦時間. 尾張 (織田家, 三河の隣) を攻める
 	static void Enter(int hpNow = 1200)
 	{
 		GameHost.Start(enter: false);
@@ -32,8 +32,10 @@ public class KassenTests
 	// 国メニューの出陣
 	static void Attack()
 	{
-		GameHost.Click("Canvas/Panel/KuniIconView/2", "GvGMenu.OnClick");
+		GameHost.Click("Canvas/Panel/KuniIconView/1", "GvGMenu.OnClick");
 		GameHost.Run(1);
+		GameObject attack = GameHost.Find("Canvas/Panel/GvGMenu(Clone)/Attack");
+		Assert.True(attack == null || attack.GetComponent<UnityEngine.UI.Button>().enabled, "not open");
 		GameHost.Click("Canvas/Panel/GvGMenu(Clone)/Attack", "GvGAttackButton.OnClick");
 	}
 
@@ -72,17 +74,17 @@ public class KassenTests
 		GameHost.Run(4);
 		Assert.Equal("gvgKassen", Engine.ActiveSceneName);
 		Assert.Equal(90, Hyourou.get());
-		Assert.Equal("Kassen2", PhotonNetwork.room.Name);
+		Assert.Equal("Kassen1", PhotonNetwork.room.Name);
 		foreach (string busyo in new[] { "1", "5", "6" }) Assert.Equal("Enemy", GameObject.Find(busyo).tag);
 		foreach (string busyo in new[] { "2", "7", "8", "14" }) Assert.Equal("Player", GameObject.Find(busyo).tag);
 		Assert.Same(GameObject.Find("14"), GvGGameScene.getInstance().MyBusyoObject);
 		Assert.Equal(500f, GameObject.Find("shiro").GetComponent<EnemyHP>().life);
-		Assert.True(Logged(364, "稲葉山城"));
+		Assert.True(Logged(364, "清洲城"));
 		Assert.Equal(GvGTimer.PHASE.WAIT_START, Phase);
 		GameHost.Run(3);
 		Assert.Equal(GvGTimer.PHASE.BATTLE, Phase);
 		foreach (string user in new[] { "user0001aa", "cpu01001", "cpu02001" }) {
-			Assert.Equal(2, (int)Row("gvgPlayer", "userId", user)["kassenKuniId"]);
+			Assert.Equal(1, (int)Row("gvgPlayer", "userId", user)["kassenKuniId"]);
 			Assert.True((bool)Row("gvgPlayer", "userId", user)["inKassen"]);
 		}
 		Assert.Empty(Engine.Errors);
@@ -93,7 +95,7 @@ public class KassenTests
 	{
 		Enter();
 		// 建っている城がない (HP 500 未満): 335, 兵糧は戻り地図のまま
-		Save("gvgShiro", Id("gvgShiro", "gvgKuniId", 2), "hp", 100);
+		Save("gvgShiro", Id("gvgShiro", "gvgKuniId", 1), "hp", 100);
 		Attack();
 		GameHost.Run(2);
 		Assert.True(Logged(335));
@@ -101,9 +103,9 @@ public class KassenTests
 		Assert.Equal("gvgMain", Engine.ActiveSceneName);
 
 		// 出陣の間に国の持ち主が変わった: 439, 兵糧を戻して4秒後に地図へ
-		Save("gvgShiro", Id("gvgShiro", "gvgKuniId", 2), "hp", 500);
+		Save("gvgShiro", Id("gvgShiro", "gvgKuniId", 1), "hp", 500);
 		Attack();
-		Save("gvgKuni", Id("gvgKuni", "gvgKuniId", 2), "gvgDaimyoId", 3);
+		Save("gvgKuni", Id("gvgKuni", "gvgKuniId", 1), "gvgDaimyoId", 3);
 		GameHost.Run(2);
 		Assert.True(Logged(439));
 		Assert.Equal(100, Hyourou.get());
@@ -123,26 +125,26 @@ public class KassenTests
 	public void TimeUpLosesTheAttackWritesTheBattleBackAndReturnsToTheMap()
 	{
 		Enter();
-		Save("gvgToride", null, "gvgKuniId", 2, "gvgStageId", 10, "gvgTorideId", 4, "gvgTorideName", "北砦", "hp", 800, "atk", 10, "dfc", 10);
+		Save("gvgToride", null, "gvgKuniId", 1, "gvgStageId", 10, "gvgTorideId", 4, "gvgTorideName", "北砦", "hp", 800, "atk", 10, "dfc", 10);
 		GvGMainTimer.getInstance().isDebugEnableKassenAnytime = true;
 		GvGMainTimer.getInstance().debugKassenRemainSecond = 8;
-		string fortSaved = Row("gvgToride", "gvgKuniId", 2)["updateDate"].ToJsonString();
+		string fortSaved = Row("gvgToride", "gvgKuniId", 1)["updateDate"].ToJsonString();
 		Attack();
 		RunUntil(() => GameObject.Find("winlose") != null, 20);
 		Assert.Equal(Message.GetMessage(286), GameObject.Find("winlose").GetComponent<TextMesh>().text);
-		Assert.Equal("美濃攻め 第1陣", GameHost.Text("Canvas/itemList(Clone)/stageName/stageNameValue"));
+		Assert.Equal("尾張攻め 第1陣", GameHost.Text("Canvas/itemList(Clone)/stageName/stageNameValue"));
 		int life = int.Parse(GameHost.Text("Canvas/itemList(Clone)/life/lifeText"));
 		GameHost.Run(1);
 		// 兵力の書き戻し (城は最低500), CPUの育成 (勲功10で能力を上げる)
 		Assert.Equal(life, (int)Row("gvgPlayer", "userId", "user0001aa")["hpNow"]);
-		Assert.Equal(500, (int)Row("gvgShiro", "gvgKuniId", 2)["hp"]);
-		Assert.NotEqual(fortSaved, Row("gvgToride", "gvgKuniId", 2)["updateDate"].ToJsonString());
-		Assert.Contains(Rows("gvgPlayer", "kassenKuniId", 2), r => (int)r["kunkou"] == 90);
+		Assert.Equal(500, (int)Row("gvgShiro", "gvgKuniId", 1)["hp"]);
+		Assert.NotEqual(fortSaved, Row("gvgToride", "gvgKuniId", 1)["updateDate"].ToJsonString());
+		Assert.Contains(Rows("gvgPlayer", "kassenKuniId", 1), r => (int)r["kunkou"] == 90);
 		Assert.Equal(2, (int)Rows("gvgSyncData").Single()["kassen"]);
 		Assert.True(Logged(472));
 		GameHost.Run(3);
 		Assert.Equal("gvgMain", Engine.ActiveSceneName);
-		Assert.Equal(1, (int)Row("gvgKuni", "gvgKuniId", 2)["gvgDaimyoId"]);
+		Assert.Equal(1, (int)Row("gvgKuni", "gvgKuniId", 1)["gvgDaimyoId"]);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -150,19 +152,19 @@ public class KassenTests
 	public void TakingTheMainCastleGivesTheProvinceToTheAttackersClanAndEndsTheLastClan()
 	{
 		Enter();
-		// 織田家の国は美濃だけ. 本丸は atk/dfc 付き
-		Save("gvgKuni", Id("gvgKuni", "gvgKuniId", 1), "gvgDaimyoId", 2);
-		Save("gvgShiro", Id("gvgShiro", "gvgKuniId", 2), "atk", 5, "dfc", 5);
+		// 織田家の国は尾張だけ. 本丸は atk/dfc 付き
+		Save("gvgKuni", Id("gvgKuni", "gvgKuniId", 2), "gvgDaimyoId", 2);
+		Save("gvgShiro", Id("gvgShiro", "gvgKuniId", 1), "atk", 5, "dfc", 5);
 		Attack();
 		RunUntil(() => GameObject.Find("winlose") != null, 60);
-		Assert.Equal(string.Format(Message.GetMessage(365), "稲葉山城"), GameObject.Find("winlose").GetComponent<TextMesh>().text);
+		Assert.Equal(string.Format(Message.GetMessage(365), "清洲城"), GameObject.Find("winlose").GetComponent<TextMesh>().text);
 		RunUntil(() => Engine.ActiveSceneName == "gvgMain", 10);
-		Assert.Equal(2, (int)Row("gvgKuni", "gvgKuniId", 2)["gvgDaimyoId"]);
-		JsonObject castle = Row("gvgShiro", "gvgKuniId", 2);
+		Assert.Equal(2, (int)Row("gvgKuni", "gvgKuniId", 1)["gvgDaimyoId"]);
+		JsonObject castle = Row("gvgShiro", "gvgKuniId", 1);
 		Assert.Equal(new[] { 500, 0, 0 }, new[] { (int)castle["hp"], (int)castle["atk"], (int)castle["dfc"] });
 		Assert.Equal(1, (int)Rows("gvgInfo").Single()["mapUpdateCounter"]);
-		Assert.Equal(2, (int)Row("gvgPlayer", "userId", "user0001aa")["location"]);
-		Assert.Equal("{\"kuniId\":2,\"daimyoId\":2}", Row("gvgNotification", "stringId", 420)["dictionary"].ToJsonString());
+		Assert.Equal(1, (int)Row("gvgPlayer", "userId", "user0001aa")["location"]);
+		Assert.Equal("{\"kuniId\":1,\"daimyoId\":2}", Row("gvgNotification", "stringId", 420)["dictionary"].ToJsonString());
 		// 国のなくなった織田家は滅び, 家臣は浪人に
 		Assert.Single(Rows("gvgNotification", "stringId", 446));
 		Assert.Empty(Rows("gvgPlayer", "gvgDaimyoId", 1));
@@ -174,16 +176,16 @@ public class KassenTests
 	public void WinningAnOuterCastleLeadsToTheNextWaveAgainstTheMainCastle()
 	{
 		Enter();
-		Save("gvgShiro", null, "gvgKuniId", 2, "gvgStageId", 9, "hp", 500, "atk", 0, "dfc", 0);
+		Save("gvgShiro", null, "gvgKuniId", 1, "gvgStageId", 9, "hp", 500, "atk", 0, "dfc", 0);
 		Attack();
 		RunUntil(() => Phase == GvGTimer.PHASE.WAIT_NEXT, 60);
 		Assert.Equal(9, GvGDataStore.getInstance().KassenShiro.GvGStageId);
-		Assert.Equal(string.Format(Message.GetMessage(365), "大垣城"), GameObject.Find("winlose").GetComponent<TextMesh>().text);
+		Assert.Equal(string.Format(Message.GetMessage(365), "那古野城"), GameObject.Find("winlose").GetComponent<TextMesh>().text);
 		Assert.Contains(string.Format(Message.GetMessage(373), (int)GvGTimer.getInstance().remainPhaseSec), GameHost.Show("Canvas"));
 		Assert.Empty(Rows("gvgShiro", "gvgStageId", 9));
 		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 40);
 		Assert.Equal(10, GvGDataStore.getInstance().KassenShiro.GvGStageId);
-		Assert.True(Logged(364, "稲葉山城"));
+		Assert.True(Logged(364, "清洲城"));
 		Assert.Equal(7, new[] { "1", "5", "6", "2", "7", "8", "14" }.Count(n => GameObject.Find(n) != null));
 		Assert.Empty(Engine.Errors);
 	}
@@ -221,7 +223,7 @@ public class KassenTests
 		GameHost.Run(4);
 		Assert.Equal("gvgMain", Engine.ActiveSceneName);
 		Assert.Empty(Rows("gvgPlayer", "inKassen", true));
-		Assert.Empty(Rows("gvgPlayer", "kassenKuniId", 2));
+		Assert.Empty(Rows("gvgPlayer", "kassenKuniId", 1));
 		Assert.Equal(0, (int)Row("gvgPlayer", "userId", "user0001aa")["hpNow"]);
 		Assert.Equal(2, (int)Rows("gvgSyncData").Single()["kassen"]);
 		Assert.Empty(Engine.Errors);
@@ -248,7 +250,7 @@ public class KassenTests
 	{
 		Enter();
 		Save("gvgBouryaku", null, "userId", "cpu01001", "targetUserId", "user0001aa", "bouryakuId", (int)GvGBouryaku.Type.Chouryaku,
-			"startDate", DateTime.Now, "fromGvGDaimyoId", 1, "toGvGDaimyoId", 2, "score", 100, "location", 2);
+			"startDate", DateTime.Now, "fromGvGDaimyoId", 1, "toGvGDaimyoId", 2, "score", 100, "location", 1);
 		Attack();
 		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 10);
 		// 策: スロットを押して戦場を触ると, マスターがその場に策を出す
@@ -283,7 +285,7 @@ public class KassenTests
 		Enter();
 		// 部屋を先に作った別のクライアントがマスター: こちらは城の知らせを待つ
 		PhotonPlayer master = new PhotonPlayer { NickName = "user0002bb" };
-		Room room = PhotonServer.create("Kassen2", new RoomOptions { maxPlayers = 100 });
+		Room room = PhotonServer.create("Kassen1", new RoomOptions { maxPlayers = 100 });
 		PhotonServer.join(room, master);
 		Attack();
 		GameHost.Run(4);
