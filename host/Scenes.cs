@@ -93,6 +93,38 @@ public static class Scenes
 		controller.Back = back;
 		controller.ChatController = chatController;
 		Obj("GvGSyncDataManager", null, false).AddComponent<GvGSyncDataManager>();
+		WireMapBoards(header);
+	}
+
+	/// <summary>Map boards: the player board's tabs and stat buttons, the troop buttons, the member card's tactic text.</summary>
+	private static void WireMapBoards(GameObject header)
+	{
+		Transform board = Prefab("Prefabs/GvG/SubMenu/Player").transform;
+		Transform skill = board.Find("Skill");
+		foreach (string tab in new[] { "Skill", "Rank", "HR" }) {
+			GvGPlayerMenu menu = board.Find("UpperView/" + tab).GetComponent<GvGPlayerMenu>();
+			menu.SkillBoard = skill.gameObject;
+			menu.RankBoard = board.Find("Rank").gameObject;
+			menu.HRBoard = board.Find("HR").gameObject;
+		}
+		// 強化ボタン: HP・攻撃・防御・速さは同名の子に、戦法・策はボタン自身に付く
+		GvGAddParametor confirm = skill.Find("Confirm").GetComponent<GvGAddParametor>();
+		Text minus = skill.Find("Minus").GetComponent<Text>();
+		foreach (string stat in new[] { "Hp", "Atk", "Dfc", "Spd", "Senpou", "Saku" }) {
+			Transform holder = skill.Find(stat + "Add");
+			GvGAddParametor add = (stat == "Senpou" || stat == "Saku" ? holder : holder.Find(stat + "Add")).GetComponent<GvGAddParametor>();
+			add.Text = holder.Find("Value").GetComponent<Text>();
+			add.Slider = skill.Find(stat + "Slider").GetComponent<Slider>();
+			add.Minus = minus;
+			add.Confirm = confirm;
+			Wire(confirm, stat + "Add", add);
+		}
+		GvGAddParametor reset = skill.Find("Reset").GetComponent<GvGAddParametor>();
+		reset.Minus = minus;
+		reset.Confirm = confirm;
+		skill.Find("HpNow/HpNowAdd").GetComponent<GvGAddParametor>().Slider = skill.Find("HpNow").GetComponent<Slider>();
+		header.transform.Find("HP/HpNowAdd").GetComponent<GvGAddParametor>().Slider = header.transform.Find("HP/HpSlider").GetComponent<Slider>();
+		Prefab("Prefabs/GvG/Daimyo/GvGPlayerBoard").transform.Find("SenpouExp/SenpouExpValue").GetComponent<Text>();
 	}
 
 	/// <summary>"Canvas/ChatWindow": ChatController with the chat views it is wired to; off until the chat starts.</summary>

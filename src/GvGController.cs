@@ -141,7 +141,7 @@ public class GvGController : MonoBehaviour
             waitPanel.CloseMain();
             StartCoroutine(checkMapUpdate());
 
-            this.GvGDataStore.clearBusyoParmForExitKassen(null);
+            this.GvGDataStore.clearBusyoParmForExitKassen(null, false);
         }
 
         timerHyourou = Hyourou.UpdateHyourou(textHyourou, textHyourouTimer, timerHyourou);
