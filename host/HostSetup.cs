@@ -40,6 +40,8 @@ public static class HostSetup
 	public static void Enter()
 	{
 		Engine.BuildScene("mainStage");
+		// the game is on Photon before GvG: gvgMain reads the lobby's room list and hears OnConnectionFail
+		PhotonNetwork.ConnectUsingSettings(GvGConsts.PhotonSettingVersion);
 		GvGVersionChecker.CheckLatestVersion(isLatest => {
 			if (isLatest) SceneManager.LoadScene("gvgMain");
 		});

@@ -125,6 +125,8 @@ public static class Scenes
 		skill.Find("HpNow/HpNowAdd").GetComponent<GvGAddParametor>().Slider = skill.Find("HpNow").GetComponent<Slider>();
 		header.transform.Find("HP/HpNowAdd").GetComponent<GvGAddParametor>().Slider = header.transform.Find("HP/HpSlider").GetComponent<Slider>();
 		Prefab("Prefabs/GvG/Daimyo/GvGPlayerBoard").transform.Find("SenpouExp/SenpouExpValue").GetComponent<Text>();
+		// 諜報タブは地図の写しが無い時だけ作る (有無を Find で見る)
+		Prefab("Prefabs/GvG/SubMenu/Bouryaku").transform.Find("Cyouhou").gameObject.IsPlaceholder = false;
 	}
 
 	/// <summary>"Canvas/ChatWindow": ChatController with the chat views it is wired to; off until the chat starts.</summary>

@@ -535,7 +535,7 @@ public class GvGController : MonoBehaviour
 
                 waitPanel.Close();
 
-                GvGUpdateChecker.getInstance().removeButtonForOutsideKassenTime();
+                GvGUpdateChecker.getInstance()?.removeButtonForOutsideKassenTime();
                 GameObject.Find("Canvas/Panel/SubButtonViewRight/Notification").GetComponent<GvGNotificationButton>().OnClick();
                 // Once a clan has won, the map can no longer change, so polling stops.
                 if (gvgMaintenanceChecker.CurrentGvGInfo.IsClear) {

@@ -9,12 +9,18 @@ public class MapTests
 {
 	const string Panel = "Canvas/Panel";
 	const string Menu = "Canvas/Panel/GvGMenu(Clone)";
+	static readonly System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
 
 	// 登録済みの自分 (既定は武田家) で地図に入る
+	// 合戦時間は無し (合戦中はタイマーのデバッグ切替 isDebugEnableKassenAnytime で作る)
 	static GvGPlayer Enter(int daimyoId = 3, string profile = "profile.json")
 	{
 		GameHost.Start(profile, false);
+		log.Clear();
+		Debug.Output = log.Add;
 		GvGDataStore.getInstance().InsertGvGPlayer(PreviewLabs.PlayerPrefs.GetString("userId"), "藤吉郎", 14, daimyoId, 1340, 100, 90, 80, null);
+		new NCMB.NCMBQuery<NCMB.NCMBObject>(GvGKassenTime.Table).FindAsync((list, e) => list.ForEach(o => { o[GvGKassenTime.Column.kassenMinutes] = 0; o.SaveAsync(); }));
+		GameHost.Run(0.1f);
 		HostSetup.Enter();
 		GameHost.Run(4);
 		return GvGDataStore.getInstance().MyGvGPlayer;
@@ -34,7 +40,32 @@ public class MapTests
 		return p;
 	}
 
-	static bool Shown(int msgId) { return GameHost.Show(Panel).Contains(Message.GetMessage(msgId)); }
+	// 他家 (CPU) との外交の記録を入れて、その記録を返す
+	static GvGGaikou Gaikou(GvGGaikou.Type type, int from, int to)
+	{
+		GvGDataStore.InsertGaikouAsync("cpu0" + from + "001", type, from, to);
+		GvGGaikou gaikou = null;
+		GvGDataStore.getInstance().getGaikouListWithToDaimyoId(type, to, (e, list) => gaikou = list.Last());
+		GameHost.Run(0.2f);
+		return gaikou;
+	}
+
+	static GvGPlayer[] Clan(int daimyoId)
+	{
+		GvGPlayer[] clan = null;
+		GvGDataStore.getPlayerListAsync(daimyoId, 0, (e, list) => clan = list.OrderByDescending(p => p.KunkouAcm).ToArray());
+		GameHost.Run(0.2f);
+		return clan;
+	}
+
+	static string[] Alerts()
+	{
+		return GameHost.Find(Panel + "/RoomView/Content").transform.Cast<Transform>().Select(t => t.name).OrderBy(n => n).ToArray();
+	}
+
+	// 出た文言 (Message のポップアップは Debug.Log にも出る)
+	static bool Shown(int msgId) { return Shown(Message.GetMessage(msgId)); }
+	static bool Shown(string text) { return log.Contains(text); }
 
 	static bool Enabled(string path) { return GameHost.Find(path).GetComponent<Button>().enabled; }
 
@@ -240,5 +271,297 @@ public class MapTests
 		GameHost.Click(Panel + "/Header/HP/HpNowAdd");
 		Assert.True(Shown(66));
 		Assert.Null(GameHost.Find(Panel + "/HpAddConfirm(Clone)"));
+	}
+
+	[Fact]
+	public void ClanBoardListsTheMembersAndOpensACard()
+	{
+		Enter();
+		GameHost.Click(Panel + "/SubButtonViewLeft/Daimyo");
+		GameHost.Run(0.5f);
+		const string Board = Panel + "/Daimyo(Clone)";
+		Assert.Equal("4", GameHost.Text(Board + "/BusyoNo/Value"));
+		Assert.Equal("武田信玄", GameHost.Text(Board + "/ScrollView/Content/PlayerSlot(Clone)[0]/Name"));
+		Assert.Equal("藤吉郎", GameHost.Text(Board + "/ScrollView/Content/PlayerSlot(Clone)[3]/Name"));
+		Assert.False(GameHost.Find(Board + "/ScrollView/Content/PlayerSlot(Clone)[0]/Location").activeSelf);
+
+		GameHost.Click(Board + "/ScrollView/Content/PlayerSlot(Clone)[0]");
+		const string Card = Panel + "/GvGPlayerBoard(Clone)";
+		Assert.Equal("武田信玄", GameHost.Text(Card + "/Name"));
+		Assert.NotEqual("", GameHost.Text(Card + "/SenpouExp/SenpouExpValue"));
+		GameHost.Click(Panel + "/TouchBackForOne(Clone)");
+		GameHost.Run(0.2f);
+		Assert.Null(GameHost.Find(Card));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void CovertAndDiplomacyBoardsNeedAClan()
+	{
+		Enter(0);
+		GameHost.Click(Panel + "/SubButtonViewLeft/Bouryaku");
+		Assert.True(Shown(356));
+		GameHost.Click(Panel + "/SubButtonViewLeft/Gaikou");
+		GameHost.Run(0.5f);
+		Assert.Null(GameHost.Find(Panel + "/Bouryaku(Clone)"));
+		Assert.Null(GameHost.Find(Panel + "/Gaikou(Clone)"));
+
+		Enter();
+		GameHost.Click(Panel + "/SubButtonViewLeft/Bouryaku");
+		GameHost.Click(Panel + "/SubButtonViewLeft/Gaikou");
+		GameHost.Run(0.5f);
+		Assert.NotNull(GameHost.Find(Panel + "/Bouryaku(Clone)"));
+		Assert.NotNull(GameHost.Find(Panel + "/Gaikou(Clone)"));
+		Assert.False(Shown(356));
+	}
+
+	[Fact]
+	public void InfoPopupsShowRanksRewardsAndExpHelp()
+	{
+		Enter();
+		Assert.NotNull(GameHost.Find(Panel + "/GvGExpRankPopup(Clone)"));
+
+		GameHost.Click(Panel + "/Header/Rank/RankPopup");
+		const string Board = Panel + "/RankScrollBoard(Clone)";
+		Assert.Equal("足軽", GameHost.Text(Board + "/ScrollView/Content/RankSlot(Clone)[0]/rank"));
+		Assert.NotEqual(new Color(0f, 0f, 0f, 1f), GameHost.Find(Board + "/ScrollView/Content/RankSlot(Clone)[0]").GetComponent<Image>().color);
+		Assert.Equal(new Color(0f, 0f, 0f, 1f), GameHost.Find(Board + "/ScrollView/Content/RankSlot(Clone)[9]").GetComponent<Image>().color);
+		GameHost.Click(Panel + "/TouchBackForOne(Clone)");
+		GameHost.Run(0.2f);
+		Assert.Null(GameHost.Find(Board));
+
+		GameHost.Click(Panel + "/SubButtonViewLeft/Player");
+		GameHost.Run(1);
+		GameHost.Click(Panel + "/Player(Clone)/Rank/RewardPopup", "GvGPopup.OnClick");
+		GameHost.Run(0.5f);
+		Assert.Equal("報酬", GameHost.Text(Board + "/TitleName"));
+		Assert.Equal(new[] { "1", "2-3", "4-10", "11-50", "51-100" }, GameHost.Find(Board + "/ScrollView/Content").transform.Cast<Transform>().Select(t => t.name));
+		Assert.Equal(Message.GetMessage(181), GameHost.Text(Board + "/ScrollView/Content/51-100/Scroll View/Viewport/Content/Syokaijyo(Clone)/Rank"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void DiplomacyBoardShowsNegotiationTimeAndAllianceVotes()
+	{
+		GvGPlayer me = Enter();
+		Gaikou(GvGGaikou.Type.Kousyou, 1, 3);
+		GvGGaikou proposal = Gaikou(GvGGaikou.Type.Doumei, 4, 3);
+		GvGDataStore.InsertGvGVoteAsync(GvGVote.VoteType.Doumei, (int)GvGGaikou.Type.Doumei, proposal.ObjectId, me, true, null);
+		GameHost.Click(Panel + "/SubButtonViewLeft/Gaikou");
+		GameHost.Run(0.5f);
+		GameHost.Click(Panel + "/Gaikou(Clone)/KuniIconView/1");
+		Assert.Contains("交渉残時間 : ", GameHost.Show(Panel));
+
+		GameHost.Click(Panel + "/Gaikou(Clone)/UpperView/DoumeiTab", "GvGMenuGaikou.OnClick");
+		GameHost.Click(Panel + "/Gaikou(Clone)/KuniIconView/SubDoumeiSlot[0]");
+		GameHost.Run(0.5f);
+		Assert.Equal(Message.GetMessage(467), GameHost.Text(Panel + "/PlayerList(Clone)/Title"));
+		Assert.Equal("藤吉郎", GameHost.Text(Panel + "/PlayerList(Clone)/ScrollView/Content/PlayerSlotTsuihou(Clone)/Name"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void AllianceCountsDownAndShowsItsBreakVotes()
+	{
+		GvGPlayer me = Enter();
+		GvGGaikou alliance = Gaikou(GvGGaikou.Type.Doumei, 4, 3);
+		NCMB.NCMBObject row = new NCMB.NCMBObject(GvGGaikou.Table) { ObjectId = alliance.ObjectId };
+		row[GvGGaikou.Column.isDoumei] = true;
+		row.SaveAsync();
+		GvGDataStore.InsertGaikouAsync(me.UserId, GvGGaikou.Type.Doumeihaki, 3, 4, 500);
+		GvGGaikou haki = Gaikou(GvGGaikou.Type.Doumeihaki, 3, 4);
+		GvGDataStore.InsertGvGVoteAsync(GvGVote.VoteType.Doumeihaki, (int)GvGGaikou.Type.Doumeihaki, haki.ObjectId, me, false, null);
+
+		OpenMenu(7);
+		CountdownTimer timer = GameHost.Find(Menu + "/DoumeiTimer(Clone)/Text").GetComponent<CountdownTimer>();
+		double left = timer.timer;
+		GameHost.Run(2);
+		Assert.InRange(left - timer.timer, 1.5, 2.5);
+		Assert.Matches(@"^\d+:\d\d:\d\d$", GameHost.Text(Menu + "/DoumeiTimer(Clone)/Text"));
+		GameHost.Click(Panel + "/TouchBack(Clone)", "CloseBoard.onClick");
+
+		GameHost.Click(Panel + "/SubButtonViewLeft/Gaikou");
+		GameHost.Run(0.5f);
+		GameHost.Click(Panel + "/Gaikou(Clone)/UpperView/DoumeiTab", "GvGMenuGaikou.OnClick");
+		GameHost.Click(Panel + "/Gaikou(Clone)/KuniIconView/7");
+		GameHost.Run(0.5f);
+		Assert.Contains("同盟残時間 : ", GameHost.Show(Panel));
+		Assert.Equal(Message.GetMessage(468), GameHost.Text(Panel + "/PlayerList(Clone)/Title"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void EspionagePreviewShowsOnlyScoutedProvinces()
+	{
+		GvGPlayer me = Enter();
+		GvGDataStore.InsertBouryakuAsync(me.UserId, "", GvGBouryaku.Type.Chouhou, 3, 1, me.DFC, 1);
+		GameHost.Click(Panel + "/SubButtonViewLeft/Bouryaku");
+		GameHost.Run(0.5f);
+		const string Map = Panel + "/Bouryaku(Clone)/Cyouhou/KuniIconView/";
+		const string Dtl = Panel + "/Bouryaku(Clone)/Cyouhou/CyouhouDtlBoard(Clone)";
+		GameHost.Click(Map + "7");
+		Assert.Equal("?", GameHost.Text(Dtl + "/HPValue"));
+		Assert.False(Enabled(Dtl + "/SubCyouhouSlot"));
+		Assert.Single(GameHost.Find(Map + "7").GetComponents<ImageBlinker>());
+
+		GameHost.Click(Map + "1");
+		Assert.Equal("2", GameHost.Text(Dtl + "/BusyoNoValue"));
+		Assert.Equal("650", GameHost.Text(Dtl + "/KunkouValue"));
+		Assert.True(Enabled(Dtl + "/SubCyouhouSlot"));
+		GameHost.Run(0.1f);
+		Assert.Empty(GameHost.Find(Map + "7").GetComponents<ImageBlinker>());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void AlertButtonsShowOffersAndVotesOutsideBattleHours()
+	{
+		GvGPlayer me = Enter();
+		GvGDataStore.InsertBouryakuAsync("cpu01001", me.UserId, GvGBouryaku.Type.Chouryaku, 1, 3, 100);
+		GvGDataStore.InsertBouryakuAsync(me.UserId, "cpu01002", GvGBouryaku.Type.Chouryaku, 3, 1, 50);
+		GvGDataStore.InsertBouryakuAsync("cpu01001", me.UserId, GvGBouryaku.Type.Tsuihou, 1, 3, 92);
+		Gaikou(GvGGaikou.Type.Doumei, 4, 3);
+		GvGDataStore.InsertGaikouAsync("cpu03001", GvGGaikou.Type.Doumeihaki, 3, 2, 500);
+		GameHost.Run(3);
+		Assert.Equal(new[] { "chouryaku_from", "chouryaku_to", "doumei", "doumeihaki", "tsuihou" }, Alerts());
+		string alerts = GameHost.Show(Panel + "/RoomView");
+		Assert.Contains(string.Format(Message.GetMessage(330), "織田"), alerts);
+		Assert.Contains(string.Format(Message.GetMessage(348), "藤吉郎"), alerts);
+		Assert.Contains(string.Format(Message.GetMessage(355), "北条"), alerts);
+
+		// 合戦の間は同盟と追放の投票を出さない
+		GvGMainTimer.getInstance().isDebugEnableKassenAnytime = true;
+		GameHost.Run(1.5f);
+		Assert.Equal(new[] { "chouryaku_from", "chouryaku_to", "doumeihaki" }, Alerts());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void BattleAlertComesWithItsRoomAndGoesAfterBattleHours()
+	{
+		Enter();
+		GvGPlayer[] oda = Clan(1);
+		GvGDataStore.getInstance().updateKassenInfo(oda[0].ObjectId, 5, 0, 0, 0);
+		GvGDataStore.getInstance().updateInKassen(oda[0].ObjectId, true);
+		GvGMainTimer.getInstance().isDebugEnableKassenAnytime = true;
+		PhotonServer.join(PhotonServer.create(GvGGameScene.getKassenRoomName(false, 5), new RoomOptions()), new PhotonPlayer());
+		Engine.Broadcast("OnReceivedRoomListUpdate");
+		GameHost.Run(1);
+		Assert.Equal(new[] { "kassen_defence" }, Alerts());
+		Assert.Equal(string.Format(Message.GetMessage(297), 1), GameHost.Text(Panel + "/RoomView/Content/kassen_defence/Join"));
+		Assert.True(Shown(string.Format(Message.GetMessage(448), "甲斐")));
+		Assert.NotNull(GameHost.Find(Panel + "/KuniIconView/5/KassenAnim"));
+
+		GvGMainTimer.getInstance().isDebugEnableKassenAnytime = false;
+		GameHost.Run(1.5f);
+		Assert.Empty(Alerts());
+		GameHost.Run(80, 1);
+		Assert.Equal(0, Server("cpu01001").KassenKuniId);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void HeartbeatKeepsTheLoginFresh()
+	{
+		GvGPlayer me = Enter();
+		NCMB.NCMBObject row = new NCMB.NCMBObject(GvGPlayer.Table) { ObjectId = me.ObjectId };
+		row[GvGPlayer.Column.lastLogin] = new System.DateTime(2026, 12, 1);
+		row.SaveAsync();
+		GameHost.Run(590, 1);
+		Assert.Equal(new System.DateTime(2026, 12, 1), Server(me.UserId).LastLogin.Date);
+		GameHost.Run(15, 1);
+		Assert.True(Server(me.UserId).LastLogin > System.DateTime.Now.AddMinutes(-1));
+	}
+
+	[Fact]
+	public void ConquestRefreshesTheMap()
+	{
+		Enter();
+		GvGDataStore.getInstance().addKuniToDaimyo(3, 1);
+		GameHost.Run(0.5f);
+		GvGDataStore.incrementGvGInfoMapCounter(null);
+		GameHost.Run(5.5f);
+		Assert.True(Shown(439));
+		GvGMenu owari = GameHost.Find(Panel + "/KuniIconView/1").GetComponent<GvGMenu>();
+		Assert.Equal((3, true), (owari.gvgDaimyoId, owari.gvgMyKuniFlg));
+		Daimyo daimyo = new Daimyo();
+		Assert.Equal(new Color(daimyo.getColorR(3) / 255, daimyo.getColorG(3) / 255, daimyo.getColorB(3) / 255, 1f), GameHost.Find(Panel + "/KuniMap/1").GetComponent<Image>().color);
+		Assert.NotNull(GameHost.Find(Panel + "/NotificationBoard(Clone)"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ConquestReloadsTheMapWhenAProvinceMenuIsOpen()
+	{
+		Enter();
+		GvGDataStore store = GvGDataStore.getInstance();
+		OpenMenu(5);
+		store.addKuniToDaimyo(4, 1);
+		GameHost.Run(0.5f);
+		GvGDataStore.incrementGvGInfoMapCounter(null);
+		GameHost.Run(10);
+		Assert.NotSame(store, GvGDataStore.getInstance());
+		Assert.Null(GameHost.Find(Menu));
+		GameHost.Run(4);
+		Assert.Equal(4, GameHost.Find(Panel + "/KuniIconView/1").GetComponent<GvGMenu>().gvgDaimyoId);
+	}
+
+	[Fact]
+	public void LastConquestShowsTheUnificationBoard()
+	{
+		Enter();
+		foreach (int kuni in new[] { 1, 2, 3, 4, 7, 8 }) {
+			GvGDataStore.getInstance().addKuniToDaimyo(3, kuni);
+			GameHost.Run(1);
+		}
+		GvGDataStore.incrementGvGInfoMapCounter(null);
+		GameHost.Run(6);
+		const string Pop = Panel + "/KakejikuPop(Clone)";
+		Assert.StartsWith(string.Format(Message.GetMessage(431), "武田", "", "").Substring(0, 8), GameHost.Text(Pop + "/ExpValue"));
+		Assert.True(GvGDataStore.getInstance().GvGInfo.IsClear);
+		Assert.False(GameHost.Find(Panel + "/KuniIconView/1").GetComponent<Button>().enabled);
+		Assert.False(GameHost.Find(Panel + "/RoomView").activeSelf);
+		GameHost.Click(Pop + "/Button");
+		Assert.True(GameHost.Find(Panel + "/particle(Clone)").activeSelf);
+		GameHost.Run(11);
+		Assert.Null(GameHost.Find(Pop));
+
+		GameHost.Click(Panel + "/SubButtonViewLeft/Player");
+		GameHost.Run(1);
+		Assert.False(GameHost.Find(Panel + "/Player(Clone)/UpperView/HR").activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void RankUpTellsThePlayerAndFillsTheGrownTroops()
+	{
+		GvGPlayer me = Enter();
+		GvGDataStore.addKunkou(me.ObjectId, 60);
+		Reload();
+		Assert.True(Shown(string.Format(Message.GetMessage(405), "足軽組頭")));
+		Assert.Equal("1410", GameHost.Text(Panel + "/Header/HP/Value"));
+		Assert.Equal(1410, Server(me.UserId).HPNow);
+
+		log.Clear();
+		Reload();
+		Assert.DoesNotContain(log, l => l.StartsWith("階級が"));
+	}
+
+	[Fact]
+	public void ResumeReloadsTheMapAndALostConnectionLeavesGvG()
+	{
+		Enter();
+		GvGDataStore store = GvGDataStore.getInstance();
+		Engine.SendToAll("OnApplicationPause", true);
+		Engine.SendToAll("OnApplicationPause", false);
+		GameHost.Run(4);
+		Assert.NotSame(store, GvGDataStore.getInstance());
+		Assert.Equal("藤吉郎", GameHost.Text(Panel + "/Header/Name/Value"));
+
+		Engine.SendToAll("OnConnectionFail", default(DisconnectCause));
+		GameHost.Run(1);
+		Assert.True(Shown(471));
+		GameHost.Run(4);
+		Assert.Equal("mainStage", Engine.ActiveSceneName);
 	}
 }
