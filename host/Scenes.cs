@@ -11,7 +11,7 @@ public static class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene("gvgMain", BuildGvGMain);
-		Engine.RegisterScene("mainStage", () => { Obj("Canvas").AddComponent<Canvas>(); });
+		Engine.RegisterScene("mainStage", () => { Obj("Canvas").AddComponent<Canvas>(); SEController(10); });
 		Engine.RegisterScene("pvp", () => { new GameObject("SEController").AddComponent<AudioSource>(); });
 	}
 
@@ -125,6 +125,9 @@ public static class Scenes
 		skill.Find("HpNow/HpNowAdd").GetComponent<GvGAddParametor>().Slider = skill.Find("HpNow").GetComponent<Slider>();
 		header.transform.Find("HP/HpNowAdd").GetComponent<GvGAddParametor>().Slider = header.transform.Find("HP/HpSlider").GetComponent<Slider>();
 		Prefab("Prefabs/GvG/Daimyo/GvGPlayerBoard").transform.Find("SenpouExp/SenpouExpValue").GetComponent<Text>();
+		// 経験値の説明はタッチで閉じる
+		GameObject expPopup = Prefab("Prefabs/GvG/Common/GvGExpRankPopup");
+		expPopup.GetComponent<CloseOneBoard>().deleteObj = expPopup;
 		// 諜報タブは地図の写しが無い時だけ作る (有無を Find で見る)
 		Prefab("Prefabs/GvG/SubMenu/Bouryaku").transform.Find("Cyouhou").gameObject.IsPlaceholder = false;
 	}

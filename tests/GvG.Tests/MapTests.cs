@@ -140,6 +140,9 @@ public class MapTests
 		GameHost.Run(0.5f);
 		Assert.True(Shown(335));
 		Assert.NotNull(GameHost.Find(Menu));
+		Assert.NotNull(GameHost.Find(Panel + "/Message(Clone)"));
+		GameHost.Run(2);
+		Assert.Null(GameHost.Find(Panel + "/Message(Clone)"));
 	}
 
 	[Fact]
@@ -319,7 +322,9 @@ public class MapTests
 	public void InfoPopupsShowRanksRewardsAndExpHelp()
 	{
 		Enter();
-		Assert.NotNull(GameHost.Find(Panel + "/GvGExpRankPopup(Clone)"));
+		GameHost.Click(Panel + "/GvGExpRankPopup(Clone)");
+		GameHost.Run(0.1f);
+		Assert.Null(GameHost.Find(Panel + "/GvGExpRankPopup(Clone)"));
 
 		GameHost.Click(Panel + "/Header/Rank/RankPopup");
 		const string Board = Panel + "/RankScrollBoard(Clone)";
@@ -563,5 +568,40 @@ public class MapTests
 		Assert.True(Shown(471));
 		GameHost.Run(4);
 		Assert.Equal("mainStage", Engine.ActiveSceneName);
+	}
+
+	[Fact]
+	public void PlayerBoardRanksTheTop100WithSharedPlaces()
+	{
+		GvGPlayer me = Enter();
+		GvGDataStore.addKunkou(me.ObjectId, 150);
+		me.KunkouAcm += 150;
+		GameHost.Click(Panel + "/SubButtonViewLeft/Player");
+		GameHost.Run(2);
+		const string Rank = Panel + "/Player(Clone)/Rank";
+		string[] places = GameHost.Find(Rank + "/ScrollView/Viewport/Content").transform.Cast<Transform>().Select(t => t.Find("Rank").GetComponent<Text>().text).ToArray();
+		Assert.Equal(new[] { "1", "1", "1", "1", "5", "5", "5", "5", "9", "9", "9", "9", "9" }, places);
+		Assert.Equal("9", GameHost.Text(Rank + "/Player/Rank"));
+		Assert.Equal("武田家", GameHost.Text(Rank + "/Player/DaimyoName"));
+		Assert.False(GameHost.Find(Rank + "/LoadingPanel").activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void OldAppIsAskedToUpdateAndTheDialogCloses()
+	{
+		GameHost.Start("profile.json", false);
+		string version = Application.version;
+		Application.version = "0.9";
+		HostSetup.Enter();
+		GameHost.Run(1);
+		Application.version = version;
+		const string Back = "Canvas/TouchBackForGvGKassen(Clone)";
+		Assert.Equal(Message.GetMessage(407), GameHost.Text(Back + "/ConfirmDialog(Clone)/TextMessage"));
+		GameHost.Click(Back + "/ConfirmDialog(Clone)/NoButton", "GvGKassenConfirmDialog.OnClickNo");
+		GameHost.Run(1);
+		Assert.Null(GameHost.Find(Back));
+		Assert.Equal("mainStage", Engine.ActiveSceneName);
+		Assert.Empty(Engine.Errors);
 	}
 }
