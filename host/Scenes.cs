@@ -125,6 +125,11 @@ public static class Scenes
 		skill.Find("HpNow/HpNowAdd").GetComponent<GvGAddParametor>().Slider = skill.Find("HpNow").GetComponent<Slider>();
 		header.transform.Find("HP/HpNowAdd").GetComponent<GvGAddParametor>().Slider = header.transform.Find("HP/HpSlider").GetComponent<Slider>();
 		Prefab("Prefabs/GvG/Daimyo/GvGPlayerBoard").transform.Find("SenpouExp/SenpouExpValue").GetComponent<Text>();
+		// 個人・家臣のボードは Close で閉じる
+		foreach (string name in new[] { "Player", "Daimyo" }) {
+			GameObject sub = Prefab("Prefabs/GvG/SubMenu/" + name);
+			sub.transform.Find("Close").GetComponent<CloseOneBoard>().deleteObj = sub;
+		}
 		// 経験値の説明はタッチで閉じる
 		GameObject expPopup = Prefab("Prefabs/GvG/Common/GvGExpRankPopup");
 		expPopup.GetComponent<CloseOneBoard>().deleteObj = expPopup;

@@ -9,6 +9,7 @@ public class MapTests
 {
 	const string Panel = "Canvas/Panel";
 	const string Menu = "Canvas/Panel/GvGMenu(Clone)";
+	const string Skill = "Canvas/Panel/Player(Clone)/Skill";
 	static readonly System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
 
 	// 登録済みの自分 (既定は武田家) で地図に入る
@@ -68,6 +69,24 @@ public class MapTests
 	static bool Shown(string text) { return log.Contains(text); }
 
 	static bool Enabled(string path) { return GameHost.Find(path).GetComponent<Button>().enabled; }
+
+	// 勲功を得た自分で地図に入り、個人ボードを開く
+	static GvGPlayer EnterWithKunkou(int kunkou)
+	{
+		GvGPlayer me = Enter();
+		GvGDataStore.addKunkou(me.ObjectId, kunkou);
+		me.Kunkou += kunkou;
+		me.KunkouAcm += kunkou;
+		OpenPlayerBoard();
+		return me;
+	}
+
+	static void OpenPlayerBoard(string tab = null)
+	{
+		GameHost.Click(Panel + "/SubButtonViewLeft/Player");
+		GameHost.Run(2);
+		if (tab != null) GameHost.Click(Panel + "/Player(Clone)/UpperView/" + tab);
+	}
 
 	static void OpenMenu(int kuniId)
 	{
@@ -157,9 +176,7 @@ public class MapTests
 		Assert.Equal(daimyoId, me.GvGDaimyoId);
 		Assert.Equal(Daimyo.getClanName(daimyoId) + "家", GameHost.Text(Panel + "/Header/Daimyo/Value"));
 
-		GameHost.Click(Panel + "/SubButtonViewLeft/Player");
-		GameHost.Run(1);
-		GameHost.Click(Panel + "/Player(Clone)/UpperView/HR");
+		OpenPlayerBoard("HR");
 		GameHost.Click(Panel + "/Player(Clone)/HR/ScrollView/Content/Resign");
 		GameHost.Run(5);
 		Assert.Equal(0, Server(me.UserId).GvGDaimyoId);
@@ -171,9 +188,7 @@ public class MapTests
 	public void ChangeOfGeneralCosts500BusyoDamaAndTellsTheClan()
 	{
 		GvGPlayer me = Enter();
-		GameHost.Click(Panel + "/SubButtonViewLeft/Player");
-		GameHost.Run(1);
-		GameHost.Click(Panel + "/Player(Clone)/UpperView/HR");
+		OpenPlayerBoard("HR");
 		GameHost.Click(Panel + "/Player(Clone)/HR/ScrollView/Content/Change");
 		GameHost.Run(0.5f);
 		const string Select = Panel + "/FirstGvGBoardBusyoSelect(Clone)";
@@ -192,12 +207,7 @@ public class MapTests
 	[Fact]
 	public void KunkouRaisesOwnStats()
 	{
-		GvGPlayer me = Enter();
-		GvGDataStore.addKunkou(me.ObjectId, 30);
-		me.Kunkou += 30;
-		GameHost.Click(Panel + "/SubButtonViewLeft/Player");
-		GameHost.Run(1);
-		const string Skill = Panel + "/Player(Clone)/Skill";
+		GvGPlayer me = EnterWithKunkou(30);
 		GameHost.Click(Skill + "/HpAdd/HpAdd");
 		GameHost.Click(Skill + "/HpAdd/HpAdd");
 		GameHost.Click(Skill + "/AtkAdd/AtkAdd");
@@ -215,12 +225,7 @@ public class MapTests
 	[Fact]
 	public void StatRaiseRefusesNothingTooLittleKunkouAndTheCap()
 	{
-		GvGPlayer me = Enter();
-		GvGDataStore.addKunkou(me.ObjectId, 10);
-		me.Kunkou += 10;
-		GameHost.Click(Panel + "/SubButtonViewLeft/Player");
-		GameHost.Run(1);
-		const string Skill = Panel + "/Player(Clone)/Skill";
+		GvGPlayer me = EnterWithKunkou(10);
 		GameHost.Click(Skill + "/Confirm");
 		Assert.True(Shown(290));
 		GameHost.Click(Skill + "/SpdAdd/SpdAdd");
@@ -293,8 +298,10 @@ public class MapTests
 		Assert.Equal("武田信玄", GameHost.Text(Card + "/Name"));
 		Assert.NotEqual("", GameHost.Text(Card + "/SenpouExp/SenpouExpValue"));
 		GameHost.Click(Panel + "/TouchBackForOne(Clone)");
+		GameHost.Click(Board + "/Close");
 		GameHost.Run(0.2f);
 		Assert.Null(GameHost.Find(Card));
+		Assert.Null(GameHost.Find(Board));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -335,8 +342,7 @@ public class MapTests
 		GameHost.Run(0.2f);
 		Assert.Null(GameHost.Find(Board));
 
-		GameHost.Click(Panel + "/SubButtonViewLeft/Player");
-		GameHost.Run(1);
+		OpenPlayerBoard();
 		GameHost.Click(Panel + "/Player(Clone)/Rank/RewardPopup", "GvGPopup.OnClick");
 		GameHost.Run(0.5f);
 		Assert.Equal("報酬", GameHost.Text(Board + "/TitleName"));
@@ -531,8 +537,7 @@ public class MapTests
 		GameHost.Run(11);
 		Assert.Null(GameHost.Find(Pop));
 
-		GameHost.Click(Panel + "/SubButtonViewLeft/Player");
-		GameHost.Run(1);
+		OpenPlayerBoard();
 		Assert.False(GameHost.Find(Panel + "/Player(Clone)/UpperView/HR").activeSelf);
 		Assert.Empty(Engine.Errors);
 	}
@@ -573,11 +578,7 @@ public class MapTests
 	[Fact]
 	public void PlayerBoardRanksTheTop100WithSharedPlaces()
 	{
-		GvGPlayer me = Enter();
-		GvGDataStore.addKunkou(me.ObjectId, 150);
-		me.KunkouAcm += 150;
-		GameHost.Click(Panel + "/SubButtonViewLeft/Player");
-		GameHost.Run(2);
+		EnterWithKunkou(150);
 		const string Rank = Panel + "/Player(Clone)/Rank";
 		string[] places = GameHost.Find(Rank + "/ScrollView/Viewport/Content").transform.Cast<Transform>().Select(t => t.Find("Rank").GetComponent<Text>().text).ToArray();
 		Assert.Equal(new[] { "1", "1", "1", "1", "5", "5", "5", "5", "9", "9", "9", "9", "9" }, places);
