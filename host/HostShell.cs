@@ -39,6 +39,21 @@ public static class HostShell
 		return null;
 	}
 
+	// the objects of a path that are missing, under the part that exists
+	private static GameObject MakePath(string path)
+	{
+		GameObject parent = null;
+		foreach (string part in path.Split('/')) {
+			GameObject next = parent == null ? Locate(part) : parent.transform.Find(part)?.gameObject;
+			if (next == null) {
+				next = new GameObject(part);
+				if (parent != null) next.transform.SetParent(parent.transform, false);
+			}
+			parent = next;
+		}
+		return parent;
+	}
+
 	// a path with "Name[i]": the i-th (from 0) of the children that share that name
 	private static GameObject Walk(string[] parts)
 	{
@@ -85,7 +100,7 @@ public static class HostShell
 			}
 			case "add": {
 				string[] a = rest.Split(' ');
-				GameObject g = Locate(a[0]) ?? new GameObject(a[0]);
+				GameObject g = Locate(a[0]) ?? MakePath(a[0]);
 				Type t = Engine.FindType(a[1]);
 				if (t == null) Console.WriteLine("no component " + a[1]);
 				else g.AddComponent(t);
@@ -131,7 +146,7 @@ public static class HostShell
 			else if (c is InputField f) sb.Append(" [input \"").Append(f.text).Append("\"]");
 			else if (c is TextMesh tm && tm.text.Length > 0) sb.Append(" \"").Append(tm.text).Append('"');
 			else if (c is Slider s) sb.Append(" [slider ").Append(s.value).Append('/').Append(s.maxValue).Append(']');
-			else if (c is Button b && !b.interactable) sb.Append(" [disabled]");
+			else if (c is Button b && (!b.interactable || !b.enabled)) sb.Append(" [disabled]");
 		}
 		sb.Append('\n');
 		foreach (Transform c in t) Dump(c, depth + 1, sb);

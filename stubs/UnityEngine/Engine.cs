@@ -140,18 +140,20 @@ namespace UnityEngine
 		/// prefab, i.e. a public parameterless OnClick()/onClick() of its components, or the one named "Type.Method".</summary>
 		public static bool Click(GameObject go, string handler = null)
 		{
+			UI.Button b = go.components.OfType<UI.Button>().FirstOrDefault();
+			if (b != null && (!b.enabled || !b.interactable)) { Debug.Log("click: " + go.name + " is not interactable"); return false; }
 			if (handler != null) {
 				string[] p = handler.Split('.');
 				Type t = FindType(p[0]);
 				Component c = t == null ? null : go.GetComponent(t);
-				EnsureStarted(go);
+				// a button wired to another object's component
+				if (c == null && t != null) c = behaviours.FirstOrDefault(x => t.IsInstanceOfType(x) && !x.destroyed && x.gameObject.activeInHierarchy);
 				MethodInfo m = c == null ? null : FindMethod(c.GetType(), p[1]);
-				if (m == null) { Debug.Log("click: no " + handler + " on " + go.name); return false; }
+				if (m == null) { Debug.Log("click: no " + handler + " for " + go.name); return false; }
+				EnsureStarted(c.gameObject);
 				Call(c, m, m.GetParameters().Length == 0 ? null : new object[m.GetParameters().Length]);
 				return true;
 			}
-			UI.Button b = go.components.OfType<UI.Button>().FirstOrDefault();
-			if (b != null && (!b.enabled || !b.interactable)) { Debug.Log("click: " + go.name + " is not interactable"); return false; }
 			if (b != null && b.onClick.Count > 0) { Guard(() => b.onClick.Invoke()); return true; }
 			bool done = false;
 			EnsureStarted(go);
