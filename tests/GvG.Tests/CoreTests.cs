@@ -94,13 +94,8 @@ public class CoreTests
 		float remain = Hyourou.RestoreHyourou();
 		Assert.Equal(52, Hyourou.get());
 		Assert.InRange(remain, 139, 141);
-		UnityEngine.UI.Text value = new GameObject("v").AddComponent<UnityEngine.UI.Text>();
-		UnityEngine.UI.Text timerText = new GameObject("t").AddComponent<UnityEngine.UI.Text>();
-		float timer = 1;
-		for (int i = 0; i < 20; i++) { Engine.Step(0.1f); timer = Hyourou.UpdateHyourou(value, timerText, timer); }
-		Assert.Equal("53", value.text);
 		Hyourou.set(120);
-		Hyourou.UpdateHyourou(value, timerText, timer);
+		Hyourou.RestoreHyourou();
 		Assert.Equal(Hyourou.MAX, Hyourou.get());
 		BusyoDama.sub(5000);
 		Assert.Equal(0, BusyoDama.get());

@@ -68,4 +68,20 @@ public class EntryTests
 		Assert.Contains(Message.GetMessage(478), GameHost.Show("Canvas/Panel"));
 		Assert.Equal(0, GvGDataStore.getInstance().gvgMyPlayerCount);
 	}
+
+	[Fact]
+	public void TheMapHeaderShowsHyourouRecoveringAndBusyoDama()
+	{
+		GameHost.Start(enter: false);
+		GvGDataStore.getInstance().InsertGvGPlayer("user0001aa", "藤吉郎", 13, 1, 1000, 80, 70, 60, null);
+		Hyourou.set(90);
+		HostSetup.Enter();
+		GameHost.Run(3);
+		Assert.Equal("90", GameHost.Text("Canvas/Panel/Hyourou/HyourouCurrentValue"));
+		Assert.Equal("1000", GameHost.Text("Canvas/Panel/Header/BusyoDama/Value"));
+		Assert.Equal("織田家", GameHost.Text("Canvas/Panel/Header/Daimyo/Value"));
+		GameHost.Run(180, 0.5f);
+		Assert.Equal("91", GameHost.Text("Canvas/Panel/Hyourou/HyourouCurrentValue"));
+		Assert.Empty(Engine.Errors);
+	}
 }
