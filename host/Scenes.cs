@@ -93,6 +93,18 @@ public static class Scenes
 		controller.Back = back;
 		controller.ChatController = chatController;
 		Obj("GvGSyncDataManager", null, false).AddComponent<GvGSyncDataManager>();
+		GaikouPrefabs();
+	}
+
+	/// <summary>Inspector values of the diplomacy prefabs: the menu board, and each confirm's hyourou cost and kunkou gain.</summary>
+	private static void GaikouPrefabs()
+	{
+		Prefab("Prefabs/GvG/GvGMenu").transform.Find("Gaikou").GetComponent<GvGMenuGaikou>().Gaikou = Prefab("Prefabs/GvG/Gaikou/Gaikou");
+		foreach (var (name, minus, plus) in new[] { ("KousyouConfirm", 10, 1), ("DoumeiConfirm", 50, 5), ("DoumeiHakiConfirm", 50, 5) }) {
+			GvGMenuGaikou confirm = Prefab("Prefabs/GvG/Gaikou/" + name).transform.Find(name).GetComponent<GvGMenuGaikou>();
+			confirm.minus = minus;
+			confirm.plus = plus;
+		}
 	}
 
 	/// <summary>"Canvas/ChatWindow": ChatController with the chat views it is wired to; off until the chat starts.</summary>

@@ -102,6 +102,12 @@ public class GvGDoumeiConfirm
 					Message.MakeMessage (msgID);
 					// The proposal button is removed only after the ballot is saved.
 					GvGUpdateChecker.getInstance().RemoveGaikouButton("doumei", gvgGaikou);
+					// 賛成票の石高が投票済みの半分以上なら同盟成立 (結果タブの賛成率と同じ)
+					GvGDataStore.getGvGVoteWithTargetObjId (GvGVote.VoteType.Doumei, gvgGaikou.ObjectId, delegate(NCMBException e3, List<GvGVote> listVote) {
+						if (isAgree && e3 == null && GvGVote.getPercentVote (listVote, 1, true) >= GvGVote.getPercentVote (listVote, 1, false)) {
+							new NCMBObject (GvGGaikou.Table){ ObjectId = gvgGaikou.ObjectId, [GvGGaikou.Column.isDoumei] = true }.SaveAsync ();
+						}
+					});
 				}
 				wait.Close ();
 			});
