@@ -93,6 +93,48 @@ public static class Scenes
 		controller.Back = back;
 		controller.ChatController = chatController;
 		Obj("GvGSyncDataManager", null, false).AddComponent<GvGSyncDataManager>();
+		NaiseiPrefabs();
+	}
+
+	/// <summary>Inspector values of the castle screen (内政) prefabs: references between its buttons, the castle price.</summary>
+	private static void NaiseiPrefabs()
+	{
+		GameObject naisei = Prefab("Prefabs/GvG/Naisei/Naisei");
+		Prefab("Prefabs/GvG/GvGMenu").transform.Find("Naisei").GetComponent<GvGMenuNaisei>().Naisei = naisei;
+		naisei.transform.Find("ShirNo").GetComponent<Slider>().maxValue = 10;
+		foreach (string plot in new[] { "shiro", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11", "12" }) naisei.transform.Find("Preview/" + plot);
+		foreach (string panel in new[] { "Exist", "ShiroUp" }) {
+			Transform p = naisei.transform.Find("Right/" + panel);
+			GvGAddParametorNaisei confirm = p.Find("Confirm").GetComponent<GvGAddParametorNaisei>();
+			confirm.MinusText = p.Find("Minus").GetComponent<Text>();
+			confirm.PlusText = p.Find("Plus").GetComponent<Text>();
+			confirm.newShiroFlg = panel == "ShiroUp";
+			foreach (string param in panel == "Exist" ? new[] { "Hp", "Atk", "Dfc" } : new[] { "Hp" }) {
+				GvGAddParametorNaisei arrow = p.Find(param + "Add/" + param + "Add").GetComponent<GvGAddParametorNaisei>();
+				arrow.Slider = p.Find(param + "Slider").GetComponent<Slider>();
+				arrow.Text = p.Find(param + "Add/Value").GetComponent<Text>();
+				arrow.Confirm = confirm;
+				arrow.MinusText = confirm.MinusText;
+				arrow.PlusText = confirm.PlusText;
+				Wire(confirm, param + "Add", arrow);
+			}
+			GvGAddParametorNaisei reset = p.Find("Reset").GetComponent<GvGAddParametorNaisei>();
+			reset.Confirm = confirm;
+			reset.MinusText = confirm.MinusText;
+			reset.PlusText = confirm.PlusText;
+		}
+		Transform nw = naisei.transform.Find("Right/New");
+		GvGAddParametorNaisei confirmNew = nw.Find("ConfirmNew").GetComponent<GvGAddParametorNaisei>();
+		confirmNew.MinusText = nw.Find("Minus").GetComponent<Text>();
+		confirmNew.PlusText = nw.Find("Plus").GetComponent<Text>();
+		nw.Find("InputField").GetComponent<InputField>();
+
+		GameObject shiroAdd = Prefab("Prefabs/GvG/Naisei/ShiroAddConfirm");
+		shiroAdd.transform.Find("Title").GetComponent<Text>().text = "{0}";
+		shiroAdd.transform.Find("Text").GetComponent<Text>().text = "{0}に新たな城を築きますか？";
+		GvGAddParametorNaisei shiroNew = shiroAdd.transform.Find("ConfirmNew").GetComponent<GvGAddParametorNaisei>();
+		shiroNew.shiroFlg = true;
+		shiroNew.need = 100;
 	}
 
 	/// <summary>"Canvas/ChatWindow": ChatController with the chat views it is wired to; off until the chat starts.</summary>

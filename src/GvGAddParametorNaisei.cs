@@ -95,7 +95,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
         if (this.name == "Confirm")
         {
             // Nothing was allocated, so no cost is taken and no request is sent.
-            if (HpAdd.up == 0 && AtkAdd.up == 0 && DfcAdd.up == 0)
+            if (HpAdd.up == 0 && (AtkAdd == null || AtkAdd.up == 0) && (DfcAdd == null || DfcAdd.up == 0))
             {
                 // 強化状況に変化が無いので、メッセージを出して終了
                 SEAry[4].Play();
@@ -1085,6 +1085,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
                 naiseiSlot.gvgShiro = new GvGShiro(objectId, gvgKuniId, gvgStageId, hp, atk, dfc);
                 naiseiSlot.Exist = naiseiPanel;
                 naiseiSlot.Naisei = NaiseiBoard;
+                naiseiSlot.ShiroUp = NaiseiBoard.transform.Find("Right").transform.Find("ShiroUp").gameObject;
 
                 // 画像更新
                 string ImgPath = GvGMenuNaisei.getShiroPrefabPath(hp);
