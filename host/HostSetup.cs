@@ -15,6 +15,8 @@ public static class HostSetup
 		JsonObject settings = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "hostsettings.json"))).AsObject();
 		Application.version = Environment.GetEnvironmentVariable("GVG_APP_VERSION") ?? (string)settings["version"];
 		Application.identifier = (string)settings["identifier"];
+		GvGMenu.NtpHost = (string)settings["ntpHost"];
+		Ntp.NtpServer.Start();
 		profilePath = profilePath ?? Path.Combine(dir, "profile.json");
 		if (Environment.GetEnvironmentVariable("GVG_PREFS") == null) {
 			PlayerPrefs.Path = Path.GetFileNameWithoutExtension(profilePath) + ".prefs";

@@ -11,8 +11,9 @@ public static class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene("gvgMain", BuildGvGMain);
-		Engine.RegisterScene("mainStage", () => { Obj("Canvas").AddComponent<Canvas>(); });
-		Engine.RegisterScene("pvp", () => { new GameObject("SEController").AddComponent<AudioSource>(); });
+		Engine.RegisterScene("mainStage", () => { Obj("Canvas").AddComponent<Canvas>(); SEController(10); });
+		Engine.RegisterScene("pvp", () => { new GameObject("SEController").AddComponent<AudioSource>(); new GameObject("PvPDataStore"); });
+		BusyoPrefabs();
 	}
 
 	/// <summary>An object of the scene; a placeholder grows the children and components its prefab would have.</summary>
@@ -31,6 +32,17 @@ public static class Scenes
 	public static void Wire(object component, string field, object value)
 	{
 		component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+	}
+
+	/// <summary>The busyo prefabs Prefabs/Player/ID as their assets are made: an Animator whose controller is named
+	/// by the id, and the Heisyu of busyo_mst.</summary>
+	private static void BusyoPrefabs()
+	{
+		foreach (Entity_busyo_mst.Param row in ((Entity_busyo_mst)Resources.Load("Data/busyo_mst")).param) {
+			GameObject busyo = Prefab("Prefabs/Player/" + row.id);
+			busyo.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = row.id.ToString() };
+			busyo.GetComponent<Heisyu>().heisyu = row.heisyu;
+		}
 	}
 
 	private static GameObject SEController(int count)

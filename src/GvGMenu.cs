@@ -64,13 +64,14 @@ public class GvGMenu : MonoBehaviour
     volatile bool threadRunning;
     //NTPサーバからのパケットを受け取るバイト変数
     byte[] rcvData;
+    public static string NtpHost = "ntp.jst.mfeed.ad.jp"; //NTPサーバ (起動側が設定する)
 
     //アプリ終了時に呼ばれる
     void OnApplicationQuit()
     {
         //アプリ終了時に通信用スレッドや
         //ソケットをちゃんと終了する
-        if (thread != null) thread.Abort();
+        if (thread != null) thread.Interrupt();
         // Closing the socket also releases any Receive still blocked on it.
         if (sock != null) sock.Close();
     }
@@ -105,7 +106,7 @@ public class GvGMenu : MonoBehaviour
         sendData[0] = 0x0B;
 
         //送信用の値をサーバに送信
-        sock.Send(sendData, sendData.Length, "ntp.jst.mfeed.ad.jp", 123);
+        sock.Send(sendData, sendData.Length, NtpHost, 123);
         //サーバからの値を受信
         rcvData = sock.Receive(ref ipAny);
 
