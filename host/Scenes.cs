@@ -141,6 +141,12 @@ public static class Scenes
 		confirmNew.PlusText = nw.Find("Plus").GetComponent<Text>();
 		nw.Find("InputField").GetComponent<InputField>();
 
+		// 城スロット: 建築中の印 "Wip" は付けた時だけある (Find("Wip") で見分ける)
+		GameObject slot = Prefab("Prefabs/GvG/Naisei/ShiroSlot");
+		slot.GetComponent<GvGMenuNaiseiSlot>();
+		foreach (string child in new[] { "Name", "Image", "Hp" }) slot.transform.Find(child);
+		slot.IsPlaceholder = false;
+
 		GameObject shiroAdd = Prefab("Prefabs/GvG/Naisei/ShiroAddConfirm");
 		shiroAdd.transform.Find("Title").GetComponent<Text>().text = "{0}";
 		shiroAdd.transform.Find("Text").GetComponent<Text>().text = "{0}に新たな城を築きますか？";

@@ -1,0 +1,205 @@
+// 内政 (issue 11): the castle screen of the player's own province, building castles and forts, reinforcing them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using NCMB;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("engine")]
+public class NaiseiTests
+{
+	const string N = "Canvas/Panel/Naisei(Clone)";
+
+	static List<NCMBObject> Rows(string table)
+	{
+		List<NCMBObject> rows = null;
+		new NCMBQuery<NCMBObject>(table) { Limit = 1000 }.FindAsync((l, e) => rows = l);
+		GameHost.Run(0.1f);
+		return rows;
+	}
+
+	static int Kunkou() { return Convert.ToInt32(Rows(GvGPlayer.Table).First(r => "user0001aa".Equals(r["userId"]))["kunkou"]); }
+
+	static bool Said(int id) { return GameHost.Show("Canvas/Panel").Contains(Message.GetMessage(id)); }
+
+	/// <summary>A 武田家 player standing in `location`, a battle window now or 3 hours away, castles/forts put in first;
+	/// then 信濃's menu → Naisei.</summary>
+	static void OpenNaisei(int hyourou = 100, int busyoDama = 1000, int location = 6, bool battleNow = false, Action before = null)
+	{
+		GameHost.Start(enter: false);
+		DateTime now = DateTime.Now;
+		foreach (NCMBObject row in Rows(GvGKassenTime.Table)) row.DeleteAsync();
+		NCMBObject window = new NCMBObject(GvGKassenTime.Table);
+		window["startTime"] = battleNow ? now.Hour * 100 + now.Minute : (now.Hour + 3) % 24 * 100;
+		window["kassenMinutes"] = 60;
+		window.SaveAsync();
+		GvGDataStore.getInstance().InsertGvGPlayer("user0001aa", "藤吉郎", 13, 3, 1000, 80, 70, 60, null);
+		GvGDataStore.updateLocation(Rows(GvGPlayer.Table).First(r => "user0001aa".Equals(r["userId"])).ObjectId, location);
+		if (before != null) before();
+		Hyourou.set(hyourou);
+		BusyoDama.set(busyoDama);
+		HostSetup.Enter();
+		GameHost.Run(3);
+		GameHost.Click("Canvas/Panel/KuniIconView/6");
+		GameHost.Run(1);
+		GameHost.Click("Canvas/Panel/GvGMenu(Clone)/Naisei", "GvGMenuNaisei.OnClick");
+		GameHost.Run(1);
+	}
+
+	[Fact]
+	public void TheCastleScreenListsTheProvincesCastlesAndMakesTheDefaultOne()
+	{
+		OpenNaisei();
+		NCMBObject shiro = Assert.Single(Rows(GvGShiro.Table));
+		Assert.Equal((6, 10, 500), (Convert.ToInt32(shiro["gvgKuniId"]), Convert.ToInt32(shiro["gvgStageId"]), Convert.ToInt32(shiro["hp"])));
+		Assert.Equal("海津城", GameHost.Text(N + "/ScrollView/Content/10/Name"));
+		Assert.Equal("海津城", GameHost.Text(N + "/Right/Exist/Name/Value"));
+		Assert.Equal("1", GameHost.Text(N + "/ShirNo/Now"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheCastleScreenOpensOnlyWhereThePlayerStandsAndOutsideBattleHours()
+	{
+		OpenNaisei(location: 5);
+		Assert.True(Said(476));
+		Assert.Null(GameHost.Find(N));
+
+		OpenNaisei(battleNow: true);
+		Assert.True(Said(399));
+		Assert.Null(GameHost.Find(N));
+		Assert.Empty(Rows(GvGShiro.Table));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void BuildingACastleCostsHyourouGives10KunkouAndStartsConstruction()
+	{
+		OpenNaisei();
+		GameHost.Click(N + "/ShirNo/ShiroAdd");
+		Assert.Equal("深志城", GameHost.Text("Canvas/Panel/ShiroAddConfirm(Clone)/Title"));
+		GameHost.Click("Canvas/Panel/ShiroAddConfirm(Clone)/ConfirmNew");
+		GameHost.Click(N + "/ShirNo/ShiroAdd");
+		Assert.True(Said(319));
+		GameHost.Run(1);
+
+		Assert.Equal((0, 1000, 10), (Hyourou.get(), BusyoDama.get(), Kunkou()));
+		NCMBObject shiro = Rows(GvGShiro.Table).Single(r => Convert.ToInt32(r["gvgStageId"]) == 9);
+		Assert.Equal(100, Convert.ToInt32(shiro["hp"]));
+		Assert.True(Said(300));
+		Assert.Equal("残400", GameHost.Text(N + "/ScrollView/Content/9/Wip/Value"));
+		Assert.Equal("2", GameHost.Text(N + "/ShirNo/Now"));
+		GameHost.Click(N + "/ShirNo/ShiroAdd");
+		Assert.True(Said(320));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void NoCastleWithoutHyourouOrBusyoDamaNorPastTenAndNoFortWithoutTheCost()
+	{
+		OpenNaisei(hyourou: 30, busyoDama: 30);
+		GameHost.Click(N + "/ShirNo/ShiroAdd");
+		Assert.True(Said(66));
+		GameHost.Click(N + "/Preview/1");
+		GameHost.Type(N + "/Right/New/InputField", "北砦");
+		GameHost.Click(N + "/Right/New/ConfirmNew");
+		Assert.True(Said(302));
+		Assert.Empty(Rows(GvGToride.Table));
+
+		OpenNaisei(before: () => {
+			for (int stage = 1; stage <= 10; stage++) GvGDataStore.InsertShiroAsync(6, stage, 500, 0, 0, null);
+		});
+		GameHost.Click(N + "/ShirNo/ShiroAdd");
+		Assert.True(Said(301));
+		Assert.Null(GameHost.Find("Canvas/Panel/ShiroAddConfirm(Clone)"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void BuildingAFortNeedsANameCosts50AndGives5Kunkou()
+	{
+		OpenNaisei();
+		GameHost.Click(N + "/Preview/1");
+		GameHost.Click(N + "/Right/New/ConfirmNew");
+		Assert.True(Said(298));
+		Assert.Equal(100, Hyourou.get());
+		GameHost.Type(N + "/Right/New/InputField", "北砦");
+		GameHost.Click(N + "/Right/New/ConfirmNew");
+		GameHost.Run(1);
+
+		Assert.Equal((50, 5), (Hyourou.get(), Kunkou()));
+		NCMBObject toride = Assert.Single(Rows(GvGToride.Table));
+		Assert.Equal(("北砦", 10, 1, 50), ((string)toride["gvgTorideName"], Convert.ToInt32(toride["gvgStageId"]), Convert.ToInt32(toride["gvgTorideId"]), Convert.ToInt32(toride["hp"])));
+		Assert.True(Said(299));
+		Assert.Equal("北砦", GameHost.Text(N + "/Right/Exist/Name/Value"));
+		Assert.Equal("550", GameHost.Text(N + "/ScrollView/Content/10/Hp"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ReinforcingACastleAndAFortSpendsHyourouForKunkouUpToTheMaximum()
+	{
+		OpenNaisei(before: () => {
+			GvGDataStore.InsertShiroAsync(6, 10, 500, 0, 0, null);
+			GvGDataStore.InsertTorideAsync(6, 10, 3, "南砦", 50, 1000, 0, null);
+		});
+		string exist = N + "/Right/Exist/";
+		GameHost.Click(exist + "Confirm");
+		Assert.True(Said(290));
+		GameHost.Click(exist + "HpAdd/HpAdd");
+		GameHost.Click(exist + "Reset");
+		Assert.Equal("+0", GameHost.Text(exist + "HpAdd/Value"));
+		GameHost.Click(exist + "HpAdd/HpAdd");
+		GameHost.Click(exist + "HpAdd/HpAdd");
+		GameHost.Click(exist + "AtkAdd/AtkAdd");
+		GameHost.Click(exist + "DfcAdd/DfcAdd");
+		Assert.Equal("-40", GameHost.Text(exist + "Minus"));
+		GameHost.Click(exist + "Confirm");
+		GameHost.Run(0.5f);
+		Assert.Equal((60, 4), (Hyourou.get(), Kunkou()));
+		NCMBObject shiro = Assert.Single(Rows(GvGShiro.Table));
+		Assert.Equal((520, 1, 1), (Convert.ToInt32(shiro["hp"]), Convert.ToInt32(shiro["atk"]), Convert.ToInt32(shiro["dfc"])));
+		Assert.True(Said(296));
+		Assert.Equal("570", GameHost.Text(N + "/ScrollView/Content/10/Hp"));
+
+		GameHost.Click(N + "/Preview/3");
+		GameHost.Click(exist + "AtkAdd/AtkAdd");
+		Assert.True(Said(291));
+		GameHost.Click(exist + "HpAdd/HpAdd");
+		GameHost.Click(exist + "Confirm");
+		GameHost.Run(0.5f);
+		NCMBObject toride = Assert.Single(Rows(GvGToride.Table));
+		Assert.Equal((60, 1000), (Convert.ToInt32(toride["hp"]), Convert.ToInt32(toride["atk"])));
+		Assert.Equal((50, 5), (Hyourou.get(), Kunkou()));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ANewCastleIsPaidInBusyoDamaAndFinishedAt500WithBusyoDamaWhenHyourouRunsOut()
+	{
+		OpenNaisei(hyourou: 0);
+		GameHost.Click(N + "/ShirNo/ShiroAdd");
+		GameHost.Click("Canvas/Panel/ShiroAddConfirm(Clone)/ConfirmNew");
+		GameHost.Run(1);
+		Assert.Equal(900, BusyoDama.get());
+		string up = N + "/Right/ShiroUp/";
+		GameHost.Click(up + "Confirm");
+		Assert.True(Said(290));
+		GameHost.Click(up + "HpAdd/HpAdd");
+		GameHost.Run(0.5f);
+		GameHost.Find("Canvas/Panel/StonePowerupConfirm(Clone)/StoneSlider").GetComponent<Slider>().value = 4;
+		GameHost.Click("Canvas/Panel/StonePowerupConfirm(Clone)/YesStonePowerup");
+		GameHost.Run(0.5f);
+
+		Assert.Equal((500, 10 + 40), (BusyoDama.get(), Kunkou()));
+		Assert.Equal(500, Convert.ToInt32(Rows(GvGShiro.Table).Single(r => Convert.ToInt32(r["gvgStageId"]) == 9)["hp"]));
+		Assert.True(Said(296));
+		Assert.Null(GameHost.Find(N + "/ScrollView/Content/9/Wip"));
+		Assert.Equal("500", GameHost.Text(N + "/ScrollView/Content/9/Hp"));
+		Assert.NotNull(GameHost.Find(N + "/Preview/shiro/lightning(Clone)"));
+		Assert.Null(GameHost.Find("Canvas/Panel/StonePowerupConfirm(Clone)"));
+		Assert.Empty(Engine.Errors);
+	}
+}
