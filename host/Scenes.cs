@@ -139,7 +139,6 @@ public static class Scenes
 		GvGAddParametorNaisei confirmNew = nw.Find("ConfirmNew").GetComponent<GvGAddParametorNaisei>();
 		confirmNew.MinusText = nw.Find("Minus").GetComponent<Text>();
 		confirmNew.PlusText = nw.Find("Plus").GetComponent<Text>();
-		nw.Find("InputField").GetComponent<InputField>();
 
 		// 城スロット: 建築中の印 "Wip" は付けた時だけある (Find("Wip") で見分ける)
 		GameObject slot = Prefab("Prefabs/GvG/Naisei/ShiroSlot");
