@@ -78,7 +78,7 @@ public static class Scenes
 		Obj("Gaikou", right);
 		GameObject chat = Obj("Chat", panel, true, false);
 		chat.AddComponent<Button>();
-		chat.AddComponent<GvGAlertImage>().image = chat.transform.Find("Alert").gameObject;
+		chat.AddComponent<GvGAlertImage>().image = Obj("Alert", chat, true, false);
 		Obj("ExpPopup", panel).AddComponent<GvGPopup>();
 		GameObject back = Obj("Back", panel);
 		ChatController chatController = BuildChatWindow(canvas);
@@ -106,7 +106,8 @@ public static class Scenes
 		GameObject content = Obj("Content", window);
 		GameObject chatHeader = Obj("Header", Obj("ChatView", content));
 
-		ChatWindowView view = Obj("ChatWindowView", content).AddComponent<ChatWindowView>();
+		// the window view is the content root itself: Close hides it, so ChangeChat's activeSelf check skips the scroll
+		ChatWindowView view = content.AddComponent<ChatWindowView>();
 		Wire(view, "_messageCellParentTransform", Obj("Messages", view.gameObject, false).transform);
 		GameObject cell = Prefab("Prefabs/Chat/ChatCell");
 		ChatCellView cellView = cell.GetComponent<ChatCellView>() ?? cell.AddComponent<ChatCellView>();
@@ -117,17 +118,19 @@ public static class Scenes
 		Wire(view, "_backButton", view.transform.Find("BackButton").GetComponent<Button>());
 		Wire(view, "_backButtonText", view.transform.Find("BackButton/Text").GetComponent<Text>());
 
-		ChatSelectView select = Obj("ChatSelectView", content).AddComponent<ChatSelectView>();
-		Wire(select, "_content", Obj("List", select.gameObject, false).transform);
+		ChatSelectView select = Obj("ChatSelectView", content, true, false).AddComponent<ChatSelectView>();
+		// the guild chat button is the list's first child, which ClearCurrentCandidateView keeps
+		GameObject list = Obj("List", select.gameObject, false);
+		Wire(select, "_content", list.transform);
 		Wire(select, "_chatSelectCellViewPrefab", SelectCell("Prefabs/Chat/ChatSelectCell"));
 		Wire(select, "_chatSelectCellBouryakuViewPrefab", SelectCell("Prefabs/Chat/ChatSelectCellBouryaku"));
 		Wire(select, "_chatSelectCellNegotiationPrefab", SelectCell("Prefabs/Chat/ChatSelectCellNegotiation"));
 		Wire(select, "_scrollRect", select.transform.Find("ScrollRect").GetComponent<ScrollRect>());
-		Wire(select, "_guildChatSelectButton", select.transform.Find("GuildChat").GetComponent<Button>());
+		Wire(select, "_guildChatSelectButton", Obj("GuildChat", list).GetComponent<Button>());
 		Wire(select, "_headerText", select.transform.Find("HeaderText").GetComponent<Text>());
 		Wire(switcher, "_chatSelectView", select);
 
-		InputChatMessageView input = Obj("InputChatMessageView", window).AddComponent<InputChatMessageView>();
+		InputChatMessageView input = Obj("InputChatMessageView", content, true, false).AddComponent<InputChatMessageView>();
 		Wire(input, "_messageInputField", input.transform.Find("InputField").GetComponent<InputField>());
 		Wire(input, "_backgroundButton", input.transform.Find("Background").GetComponent<Button>());
 		Wire(input, "_sendButton", input.transform.Find("Send").GetComponent<Button>());
@@ -149,7 +152,7 @@ public static class Scenes
 	private static Button ChatButton(GameObject header, string name)
 	{
 		GameObject b = header.transform.Find(name).gameObject;
-		b.AddComponent<GvGAlertImage>().image = b.transform.Find("Alert").gameObject;
+		b.AddComponent<GvGAlertImage>().image = Obj("Alert", b, true, false);
 		return b.AddComponent<Button>();
 	}
 
@@ -160,6 +163,7 @@ public static class Scenes
 		Wire(v, "_userNameText", cell.transform.Find("UserName").GetComponent<Text>());
 		Wire(v, "_kamonImage", cell.transform.Find("Kamon").GetComponent<Image>());
 		Wire(v, "_onlineStatusText", cell.transform.Find("OnlineStatus").GetComponent<Text>());
+		v.SelectButton = cell.GetComponent<Button>();
 		return v;
 	}
 }

@@ -98,7 +98,7 @@ public class ChatMessageStateManager : MonoBehaviour
         {
             if (alertButton.name == channelName)
             {
-                alertButton.action();
+                alertButton.action?.Invoke();
             }
         }
     }

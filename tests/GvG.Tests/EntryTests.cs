@@ -9,7 +9,7 @@ public class EntryTests
 {
 	const string Board = "Canvas/Panel/FirstGvGBoard(Clone)";
 
-	static void PickBusyoAndDaimyo()
+	internal static void PickBusyoAndDaimyo()
 	{
 		GameHost.Click(Board + "/Busyo", "GvGStart.OnClick");
 		GameHost.Run(0.5f);
