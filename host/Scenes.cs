@@ -11,8 +11,9 @@ public static class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene("gvgMain", BuildGvGMain);
-		Engine.RegisterScene("mainStage", () => { Obj("Canvas").AddComponent<Canvas>(); });
-		Engine.RegisterScene("pvp", () => { new GameObject("SEController").AddComponent<AudioSource>(); });
+		Engine.RegisterScene("mainStage", () => { Obj("Canvas").AddComponent<Canvas>(); SEController(10); });
+		Engine.RegisterScene("pvp", () => { new GameObject("SEController").AddComponent<AudioSource>(); new GameObject("PvPDataStore"); });
+		BusyoPrefabs();
 	}
 
 	/// <summary>An object of the scene; a placeholder grows the children and components its prefab would have.</summary>
@@ -31,6 +32,17 @@ public static class Scenes
 	public static void Wire(object component, string field, object value)
 	{
 		component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+	}
+
+	/// <summary>The busyo prefabs Prefabs/Player/ID as their assets are made: an Animator whose controller is named
+	/// by the id, and the Heisyu of busyo_mst.</summary>
+	private static void BusyoPrefabs()
+	{
+		foreach (Entity_busyo_mst.Param row in ((Entity_busyo_mst)Resources.Load("Data/busyo_mst")).param) {
+			GameObject busyo = Prefab("Prefabs/Player/" + row.id);
+			busyo.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = row.id.ToString() };
+			busyo.GetComponent<Heisyu>().heisyu = row.heisyu;
+		}
 	}
 
 	private static GameObject SEController(int count)
@@ -78,7 +90,7 @@ public static class Scenes
 		Obj("Gaikou", right);
 		GameObject chat = Obj("Chat", panel, true, false);
 		chat.AddComponent<Button>();
-		chat.AddComponent<GvGAlertImage>().image = chat.transform.Find("Alert").gameObject;
+		chat.AddComponent<GvGAlertImage>().image = Obj("Alert", chat, true, false);
 		Obj("ExpPopup", panel).AddComponent<GvGPopup>();
 		GameObject back = Obj("Back", panel);
 		ChatController chatController = BuildChatWindow(canvas);
@@ -94,6 +106,53 @@ public static class Scenes
 		controller.ChatController = chatController;
 		Obj("GvGSyncDataManager", null, false).AddComponent<GvGSyncDataManager>();
 		GaikouPrefabs();
+		NaiseiPrefabs();
+	}
+
+	/// <summary>Inspector values of the castle screen (内政) prefabs: references between its buttons, the castle price.</summary>
+	private static void NaiseiPrefabs()
+	{
+		GameObject naisei = Prefab("Prefabs/GvG/Naisei/Naisei");
+		Prefab("Prefabs/GvG/GvGMenu").transform.Find("Naisei").GetComponent<GvGMenuNaisei>().Naisei = naisei;
+		naisei.transform.Find("ShirNo").GetComponent<Slider>().maxValue = 10;
+		foreach (string plot in new[] { "shiro", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11", "12" }) naisei.transform.Find("Preview/" + plot);
+		foreach (string panel in new[] { "Exist", "ShiroUp" }) {
+			Transform p = naisei.transform.Find("Right/" + panel);
+			GvGAddParametorNaisei confirm = p.Find("Confirm").GetComponent<GvGAddParametorNaisei>();
+			confirm.MinusText = p.Find("Minus").GetComponent<Text>();
+			confirm.PlusText = p.Find("Plus").GetComponent<Text>();
+			confirm.newShiroFlg = panel == "ShiroUp";
+			foreach (string param in panel == "Exist" ? new[] { "Hp", "Atk", "Dfc" } : new[] { "Hp" }) {
+				GvGAddParametorNaisei arrow = p.Find(param + "Add/" + param + "Add").GetComponent<GvGAddParametorNaisei>();
+				arrow.Slider = p.Find(param + "Slider").GetComponent<Slider>();
+				arrow.Text = p.Find(param + "Add/Value").GetComponent<Text>();
+				arrow.Confirm = confirm;
+				arrow.MinusText = confirm.MinusText;
+				arrow.PlusText = confirm.PlusText;
+				Wire(confirm, param + "Add", arrow);
+			}
+			GvGAddParametorNaisei reset = p.Find("Reset").GetComponent<GvGAddParametorNaisei>();
+			reset.Confirm = confirm;
+			reset.MinusText = confirm.MinusText;
+			reset.PlusText = confirm.PlusText;
+		}
+		Transform nw = naisei.transform.Find("Right/New");
+		GvGAddParametorNaisei confirmNew = nw.Find("ConfirmNew").GetComponent<GvGAddParametorNaisei>();
+		confirmNew.MinusText = nw.Find("Minus").GetComponent<Text>();
+		confirmNew.PlusText = nw.Find("Plus").GetComponent<Text>();
+
+		// 城スロット: 建築中の印 "Wip" は付けた時だけある (Find("Wip") で見分ける)
+		GameObject slot = Prefab("Prefabs/GvG/Naisei/ShiroSlot");
+		slot.GetComponent<GvGMenuNaiseiSlot>();
+		foreach (string child in new[] { "Name", "Image", "Hp" }) slot.transform.Find(child);
+		slot.IsPlaceholder = false;
+
+		GameObject shiroAdd = Prefab("Prefabs/GvG/Naisei/ShiroAddConfirm");
+		shiroAdd.transform.Find("Title").GetComponent<Text>().text = "{0}";
+		shiroAdd.transform.Find("Text").GetComponent<Text>().text = "{0}に新たな城を築きますか？";
+		GvGAddParametorNaisei shiroNew = shiroAdd.transform.Find("ConfirmNew").GetComponent<GvGAddParametorNaisei>();
+		shiroNew.shiroFlg = true;
+		shiroNew.need = 100;
 	}
 
 	/// <summary>Inspector values of the diplomacy prefabs: the menu board, and each confirm's hyourou cost and kunkou gain.</summary>
@@ -118,7 +177,8 @@ public static class Scenes
 		GameObject content = Obj("Content", window);
 		GameObject chatHeader = Obj("Header", Obj("ChatView", content));
 
-		ChatWindowView view = Obj("ChatWindowView", content).AddComponent<ChatWindowView>();
+		// the window view is the content root itself: Close hides it, so ChangeChat's activeSelf check skips the scroll
+		ChatWindowView view = content.AddComponent<ChatWindowView>();
 		Wire(view, "_messageCellParentTransform", Obj("Messages", view.gameObject, false).transform);
 		GameObject cell = Prefab("Prefabs/Chat/ChatCell");
 		ChatCellView cellView = cell.GetComponent<ChatCellView>() ?? cell.AddComponent<ChatCellView>();
@@ -129,17 +189,19 @@ public static class Scenes
 		Wire(view, "_backButton", view.transform.Find("BackButton").GetComponent<Button>());
 		Wire(view, "_backButtonText", view.transform.Find("BackButton/Text").GetComponent<Text>());
 
-		ChatSelectView select = Obj("ChatSelectView", content).AddComponent<ChatSelectView>();
-		Wire(select, "_content", Obj("List", select.gameObject, false).transform);
+		ChatSelectView select = Obj("ChatSelectView", content, true, false).AddComponent<ChatSelectView>();
+		// the guild chat button is the list's first child, which ClearCurrentCandidateView keeps
+		GameObject list = Obj("List", select.gameObject, false);
+		Wire(select, "_content", list.transform);
 		Wire(select, "_chatSelectCellViewPrefab", SelectCell("Prefabs/Chat/ChatSelectCell"));
 		Wire(select, "_chatSelectCellBouryakuViewPrefab", SelectCell("Prefabs/Chat/ChatSelectCellBouryaku"));
 		Wire(select, "_chatSelectCellNegotiationPrefab", SelectCell("Prefabs/Chat/ChatSelectCellNegotiation"));
 		Wire(select, "_scrollRect", select.transform.Find("ScrollRect").GetComponent<ScrollRect>());
-		Wire(select, "_guildChatSelectButton", select.transform.Find("GuildChat").GetComponent<Button>());
+		Wire(select, "_guildChatSelectButton", Obj("GuildChat", list).GetComponent<Button>());
 		Wire(select, "_headerText", select.transform.Find("HeaderText").GetComponent<Text>());
 		Wire(switcher, "_chatSelectView", select);
 
-		InputChatMessageView input = Obj("InputChatMessageView", window).AddComponent<InputChatMessageView>();
+		InputChatMessageView input = Obj("InputChatMessageView", content, true, false).AddComponent<InputChatMessageView>();
 		Wire(input, "_messageInputField", input.transform.Find("InputField").GetComponent<InputField>());
 		Wire(input, "_backgroundButton", input.transform.Find("Background").GetComponent<Button>());
 		Wire(input, "_sendButton", input.transform.Find("Send").GetComponent<Button>());
@@ -161,7 +223,7 @@ public static class Scenes
 	private static Button ChatButton(GameObject header, string name)
 	{
 		GameObject b = header.transform.Find(name).gameObject;
-		b.AddComponent<GvGAlertImage>().image = b.transform.Find("Alert").gameObject;
+		b.AddComponent<GvGAlertImage>().image = Obj("Alert", b, true, false);
 		return b.AddComponent<Button>();
 	}
 
@@ -172,6 +234,7 @@ public static class Scenes
 		Wire(v, "_userNameText", cell.transform.Find("UserName").GetComponent<Text>());
 		Wire(v, "_kamonImage", cell.transform.Find("Kamon").GetComponent<Image>());
 		Wire(v, "_onlineStatusText", cell.transform.Find("OnlineStatus").GetComponent<Text>());
+		v.SelectButton = cell.GetComponent<Button>();
 		return v;
 	}
 }
