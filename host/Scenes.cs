@@ -93,6 +93,25 @@ public static class Scenes
 		controller.Back = back;
 		controller.ChatController = chatController;
 		Obj("GvGSyncDataManager", null, false).AddComponent<GvGSyncDataManager>();
+		BouryakuPrefabs();
+	}
+
+	/// <summary>Inspector references of the covert-action prefabs: the menu's board, the recruiting slider, the expulsion dialog's button, the history tabs' lists.</summary>
+	private static void BouryakuPrefabs()
+	{
+		Prefab("Prefabs/GvG/GvGMenu").transform.Find("Bouryaku").GetComponent<GvGMenuBouryaku>().Bouryaku = Prefab("Prefabs/GvG/Bouryaku/Bouryaku");
+		GameObject confirm = Prefab("Prefabs/GvG/Bouryaku/CyouryakuConfirm");
+		GvGSlider slider = confirm.GetComponent<GvGSlider>();
+		slider.slider = confirm.transform.Find("Slider").GetComponent<Slider>();
+		slider.plus = confirm.transform.Find("Plus").GetComponent<Text>();
+		slider.minus = confirm.transform.Find("Minus").GetComponent<Text>();
+		slider.btn = confirm.transform.Find("CyouryakuConfirm").gameObject;
+		Prefab("Prefabs/GvG/Bouryaku/TsuihouConfirm").transform.Find("TsuihouConfirm").GetComponent<GvGMenuBouryaku>();
+		GameObject board = Prefab("Prefabs/GvG/SubMenu/Bouryaku");
+		board.transform.Find("UpperView/CyouryakuTab").GetComponent<GvGMenuBouryaku>().content = board.transform.Find("Cyouryaku/ScrollView/Content").gameObject;
+		board.transform.Find("UpperView/TsuihouTab").GetComponent<GvGMenuBouryaku>().content = board.transform.Find("Tsuihou/ScrollView/Content").gameObject;
+		// the tabs add the map copy and the "none" text themselves when absent
+		foreach (string name in new[] { "Cyouhou", "Cyouryaku", "Tsuihou" }) board.transform.Find(name).gameObject.IsPlaceholder = false;
 	}
 
 	/// <summary>"Canvas/ChatWindow": ChatController with the chat views it is wired to; off until the chat starts.</summary>

@@ -48,7 +48,7 @@ public class GvGTsuihouButton : MonoBehaviour
                 {
                     string message = string.Format(Message.GetMessage(342), targetGvGPlayer.UserName);
                     List<GvGPlayer> gvgPlayerList = new List<GvGPlayer>() { targetGvGPlayer };
-                    GvGTsuihouConfirm.Show(message, fromGvgPlayer, gvgPlayerList, null, gvgBouryaku, false, true);
+                    GvGTsuihouConfirm.Show(message, GvGDataStore.getInstance().MyGvGPlayer, gvgPlayerList, null, gvgBouryaku, false, true);
                 }
             }
         });
