@@ -11,8 +11,9 @@ public static class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene("gvgMain", BuildGvGMain);
-		Engine.RegisterScene("mainStage", () => { Obj("Canvas").AddComponent<Canvas>(); });
-		Engine.RegisterScene("pvp", () => { new GameObject("SEController").AddComponent<AudioSource>(); });
+		Engine.RegisterScene("mainStage", () => { Obj("Canvas").AddComponent<Canvas>(); SEController(10); });
+		Engine.RegisterScene("pvp", () => { new GameObject("SEController").AddComponent<AudioSource>(); new GameObject("PvPDataStore"); });
+		BusyoPrefabs();
 	}
 
 	/// <summary>An object of the scene; a placeholder grows the children and components its prefab would have.</summary>
@@ -31,6 +32,17 @@ public static class Scenes
 	public static void Wire(object component, string field, object value)
 	{
 		component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+	}
+
+	/// <summary>The busyo prefabs Prefabs/Player/ID as their assets are made: an Animator whose controller is named
+	/// by the id, and the Heisyu of busyo_mst.</summary>
+	private static void BusyoPrefabs()
+	{
+		foreach (Entity_busyo_mst.Param row in ((Entity_busyo_mst)Resources.Load("Data/busyo_mst")).param) {
+			GameObject busyo = Prefab("Prefabs/Player/" + row.id);
+			busyo.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = row.id.ToString() };
+			busyo.GetComponent<Heisyu>().heisyu = row.heisyu;
+		}
 	}
 
 	private static GameObject SEController(int count)
@@ -93,7 +105,54 @@ public static class Scenes
 		controller.Back = back;
 		controller.ChatController = chatController;
 		Obj("GvGSyncDataManager", null, false).AddComponent<GvGSyncDataManager>();
+		NaiseiPrefabs();
 		BouryakuPrefabs();
+	}
+
+	/// <summary>Inspector values of the castle screen (内政) prefabs: references between its buttons, the castle price.</summary>
+	private static void NaiseiPrefabs()
+	{
+		GameObject naisei = Prefab("Prefabs/GvG/Naisei/Naisei");
+		Prefab("Prefabs/GvG/GvGMenu").transform.Find("Naisei").GetComponent<GvGMenuNaisei>().Naisei = naisei;
+		naisei.transform.Find("ShirNo").GetComponent<Slider>().maxValue = 10;
+		foreach (string plot in new[] { "shiro", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11", "12" }) naisei.transform.Find("Preview/" + plot);
+		foreach (string panel in new[] { "Exist", "ShiroUp" }) {
+			Transform p = naisei.transform.Find("Right/" + panel);
+			GvGAddParametorNaisei confirm = p.Find("Confirm").GetComponent<GvGAddParametorNaisei>();
+			confirm.MinusText = p.Find("Minus").GetComponent<Text>();
+			confirm.PlusText = p.Find("Plus").GetComponent<Text>();
+			confirm.newShiroFlg = panel == "ShiroUp";
+			foreach (string param in panel == "Exist" ? new[] { "Hp", "Atk", "Dfc" } : new[] { "Hp" }) {
+				GvGAddParametorNaisei arrow = p.Find(param + "Add/" + param + "Add").GetComponent<GvGAddParametorNaisei>();
+				arrow.Slider = p.Find(param + "Slider").GetComponent<Slider>();
+				arrow.Text = p.Find(param + "Add/Value").GetComponent<Text>();
+				arrow.Confirm = confirm;
+				arrow.MinusText = confirm.MinusText;
+				arrow.PlusText = confirm.PlusText;
+				Wire(confirm, param + "Add", arrow);
+			}
+			GvGAddParametorNaisei reset = p.Find("Reset").GetComponent<GvGAddParametorNaisei>();
+			reset.Confirm = confirm;
+			reset.MinusText = confirm.MinusText;
+			reset.PlusText = confirm.PlusText;
+		}
+		Transform nw = naisei.transform.Find("Right/New");
+		GvGAddParametorNaisei confirmNew = nw.Find("ConfirmNew").GetComponent<GvGAddParametorNaisei>();
+		confirmNew.MinusText = nw.Find("Minus").GetComponent<Text>();
+		confirmNew.PlusText = nw.Find("Plus").GetComponent<Text>();
+
+		// 城スロット: 建築中の印 "Wip" は付けた時だけある (Find("Wip") で見分ける)
+		GameObject slot = Prefab("Prefabs/GvG/Naisei/ShiroSlot");
+		slot.GetComponent<GvGMenuNaiseiSlot>();
+		foreach (string child in new[] { "Name", "Image", "Hp" }) slot.transform.Find(child);
+		slot.IsPlaceholder = false;
+
+		GameObject shiroAdd = Prefab("Prefabs/GvG/Naisei/ShiroAddConfirm");
+		shiroAdd.transform.Find("Title").GetComponent<Text>().text = "{0}";
+		shiroAdd.transform.Find("Text").GetComponent<Text>().text = "{0}に新たな城を築きますか？";
+		GvGAddParametorNaisei shiroNew = shiroAdd.transform.Find("ConfirmNew").GetComponent<GvGAddParametorNaisei>();
+		shiroNew.shiroFlg = true;
+		shiroNew.need = 100;
 	}
 
 	/// <summary>Inspector references of the covert-action prefabs: the menu's board, the recruiting slider, the expulsion dialog's button, the history tabs' lists.</summary>
