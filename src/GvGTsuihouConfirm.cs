@@ -9,7 +9,8 @@ using UnityEngine.EventSystems;
 /// </summary>
 public class GvGTsuihouConfirm
 {
-	public const string BUTTON_NO = "TsuihouConfirmNo";
+	// GvGMenuBouryaku が否の票として扱う名前
+	private const string BUTTON_NO = "TsuihouConfirmNo";
 
 	public static void Show(string message, GvGPlayer myGvGPlayer, List<GvGPlayer> listPlayer, GameObject Bouryaku, GvGBouryaku gvgBouryaku, bool isFromMenu = false, bool visibleFlg = false)
 	{

@@ -354,34 +354,25 @@ public class BouryakuTests
 		Click("TsuihouConfirm(Clone)/" + button, 1);
 	}
 
-	[Fact]
-	public void ExpulsionPassesWithHalfTheClansKunkou()
+	[Theory]
+	[InlineData("TsuihouConfirm", 429, 0)]
+	[InlineData("TsuihouConfirmNo", 430, 1)]
+	public void ExpulsionIsSettledByHalfTheClansKunkou(string button, int result, int daimyoId)
 	{
 		ProposeExpulsion();
-		// 藤吉郎 5 / 155: まだ決まらない
+		// 藤吉郎の賛成 5 / 155: まだ決まらない
 		Vote("TsuihouConfirm");
 		Assert.True(Shown(345));
 		Assert.Null(GameHost.Find(P + "RoomView/Content/tsuihou"));
+		// 源五郎の 150 で決まる (可決なら浪人に)
 		Play("profile2");
-		Vote("TsuihouConfirm");
-		Assert.True(Shown(429, "源五郎"));
-		Assert.Equal(0, Player("user0002bb").GvGDaimyoId);
+		Vote(button);
+		Assert.True(Shown(result, "源五郎"));
+		Assert.Equal(daimyoId, Player("user0002bb").GvGDaimyoId);
 		Assert.Empty(Rows());
 		Assert.Equal(0, Count("gvgVote"));
-		Assert.True(Notice(1, 429, "源五郎"));
+		Assert.True(Notice(1, result, "源五郎"));
 		Assert.Empty(Engine.Errors);
-	}
-
-	[Fact]
-	public void ExpulsionFailsWithHalfTheClansKunkouAgainst()
-	{
-		ProposeExpulsion();
-		Play("profile2");
-		Vote(GvGTsuihouConfirm.BUTTON_NO);
-		Assert.True(Shown(430, "源五郎"));
-		Assert.Equal(1, Player("user0002bb").GvGDaimyoId);
-		Assert.Empty(Rows());
-		Assert.Equal(0, Count("gvgVote"));
 	}
 
 	[Fact]
