@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 public static class HostShell
 {
-	public const string Help = "commands: click PATH [Component.Method] | type PATH TEXT | add PATH Component | call Class.Method | wait SECONDS | show [PATH] | scene NAME | quit";
+	public const string Help = "commands: click PATH [Component.Method] | type PATH TEXT (or a slider's value) | add PATH Component | call Class.Method | wait SECONDS | show [PATH] | scene NAME | quit";
 
 	/// <summary>Finds an object by name or path: active ones first (GameObject.Find), then inactive ones.</summary>
 	public static GameObject Locate(string path, bool grow = false)
@@ -95,7 +95,9 @@ public static class HostShell
 				string[] a = rest.Split(new[] { ' ' }, 2);
 				GameObject g = Locate(a[0], true);
 				if (g == null) { Console.WriteLine("no object " + a[0]); break; }
-				g.GetComponent<InputField>().text = a.Length > 1 ? a[1] : "";
+				Slider slider = g.GetComponents<Slider>().FirstOrDefault();
+				if (slider != null) slider.value = float.Parse(a[1], CultureInfo.InvariantCulture);
+				else g.GetComponent<InputField>().text = a.Length > 1 ? a[1] : "";
 				break;
 			}
 			case "add": {
