@@ -376,9 +376,8 @@ public class MapTests
 	{
 		GvGPlayer me = Enter();
 		GvGGaikou alliance = Gaikou(GvGGaikou.Type.Doumei, 4, 3);
-		NCMB.NCMBObject row = new NCMB.NCMBObject(GvGGaikou.Table) { ObjectId = alliance.ObjectId };
-		row[GvGGaikou.Column.isDoumei] = true;
-		row.SaveAsync();
+		GvGDoumeiConfirm.Vote(alliance, me, true);
+		GameHost.Run(1);
 		GvGDataStore.InsertGaikouAsync(me.UserId, GvGGaikou.Type.Doumeihaki, 3, 4, 500);
 		GvGGaikou haki = Gaikou(GvGGaikou.Type.Doumeihaki, 3, 4);
 		GvGDataStore.InsertGvGVoteAsync(GvGVote.VoteType.Doumeihaki, (int)GvGGaikou.Type.Doumeihaki, haki.ObjectId, me, false, null);
