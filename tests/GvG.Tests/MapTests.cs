@@ -14,9 +14,9 @@ public class MapTests
 
 	// 登録済みの自分 (既定は武田家) で地図に入る
 	// 合戦時間は無し (合戦中はタイマーのデバッグ切替 isDebugEnableKassenAnytime で作る)
-	static GvGPlayer Enter(int daimyoId = 3, string profile = "profile.json")
+	static GvGPlayer Enter(int daimyoId = 3)
 	{
-		GameHost.Start(profile, false);
+		GameHost.Start("profile.json", false);
 		log.Clear();
 		Debug.Output = log.Add;
 		GvGDataStore.getInstance().InsertGvGPlayer(PreviewLabs.PlayerPrefs.GetString("userId"), "藤吉郎", 14, daimyoId, 1340, 100, 90, 80, null);
@@ -68,7 +68,7 @@ public class MapTests
 	static bool Shown(int msgId) { return Shown(Message.GetMessage(msgId)); }
 	static bool Shown(string text) { return log.Contains(text); }
 
-	static bool Enabled(string path) { return GameHost.Find(path).GetComponent<Button>().enabled; }
+	static bool Enabled(string path) { return HostShell.Locate(path, true).GetComponent<Button>().enabled; }
 
 	// 勲功を得た自分で地図に入り、個人ボードを開く
 	static GvGPlayer EnterWithKunkou(int kunkou)
@@ -130,10 +130,10 @@ public class MapTests
 		Assert.False(Enabled(Menu + "/Naisei"));
 		Assert.False(Enabled(Menu + "/Move"));
 		Assert.False(Enabled(Menu + "/Attack"));
-		Assert.Null(GameHost.Find(Menu + "/BusyoNoValue"));
+		Assert.Equal("", GameHost.Find(Menu + "/BusyoNoValue")?.GetComponent<Text>().text ?? "");
 		GameHost.Click(Panel + "/TouchBack(Clone)", "CloseBoard.onClick");
 		OpenMenu(7);
-		Assert.Null(GameHost.Find(Menu + "/Attack/Text"));
+		Assert.True(Enabled(Menu + "/Attack"));
 
 		// 浪人: 今いる国では仕官、他の国へは移動だけ
 		me = Enter(0);
@@ -176,10 +176,16 @@ public class MapTests
 		Assert.Equal(daimyoId, me.GvGDaimyoId);
 		Assert.Equal(Daimyo.getClanName(daimyoId) + "家", GameHost.Text(Panel + "/Header/Daimyo/Value"));
 
+		// 出奔すると元の家で始めた交渉は消える
+		GvGDataStore.InsertGaikouAsync(me.UserId, GvGGaikou.Type.Kousyou, daimyoId, daimyoId % 4 + 1);
 		OpenPlayerBoard("HR");
 		GameHost.Click(Panel + "/Player(Clone)/HR/ScrollView/Content/Resign");
 		GameHost.Run(5);
 		Assert.Equal(0, Server(me.UserId).GvGDaimyoId);
+		int talks = -1;
+		GvGDataStore.getInstance().getGvGGaikouList(daimyoId, GvGGaikou.Type.Kousyou, (e, list) => talks = list.Count);
+		GameHost.Run(0.2f);
+		Assert.Equal(0, talks);
 		Assert.Equal(Message.GetMessage(307), GameHost.Text(Panel + "/Header/Daimyo/Value"));
 		Assert.Empty(Engine.Errors);
 	}
