@@ -384,7 +384,6 @@ public class MapTests
 		GvGGaikou alliance = Gaikou(GvGGaikou.Type.Doumei, 4, 3);
 		GvGDoumeiConfirm.Vote(alliance, me, true);
 		GameHost.Run(1);
-		GvGDataStore.InsertGaikouAsync(me.UserId, GvGGaikou.Type.Doumeihaki, 3, 4, 500);
 		GvGGaikou haki = Gaikou(GvGGaikou.Type.Doumeihaki, 3, 4);
 		GvGDataStore.InsertGvGVoteAsync(GvGVote.VoteType.Doumeihaki, (int)GvGGaikou.Type.Doumeihaki, haki.ObjectId, me, false, null);
 
@@ -533,7 +532,7 @@ public class MapTests
 		GvGDataStore.incrementGvGInfoMapCounter(null);
 		GameHost.Run(6);
 		const string Pop = Panel + "/KakejikuPop(Clone)";
-		Assert.StartsWith(string.Format(Message.GetMessage(431), "武田", "", "").Substring(0, 8), GameHost.Text(Pop + "/ExpValue"));
+		Assert.StartsWith("武田家が天下を統一しました。", GameHost.Text(Pop + "/ExpValue"));
 		Assert.True(GvGDataStore.getInstance().GvGInfo.IsClear);
 		Assert.False(GameHost.Find(Panel + "/KuniIconView/1").GetComponent<Button>().enabled);
 		Assert.False(GameHost.Find(Panel + "/RoomView").activeSelf);
