@@ -9,7 +9,7 @@ public class EntryTests
 {
 	const string Board = "Canvas/Panel/FirstGvGBoard(Clone)";
 
-	static void PickBusyoAndDaimyo()
+	internal static void PickBusyoAndDaimyo()
 	{
 		GameHost.Click(Board + "/Busyo", "GvGStart.OnClick");
 		GameHost.Run(0.5f);
@@ -67,5 +67,21 @@ public class EntryTests
 		GameHost.Run(0.5f);
 		Assert.Contains(Message.GetMessage(478), GameHost.Show("Canvas/Panel"));
 		Assert.Equal(0, GvGDataStore.getInstance().gvgMyPlayerCount);
+	}
+
+	[Fact]
+	public void TheMapHeaderShowsHyourouRecoveringAndBusyoDama()
+	{
+		GameHost.Start(enter: false);
+		GvGDataStore.getInstance().InsertGvGPlayer("user0001aa", "藤吉郎", 13, 1, 1000, 80, 70, 60, null);
+		Hyourou.set(90);
+		HostSetup.Enter();
+		GameHost.Run(3);
+		Assert.Equal("90", GameHost.Text("Canvas/Panel/Hyourou/HyourouCurrentValue"));
+		Assert.Equal("1000", GameHost.Text("Canvas/Panel/Header/BusyoDama/Value"));
+		Assert.Equal("織田家", GameHost.Text("Canvas/Panel/Header/Daimyo/Value"));
+		GameHost.Run(180, 0.5f);
+		Assert.Equal("91", GameHost.Text("Canvas/Panel/Hyourou/HyourouCurrentValue"));
+		Assert.Empty(Engine.Errors);
 	}
 }

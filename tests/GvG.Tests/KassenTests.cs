@@ -13,13 +13,15 @@ public class KassenTests
 {
 	static readonly List<string> log = new List<string>();
 
-	// 徳川家 (三河) の自分 (兵を hpNow まで回復済み) と, 一日中の合戦時間. 尾張 (織田家, 三河の隣) を攻める
+	// 徳川家 (三河) の自分 (兵を hpNow まで回復済み) と, 一日中の合戦時間. 尾張 (織田家, 三河の隣) を攻める.
+	// 尾張の本丸は持ち主が内政を開いた時に建つ (GvGMenuNaisei) ので, 建った後から始める
 	static void Enter(int hpNow = 1200)
 	{
 		GameHost.Start(enter: false);
 		log.Clear();
 		Debug.Output = s => log.Add(s);
 		Save("gvgKassenTime", null, "startTime", 0, "kassenMinutes", 24 * 60);
+		Save("gvgShiro", null, "gvgKuniId", 1, "gvgStageId", 10, "hp", 500, "atk", 0, "dfc", 0);
 		Save("gvgPlayer", null, "userId", "user0001aa", "userName", "真田源五郎", "gvgDaimyoId", 2, "gvgBusyoId", 14, "hp", 1200, "hpNow", 0,
 			"atk", 90, "dfc", 80, "spd", 80, "senpouLv", 1, "sakuLv", 1, "kunkou", 0, "kunkouAcm", 0, "lastLogin", DateTime.Now,
 			"kassenKuniId", 0, "inKassen", false, "isDead", false, "stagePlaceId", 0, "stageJinkeiId", 0, "betray", 0,
