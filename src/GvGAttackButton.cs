@@ -95,18 +95,26 @@ public class GvGAttackButton : MonoBehaviour
 	public static void LoadShiroInfo(int kuniId, bool isLoadScene) {
 		GvGDataStore gvgDataStore = GvGDataStore.getInstance();
 		GvGDataStore.getShiroListAsync(kuniId, (NCMBException e, List<GvGShiro> list) => {
+			if (e == null && list.Count == 0) {
+				// 城がまだ無い国は内政画面と同じく本丸を建ててから
+				GvGDataStore.InsertShiroAsync(kuniId, 10, GvGShiro.MIN_HP, 0, 0, (NCMBException e3, string objectId) => {
+					LoadShiroInfo(kuniId, isLoadScene);
+				});
+				return;
+			}
+			list = list.FindAll(shiro => shiro.IsBuilt());
 			if (e != null || list.Count == 0) {
 				cancel();
 				return;
 			}
 			list.Sort((a, b) => a.GvGStageId - b.GvGStageId);
-			GvGShiro shiro = list[0];
-			GvGDataStore.getTorideListWithStageIdAsync(kuniId, shiro.GvGStageId, (NCMBException e2, List<GvGToride> torideList) => {
+			GvGShiro kassenShiro = list[0];
+			GvGDataStore.getTorideListWithStageIdAsync(kuniId, kassenShiro.GvGStageId, (NCMBException e2, List<GvGToride> torideList) => {
 				if (e2 != null) {
 					cancel();
 					return;
 				}
-				gvgDataStore.KassenShiro = shiro;
+				gvgDataStore.KassenShiro = kassenShiro;
 				gvgDataStore.ListKassenToride = torideList;
 				if (isLoadScene) {
 					PhotonNetwork.LoadLevel("gvgKassen");
@@ -115,7 +123,7 @@ public class GvGAttackButton : MonoBehaviour
 					GvGGameScene.getInstance().initStart();
 				}
 			});
-		}, true);
+		});
 	}
 
 	// 出陣できなかった時は兵糧を戻す

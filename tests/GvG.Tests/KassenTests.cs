@@ -14,7 +14,7 @@ public class KassenTests
 	static readonly List<string> log = new List<string>();
 
 	// 徳川家 (三河) の自分 (兵を hpNow まで回復済み) と, 一日中の合戦時間. 尾張 (織田家, 三河の隣) を攻める.
-	// 尾張の本丸は持ち主が内政を開いた時に建つ (GvGMenuNaisei) ので, 建った後から始める
+	// 尾張の本丸は建っている (持ち主が内政を開いた後)
 	static void Enter(int hpNow = 1200)
 	{
 		GameHost.Start(enter: false);
@@ -72,9 +72,12 @@ public class KassenTests
 	public void AttackOpensTheBattleAgainstTheProvincesCpuDefenders()
 	{
 		Enter();
+		// 城がまだ無い国には内政画面と同じく本丸が建つ
+		new NCMBObject("gvgShiro") { ObjectId = Id("gvgShiro", "gvgKuniId", 1) }.DeleteAsync();
 		Attack();
 		GameHost.Run(4);
 		Assert.Equal("gvgKassen", Engine.ActiveSceneName);
+		Assert.Equal(10, (int)Row("gvgShiro", "gvgKuniId", 1)["gvgStageId"]);
 		Assert.Equal(90, Hyourou.get());
 		Assert.Equal("Kassen1", PhotonNetwork.room.Name);
 		foreach (string busyo in new[] { "1", "5", "6" }) Assert.Equal("Enemy", GameObject.Find(busyo).tag);
