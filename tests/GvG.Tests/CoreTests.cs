@@ -69,20 +69,38 @@ public class CoreTests
 	}
 
 	[Fact]
-	public void BattleWindowsComeFromTheServerTable()
+	public void TheMapCountsDownToTheNextBattleWindowAndThenToItsEnd()
 	{
 		GameHost.Start(enter: false);
-		GvGMainTimer timer = GvGMainTimer.getInstance();
-		GameHost.Run(0.3f);
-		Assert.True(timer.IsInitialized);
-		GvGKassenTime first = new GvGKassenTime(1200, 60);
-		DateTime day = new DateTime(2026, 12, 13, 9, 0, 0);
-		Assert.Equal(new DateTime(2026, 12, 13, 12, 0, 0), first.getStartDateTime(day));
-		Assert.Equal(new DateTime(2026, 12, 13, 13, 0, 0), first.getEndDateTime(day));
-		Assert.Equal(new DateTime(2026, 12, 14, 12, 0, 0), first.getStartDateTimeTomorrow(day));
-		GvGKassenTime now = timer.getInKassenTime();
-		Assert.Equal(now != null, timer.isInKassenTime());
-		Assert.NotNull(timer.getNextKassenTime());
+		GvGDataStore.getInstance().InsertGvGPlayer("user0001aa", "藤吉郎", 13, 1, 1000, 80, 70, 60, null);
+		// 合戦時間を 2時間後から 1時間と、今を含む時間 (0:00 から 24時間) の二通りにする
+		new NCMBQuery<NCMBObject>(GvGKassenTime.Table).FindAsync((list, e) => {
+			list.ForEach(o => o.DeleteAsync());
+		});
+		GameHost.Run(0.2f);
+		DateTime start = DateTime.Now.AddHours(2);
+		NCMBObject window = new NCMBObject(GvGKassenTime.Table);
+		window[GvGKassenTime.Column.startTime] = start.Hour * 100 + start.Minute;
+		window[GvGKassenTime.Column.kassenMinutes] = 60;
+		window.SaveAsync();
+		HostSetup.Enter();
+		GameHost.Run(3);
+		Assert.Equal(Message.GetMessage(312), GameHost.Text("Canvas/Panel/KassenTime/Label"));
+		Assert.StartsWith("1:5", GameHost.Text("Canvas/Panel/KassenTime/Value"));
+		Assert.False(GvGMainTimer.getInstance().isInKassenTime());
+
+		window[GvGKassenTime.Column.startTime] = 0;
+		window[GvGKassenTime.Column.kassenMinutes] = 24 * 60;
+		window.SaveAsync();
+		// 合戦時間は時計が作られた時に読む
+		UnityEngine.Object.Destroy(GvGMainTimer.getInstance().gameObject);
+		GameHost.Run(0.2f);
+		GvGController.reloadScene();
+		GameHost.Run(3);
+		Assert.Equal(Message.GetMessage(313), GameHost.Text("Canvas/Panel/KassenTime/Label"));
+		TimeSpan left = DateTime.Now.Date.AddDays(1) - DateTime.Now;
+		Assert.StartsWith(left.Hours > 0 ? left.Hours + ":" : "", GameHost.Text("Canvas/Panel/KassenTime/Value"));
+		Assert.True(GvGMainTimer.getInstance().isInKassenTime());
 	}
 
 	[Fact]
