@@ -5,9 +5,10 @@ using UnityEngine;
 /// </summary>
 public class Scenario {
 
+	// 表に無い id は空の行 (年 0、名前なし、次は 0)
 	private static Entity_scenario_mst.Param getScenario(int scenarioId){
 		Entity_scenario_mst scenarioMst = Resources.Load("Data/scenario_mst") as Entity_scenario_mst;
-		return scenarioMst.param[scenarioId];
+		return scenarioMst.param.Find(p => p.id == scenarioId) ?? new Entity_scenario_mst.Param();
 	}
 
 	//開始年
