@@ -7,13 +7,4 @@ namespace ExitGames.Client.Photon
 	public class Hashtable : Dictionary<object, object>
 	{
 	}
-
-	public enum ConnectionProtocol
-	{
-		Udp
-	}
-
-	public enum DebugLevel
-	{
-	}
 }

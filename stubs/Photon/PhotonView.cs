@@ -50,27 +50,3 @@ public class PhotonView : Photon.MonoBehaviour
 		return true;
 	}
 }
-
-public enum PhotonTargets
-{
-	All,
-	Others,
-	MasterClient
-}
-
-[AttributeUsage(AttributeTargets.Method)]
-public class PunRPC : Attribute
-{
-}
-
-public struct PhotonMessageInfo
-{
-}
-
-public static class GameObjectExtensions
-{
-	public static PhotonView GetPhotonView(this GameObject go)
-	{
-		return go.GetComponent<PhotonView>();
-	}
-}

@@ -2,11 +2,6 @@
 
 namespace Photon
 {
-	public class MonoBehaviour : UnityEngine.MonoBehaviour
-	{
-		public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
-	}
-
 	public class PunBehaviour : MonoBehaviour
 	{
 		// PhotonNetwork.Instantiate/InstantiateSceneObject が生成直後に呼ぶ

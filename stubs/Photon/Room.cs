@@ -3,11 +3,6 @@
 using System.Collections.Generic;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
-public class RoomInfo
-{
-	public string Name { get; internal set; }
-}
-
 public class Room : RoomInfo
 {
 	internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
@@ -20,26 +15,4 @@ public class Room : RoomInfo
 	{
 		foreach (var p in propertiesToSet) customProperties[p.Key] = p.Value;
 	}
-}
-
-public class RoomOptions
-{
-	public bool isVisible { get; set; } = true;
-	// 0 は人数制限なし
-	public int maxPlayers { get; set; }
-}
-
-public class TypedLobby
-{
-	public static readonly TypedLobby Default = new TypedLobby();
-}
-
-public class ServerSettings
-{
-	public string ChatAppID;
-}
-
-// この代替は接続が切れないので値はない
-public enum DisconnectCause
-{
 }

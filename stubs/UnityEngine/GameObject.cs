@@ -77,22 +77,4 @@ namespace UnityEngine
 			return Engine.AllSceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 		}
 	}
-
-	public partial class Component : Object
-	{
-		private GameObject go;
-		internal virtual void attach(GameObject g) { go = g; }
-
-		public GameObject gameObject { get { return go; } }
-		public Transform transform { get { return go == null ? null : go.transform; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public override string name { get { return go == null ? base.name : go.name; } set { if (go == null) base.name = value; else go.name = value; } }
-		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-	}
-
-	public partial class Behaviour : Component
-	{
-		public bool enabled { get; set; } = true;
-	}
 }

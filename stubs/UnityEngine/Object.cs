@@ -60,14 +60,4 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-
-	public partial class ScriptableObject : Object { }
-	public partial class Sprite : Object { }
-	public partial class RuntimeAnimatorController : Object { }
 }

@@ -5,9 +5,6 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-[CollectionDefinition("engine", DisableParallelization = true)]
-public class EngineCollection { }
-
 public static class GameHost
 {
 	/// <summary>Starts the program as the host does, on a fresh NCMB store (from the seed) and fresh prefs.</summary>

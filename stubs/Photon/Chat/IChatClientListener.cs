@@ -16,26 +16,4 @@ namespace ExitGames.Client.Photon.Chat
 		void OnSubscribed(string[] channels, bool[] results);
 		void OnUnsubscribed(string[] channels);
 	}
-
-	public class ChatChannel
-	{
-		internal ChatChannel() { }
-
-		public readonly List<object> Messages = new List<object>();
-	}
-
-	// この代替は状態の変化を知らせない
-	public enum ChatState
-	{
-	}
-
-	public class AuthenticationValues
-	{
-		internal readonly string userId;
-
-		public AuthenticationValues(string userId)
-		{
-			this.userId = userId;
-		}
-	}
 }

@@ -1,0 +1,9 @@
+// Plain stand-in for Photon PUN classic 1.x (RoomInfo, Room, RoomOptions, TypedLobby, ServerSettings,
+// DisconnectCause), written from the game's calls.
+using System.Collections.Generic;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
+
+public class RoomInfo
+{
+	public string Name { get; internal set; }
+}

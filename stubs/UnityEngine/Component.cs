@@ -1,0 +1,20 @@
+// Stand-in for the Unity engine (GameObject): object tree, components, active state, tags, layers, placeholders.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public partial class Component : Object
+	{
+		private GameObject go;
+		internal virtual void attach(GameObject g) { go = g; }
+
+		public GameObject gameObject { get { return go; } }
+		public Transform transform { get { return go == null ? null : go.transform; } }
+		public string tag { get { return go.tag; } set { go.tag = value; } }
+		public override string name { get { return go == null ? base.name : go.name; } set { if (go == null) base.name = value; else go.name = value; } }
+		public T GetComponent<T>() { return go.GetComponent<T>(); }
+		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
+	}
+}

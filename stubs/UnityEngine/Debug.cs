@@ -1,0 +1,17 @@
+// Stand-in for the Unity engine: Time, Debug, Application, Camera, renderers, audio, physics (all plain: values kept,
+// nothing drawn, played or simulated).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static partial class Debug
+	{
+		/// <summary>Stand-in only: where log lines go (the console by default).</summary>
+		public static Action<string> Output = s => Console.WriteLine(s);
+		public static void Log(object message) { Output(message == null ? "Null" : message.ToString()); }
+		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+		public static void LogError(object message) { Output("[Error] " + message); }
+		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+	}
+}

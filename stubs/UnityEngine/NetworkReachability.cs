@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine: Time, Debug, Application, Camera, renderers, audio, physics (all plain: values kept,
+// nothing drawn, played or simulated).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+}

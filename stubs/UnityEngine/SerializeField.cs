@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine (UnityEngine.Object): a plain object tree, no renderer. Written from the game's calls.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	public class SerializeField : Attribute { }
+}

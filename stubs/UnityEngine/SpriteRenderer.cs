@@ -1,0 +1,13 @@
+// Stand-in for the Unity engine: Time, Debug, Application, Camera, renderers, audio, physics (all plain: values kept,
+// nothing drawn, played or simulated).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public partial class SpriteRenderer : Renderer
+	{
+		public Color color { get; set; } = Color.white;
+		public Sprite sprite { get; set; }
+	}
+}

@@ -1,0 +1,17 @@
+// Stand-in for the Unity engine: Time, Debug, Application, Camera, renderers, audio, physics (all plain: values kept,
+// nothing drawn, played or simulated).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static partial class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float realtimeSinceStartup { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+		internal static void advance(float dt) { deltaTime = dt * timeScale; time += deltaTime; realtimeSinceStartup += dt; }
+		internal static void reset() { time = 0; deltaTime = 0; realtimeSinceStartup = 0; timeScale = 1f; }
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems and UnityEngine.SceneManagement:
+// values are kept, nothing is drawn; a click is Engine.Click.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.UI
+{
+	using UnityEngine.Events;
+
+	public partial class Button : Selectable
+	{
+		public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+	}
+}

@@ -1,0 +1,25 @@
+// Stand-in for UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems and UnityEngine.SceneManagement:
+// values are kept, nothing is drawn; a click is Engine.Click.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.UI
+{
+	using UnityEngine.Events;
+
+	public partial class InputField : Selectable
+	{
+		private string value = "";
+		/// <summary>The typed text; as in Unity, its child "Text" (the text component) shows it.</summary>
+		public string text
+		{
+			get { return value; }
+			set {
+				this.value = value ?? "";
+				Transform t = gameObject == null ? null : transform.Find("Text");
+				Text shown = t == null ? null : t.GetComponent<Text>();
+				if (shown != null) shown.text = this.value;
+			}
+		}
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems and UnityEngine.SceneManagement:
+// values are kept, nothing is drawn; a click is Engine.Click.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	public partial class UnityEvent<T0> : UnityEventBase
+	{
+		private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+		public override int Count { get { return listeners.Count; } }
+		public void AddListener(UnityAction<T0> a) { listeners.Add(a); }
+		public void Invoke(T0 v) { foreach (UnityAction<T0> a in listeners.ToArray()) a(v); }
+	}
+}
