@@ -591,22 +591,4 @@ public class MapTests
 		Assert.False(GameHost.Find(Rank + "/LoadingPanel").activeSelf);
 		Assert.Empty(Engine.Errors);
 	}
-
-	[Fact]
-	public void OldAppIsAskedToUpdateAndTheDialogCloses()
-	{
-		GameHost.Start("profile.json", false);
-		string version = Application.version;
-		Application.version = "0.9";
-		HostSetup.Enter();
-		GameHost.Run(1);
-		Application.version = version;
-		const string Back = "Canvas/TouchBackForGvGKassen(Clone)";
-		Assert.Equal(Message.GetMessage(407), GameHost.Text(Back + "/ConfirmDialog(Clone)/TextMessage"));
-		GameHost.Click(Back + "/ConfirmDialog(Clone)/NoButton", "GvGKassenConfirmDialog.OnClickNo");
-		GameHost.Run(1);
-		Assert.Null(GameHost.Find(Back));
-		Assert.Equal("mainStage", Engine.ActiveSceneName);
-		Assert.Empty(Engine.Errors);
-	}
 }

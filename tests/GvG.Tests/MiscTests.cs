@@ -32,6 +32,8 @@ public class MiscTests
 			Assert.Contains(Message.GetMessage(407), GameHost.Show("Canvas"));
 			GameHost.Click("Canvas/TouchBackForGvGKassen(Clone)/ConfirmDialog(Clone)/YesButton", "GvGKassenConfirmDialog.OnClickYes");
 			Assert.Equal("https://play.google.com/store/apps/details?id=" + Application.identifier, Application.OpenedURLs.Last());
+			GameHost.Run(1);
+			Assert.Null(GameHost.Find("Canvas/TouchBackForGvGKassen(Clone)"));
 			Assert.Equal("mainStage", Engine.ActiveSceneName);
 		} finally {
 			Application.version = version;
