@@ -18,10 +18,7 @@ public class BouryakuTests
 	{
 		GameHost.Start("profile.json", false);
 		// 合戦時間の外で (合戦中は追放・調略の通知が出ない)
-		new NCMBQuery<NCMBObject>("gvgKassenTime").FindAsync((list, e) => {
-			foreach (NCMBObject o in list) { o["startTime"] = (DateTime.Now.Hour + 2) % 24 * 100; o.SaveAsync(); }
-		});
-		GameHost.Run(0.2f);
+		GameHost.SetBattleWindow((DateTime.Now.Hour + 2) % 24 * 100, 60);
 		HostSetup.Enter();
 		Join(0);
 		Play("profile2", p2Slot);

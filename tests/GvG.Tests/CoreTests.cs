@@ -74,15 +74,8 @@ public class CoreTests
 		GameHost.Start(enter: false);
 		GvGDataStore.getInstance().InsertGvGPlayer("user0001aa", "藤吉郎", 13, 1, 1000, 80, 70, 60, null);
 		// 合戦時間を 2時間後から 1時間と、今を含む時間 (0:00 から 24時間) の二通りにする
-		new NCMBQuery<NCMBObject>(GvGKassenTime.Table).FindAsync((list, e) => {
-			list.ForEach(o => o.DeleteAsync());
-		});
-		GameHost.Run(0.2f);
 		DateTime start = DateTime.Now.AddHours(2);
-		NCMBObject window = new NCMBObject(GvGKassenTime.Table);
-		window[GvGKassenTime.Column.startTime] = start.Hour * 100 + start.Minute;
-		window[GvGKassenTime.Column.kassenMinutes] = 60;
-		window.SaveAsync();
+		NCMBObject window = GameHost.SetBattleWindow(start.Hour * 100 + start.Minute, 60);
 		HostSetup.Enter();
 		GameHost.Run(3);
 		Assert.Equal(Message.GetMessage(312), GameHost.Text("Canvas/Panel/KassenTime/Label"));

@@ -21,10 +21,7 @@ public class GaikouTests
 		Member("user0001aa", "真田源五郎", 3, myKunkouAcm);
 		Member("user0002bb", "松平太郎", 2, 10);
 		Member("user0003cc", "望月六郎", 3, 20);
-		foreach (NCMBObject r in Rows(GvGKassenTime.Table)) {
-			r["startTime"] = (DateTime.Now.Hour + 3) % 24 * 100;
-			r.SaveAsync();
-		}
+		GameHost.SetBattleWindow((DateTime.Now.Hour + 3) % 24 * 100, 60);
 		Enter("profile");
 	}
 
@@ -46,17 +43,9 @@ public class GaikouTests
 		GameHost.Run(4);
 	}
 
-	static List<NCMBObject> Rows(string table)
-	{
-		List<NCMBObject> rows = null;
-		new NCMBQuery<NCMBObject>(table).FindAsync((l, e) => rows = l);
-		GameHost.Run(0.2f);
-		return rows;
-	}
-
 	static void Set(string table, string key, object value, string column, object to)
 	{
-		foreach (NCMBObject r in Rows(table).Where(r => r[key].ToString() == value.ToString())) {
+		foreach (NCMBObject r in GameHost.Rows(table).Where(r => r[key].ToString() == value.ToString())) {
 			r[column] = to;
 			r.SaveAsync();
 		}
@@ -65,7 +54,7 @@ public class GaikouTests
 
 	static List<NCMBObject> Gaikou(GvGGaikou.Type type)
 	{
-		return Rows(GvGGaikou.Table).Where(r => Convert.ToInt32(r["gaikouId"]) == (int)type).ToList();
+		return GameHost.Rows(GvGGaikou.Table).Where(r => Convert.ToInt32(r["gaikouId"]) == (int)type).ToList();
 	}
 
 	// 成立済みの同盟の行 (from → to)
@@ -85,7 +74,7 @@ public class GaikouTests
 
 	static bool Notice(string text, int daimyoId)
 	{
-		return Rows(GvGChat.Table).Any(r => (string)r["message"] == text && Convert.ToInt32(r["gvgDaimyoId"]) == daimyoId);
+		return GameHost.Rows(GvGChat.Table).Any(r => (string)r["message"] == text && Convert.ToInt32(r["gvgDaimyoId"]) == daimyoId);
 	}
 
 	// 前のボードを閉じ、国を押して外交メニューを開く
@@ -201,7 +190,7 @@ public class GaikouTests
 			Assert.Equal(Message.GetMessage(345), Click("Canvas/Panel/DoumeiConfirm(Clone)/" + button));
 		}
 		Assert.Equal(0, GameHost.Find("Canvas/Panel/RoomView/Content").transform.childCount);
-		Assert.Equal(new[] { true, false, true }, Rows(GvGVote.Table).Where(r => (string)r["userId"] == "user0002bb").Select(r => (bool)r["isAgree"]));
+		Assert.Equal(new[] { true, false, true }, GameHost.Rows(GvGVote.Table).Where(r => (string)r["userId"] == "user0002bb").Select(r => (bool)r["isAgree"]));
 		Assert.Equal(new[] { false, false, true }, Gaikou(GvGGaikou.Type.Doumei).Select(r => (bool)r["isDoumei"]));
 		Assert.Empty(Engine.Errors);
 	}
@@ -249,8 +238,8 @@ public class GaikouTests
 		Assert.Equal("徳川家との同盟を破棄しました。", VoteHaki(20, "DoumeiHakiConfirm"));
 		Assert.Empty(Gaikou(GvGGaikou.Type.Doumei));
 		Assert.Equal(100L, (long)Assert.Single(Gaikou(GvGGaikou.Type.Doumeihaki))["score"]);
-		Assert.Single(Rows(GvGVote.Table));
-		NCMBObject note = Assert.Single(Rows(GvGNotification.Table));
+		Assert.Single(GameHost.Rows(GvGVote.Table));
+		NCMBObject note = Assert.Single(GameHost.Rows(GvGNotification.Table));
 		Dictionary<string, object> dic = (Dictionary<string, object>)note["dictionary"];
 		Assert.Equal((462L, 3L, 2L), ((long)note["stringId"], Convert.ToInt64(dic["daimyoId"]), Convert.ToInt64(dic["daimyoId2"])));
 		Assert.True(Notice("武田家と徳川家の同盟が破棄されました。", 3) && Notice("武田家と徳川家の同盟が破棄されました。", 2));

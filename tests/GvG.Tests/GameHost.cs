@@ -1,7 +1,9 @@
 // The start as the tests drive it: a fresh store and prefs, the host's scenes and entry, frames of simulated time.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using NCMB;
 using UnityEngine;
 using Xunit;
 
@@ -36,6 +38,26 @@ public static class GameHost
 	public static void Run(float seconds, float dt = 0.1f)
 	{
 		for (float t = 0; t < seconds; t += dt) Engine.Step(dt);
+	}
+
+	/// <summary>The store's rows of a table, read through an NCMB query.</summary>
+	public static List<NCMBObject> Rows(string table)
+	{
+		List<NCMBObject> rows = null;
+		new NCMBQuery<NCMBObject>(table) { Limit = 1000 }.FindAsync((l, e) => rows = l);
+		Run(0.1f);
+		return rows;
+	}
+
+	/// <summary>One battle window in place of the season's: from startTime (HHmm) for minutes.</summary>
+	public static NCMBObject SetBattleWindow(int startTime, int minutes)
+	{
+		foreach (NCMBObject row in Rows(GvGKassenTime.Table)) row.DeleteAsync();
+		NCMBObject window = new NCMBObject(GvGKassenTime.Table);
+		window[GvGKassenTime.Column.startTime] = startTime;
+		window[GvGKassenTime.Column.kassenMinutes] = minutes;
+		window.SaveAsync();
+		return window;
 	}
 
 	public static GameObject Find(string path) { return HostShell.Locate(path); }

@@ -20,7 +20,7 @@ public class KassenTests
 		GameHost.Start(enter: false);
 		log.Clear();
 		Debug.Output = s => log.Add(s);
-		Save("gvgKassenTime", null, "startTime", 0, "kassenMinutes", 24 * 60);
+		GameHost.SetBattleWindow(0, 24 * 60);
 		Save("gvgShiro", null, "gvgKuniId", 1, "gvgStageId", 10, "hp", 500, "atk", 0, "dfc", 0);
 		Save("gvgPlayer", null, "userId", "user0001aa", "userName", "真田源五郎", "gvgDaimyoId", 2, "gvgBusyoId", 14, "hp", 1200, "hpNow", 0,
 			"atk", 90, "dfc", 80, "spd", 80, "senpouLv", 1, "sakuLv", 1, "kunkou", 0, "kunkouAcm", 0, "lastLogin", DateTime.Now,

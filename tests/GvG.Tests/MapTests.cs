@@ -20,8 +20,7 @@ public class MapTests
 		log.Clear();
 		Debug.Output = log.Add;
 		GvGDataStore.getInstance().InsertGvGPlayer(PreviewLabs.PlayerPrefs.GetString("userId"), "藤吉郎", 14, daimyoId, 1340, 100, 90, 80, null);
-		new NCMB.NCMBQuery<NCMB.NCMBObject>(GvGKassenTime.Table).FindAsync((list, e) => list.ForEach(o => { o[GvGKassenTime.Column.kassenMinutes] = 0; o.SaveAsync(); }));
-		GameHost.Run(0.1f);
+		GameHost.SetBattleWindow(0, 0);
 		HostSetup.Enter();
 		GameHost.Run(4);
 		return GvGDataStore.getInstance().MyGvGPlayer;

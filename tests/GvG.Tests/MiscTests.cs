@@ -13,14 +13,6 @@ using PlayerPrefs = PreviewLabs.PlayerPrefs;
 public class MiscTests
 {
 	// the rows of an NCMB class, as the store holds them now
-	static List<NCMBObject> Rows(string table)
-	{
-		List<NCMBObject> rows = null;
-		new NCMBQuery<NCMBObject>(table) { Limit = 1000 }.FindAsync((l, e) => rows = l);
-		GameHost.Run(0.1f);
-		return rows;
-	}
-
 	[Fact]
 	public void VersionCheckOffersTheStoreToAnOlderAppAndSays406OutsideTheGvGPeriod()
 	{
@@ -40,7 +32,7 @@ public class MiscTests
 		}
 
 		GameHost.Start(enter: false);
-		foreach (NCMBObject o in Rows(GvGInfo.Table)) o.DeleteAsync();
+		foreach (NCMBObject o in GameHost.Rows(GvGInfo.Table)) o.DeleteAsync();
 		HostSetup.Enter();
 		GameHost.Run(0.5f);
 		Assert.Contains(Message.GetMessage(406), GameHost.Show("Canvas"));
@@ -91,11 +83,11 @@ public class MiscTests
 			GvGKuniMaster.Create();
 			GameHost.Click("GvGPlayerMaster", "GvGPlayerMaster.Create");
 			GameHost.Run(30);
-			List<NCMBObject> players = Rows(GvGPlayerMaster.Table);
+			List<NCMBObject> players = GameHost.Rows(GvGPlayerMaster.Table);
 			Assert.Equal(lords * 4, players.Count);
 			NCMBObject p = players.First(o => Convert.ToInt32(o["gvgBusyoId"]) == 2 && Convert.ToInt32(o["scenarioId"]) == 3);
 			Assert.Equal(busyo.getGvGHP(2), Convert.ToInt32(p["hp"]));
-			List<NCMBObject> kuni = Rows(GvGKuniMaster.Table);
+			List<NCMBObject> kuni = GameHost.Rows(GvGKuniMaster.Table);
 			Assert.Equal(new KuniInfo().getCount(), kuni.Count);
 			Assert.Equal(2, Convert.ToInt32(kuni.First(o => Convert.ToInt32(o["kuniId"]) == 3)["daimyoId0"]));
 		}

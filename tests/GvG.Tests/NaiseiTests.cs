@@ -12,15 +12,7 @@ public class NaiseiTests
 {
 	const string N = "Canvas/Panel/Naisei(Clone)";
 
-	static List<NCMBObject> Rows(string table)
-	{
-		List<NCMBObject> rows = null;
-		new NCMBQuery<NCMBObject>(table) { Limit = 1000 }.FindAsync((l, e) => rows = l);
-		GameHost.Run(0.1f);
-		return rows;
-	}
-
-	static int Kunkou() { return Convert.ToInt32(Rows(GvGPlayer.Table).First(r => "user0001aa".Equals(r["userId"]))["kunkou"]); }
+	static int Kunkou() { return Convert.ToInt32(GameHost.Rows(GvGPlayer.Table).First(r => "user0001aa".Equals(r["userId"]))["kunkou"]); }
 
 	static bool Said(int id) { return GameHost.Show("Canvas/Panel").Contains(Message.GetMessage(id)); }
 
@@ -30,13 +22,9 @@ public class NaiseiTests
 	{
 		GameHost.Start(enter: false);
 		DateTime now = DateTime.Now;
-		foreach (NCMBObject row in Rows(GvGKassenTime.Table)) row.DeleteAsync();
-		NCMBObject window = new NCMBObject(GvGKassenTime.Table);
-		window["startTime"] = battleNow ? now.Hour * 100 + now.Minute : (now.Hour + 3) % 24 * 100;
-		window["kassenMinutes"] = 60;
-		window.SaveAsync();
+		GameHost.SetBattleWindow(battleNow ? now.Hour * 100 + now.Minute : (now.Hour + 3) % 24 * 100, 60);
 		GvGDataStore.getInstance().InsertGvGPlayer("user0001aa", "藤吉郎", 13, 3, 1000, 80, 70, 60, null);
-		GvGDataStore.updateLocation(Rows(GvGPlayer.Table).First(r => "user0001aa".Equals(r["userId"])).ObjectId, location);
+		GvGDataStore.updateLocation(GameHost.Rows(GvGPlayer.Table).First(r => "user0001aa".Equals(r["userId"])).ObjectId, location);
 		if (before != null) before();
 		Hyourou.set(hyourou);
 		BusyoDama.set(busyoDama);
@@ -52,7 +40,7 @@ public class NaiseiTests
 	public void TheCastleScreenListsTheProvincesCastlesAndMakesTheDefaultOne()
 	{
 		OpenNaisei();
-		NCMBObject shiro = Assert.Single(Rows(GvGShiro.Table));
+		NCMBObject shiro = Assert.Single(GameHost.Rows(GvGShiro.Table));
 		Assert.Equal((6, 10, 500), (Convert.ToInt32(shiro["gvgKuniId"]), Convert.ToInt32(shiro["gvgStageId"]), Convert.ToInt32(shiro["hp"])));
 		Assert.Equal("海津城", GameHost.Text(N + "/ScrollView/Content/10/Name"));
 		Assert.Equal("海津城", GameHost.Text(N + "/Right/Exist/Name/Value"));
@@ -70,7 +58,7 @@ public class NaiseiTests
 		OpenNaisei(battleNow: true);
 		Assert.True(Said(399));
 		Assert.Null(GameHost.Find(N));
-		Assert.Empty(Rows(GvGShiro.Table));
+		Assert.Empty(GameHost.Rows(GvGShiro.Table));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -86,7 +74,7 @@ public class NaiseiTests
 		GameHost.Run(1);
 
 		Assert.Equal((0, 1000, 10), (Hyourou.get(), BusyoDama.get(), Kunkou()));
-		NCMBObject shiro = Rows(GvGShiro.Table).Single(r => Convert.ToInt32(r["gvgStageId"]) == 9);
+		NCMBObject shiro = GameHost.Rows(GvGShiro.Table).Single(r => Convert.ToInt32(r["gvgStageId"]) == 9);
 		Assert.Equal(100, Convert.ToInt32(shiro["hp"]));
 		Assert.True(Said(300));
 		Assert.Equal("残400", GameHost.Text(N + "/ScrollView/Content/9/Wip/Value"));
@@ -106,7 +94,7 @@ public class NaiseiTests
 		GameHost.Type(N + "/Right/New/InputField", "北砦");
 		GameHost.Click(N + "/Right/New/ConfirmNew");
 		Assert.True(Said(302));
-		Assert.Empty(Rows(GvGToride.Table));
+		Assert.Empty(GameHost.Rows(GvGToride.Table));
 
 		OpenNaisei(before: () => {
 			for (int stage = 1; stage <= 10; stage++) GvGDataStore.InsertShiroAsync(6, stage, 500, 0, 0, null);
@@ -130,7 +118,7 @@ public class NaiseiTests
 		GameHost.Run(1);
 
 		Assert.Equal((50, 5), (Hyourou.get(), Kunkou()));
-		NCMBObject toride = Assert.Single(Rows(GvGToride.Table));
+		NCMBObject toride = Assert.Single(GameHost.Rows(GvGToride.Table));
 		Assert.Equal(("北砦", 10, 1, 50), ((string)toride["gvgTorideName"], Convert.ToInt32(toride["gvgStageId"]), Convert.ToInt32(toride["gvgTorideId"]), Convert.ToInt32(toride["hp"])));
 		Assert.True(Said(299));
 		Assert.Equal("北砦", GameHost.Text(N + "/Right/Exist/Name/Value"));
@@ -159,7 +147,7 @@ public class NaiseiTests
 		GameHost.Click(exist + "Confirm");
 		GameHost.Run(0.5f);
 		Assert.Equal((60, 4), (Hyourou.get(), Kunkou()));
-		NCMBObject shiro = Assert.Single(Rows(GvGShiro.Table));
+		NCMBObject shiro = Assert.Single(GameHost.Rows(GvGShiro.Table));
 		Assert.Equal((520, 1, 1), (Convert.ToInt32(shiro["hp"]), Convert.ToInt32(shiro["atk"]), Convert.ToInt32(shiro["dfc"])));
 		Assert.True(Said(296));
 		Assert.Equal("570", GameHost.Text(N + "/ScrollView/Content/10/Hp"));
@@ -170,7 +158,7 @@ public class NaiseiTests
 		GameHost.Click(exist + "HpAdd/HpAdd");
 		GameHost.Click(exist + "Confirm");
 		GameHost.Run(0.5f);
-		NCMBObject toride = Assert.Single(Rows(GvGToride.Table));
+		NCMBObject toride = Assert.Single(GameHost.Rows(GvGToride.Table));
 		Assert.Equal((60, 1000), (Convert.ToInt32(toride["hp"]), Convert.ToInt32(toride["atk"])));
 		Assert.Equal((50, 5), (Hyourou.get(), Kunkou()));
 		Assert.Empty(Engine.Errors);
@@ -194,7 +182,7 @@ public class NaiseiTests
 		GameHost.Run(0.5f);
 
 		Assert.Equal((500, 10 + 40), (BusyoDama.get(), Kunkou()));
-		Assert.Equal(500, Convert.ToInt32(Rows(GvGShiro.Table).Single(r => Convert.ToInt32(r["gvgStageId"]) == 9)["hp"]));
+		Assert.Equal(500, Convert.ToInt32(GameHost.Rows(GvGShiro.Table).Single(r => Convert.ToInt32(r["gvgStageId"]) == 9)["hp"]));
 		Assert.True(Said(296));
 		Assert.Null(GameHost.Find(N + "/ScrollView/Content/9/Wip"));
 		Assert.Equal("500", GameHost.Text(N + "/ScrollView/Content/9/Hp"));
