@@ -28,15 +28,7 @@ public static class HostShell
 				return head.transform.Find(string.Join("/", p, n, p.Length - n)).gameObject;
 			}
 		}
-		string[] parts = path.Trim('/').Split('/');
-		foreach (GameObject o in Engine.AllSceneObjects()) {
-			if (o.name != parts[parts.Length - 1]) continue;
-			Transform t = o.transform;
-			bool ok = true;
-			for (int i = parts.Length - 2; i >= 0 && ok; i--) { t = t.parent; ok = t != null && t.name == parts[i]; }
-			if (ok) return o;
-		}
-		return null;
+		return Engine.Find(path.TrimEnd('/'), true);
 	}
 
 	// the objects of a path that are missing, under the part that exists

@@ -193,12 +193,13 @@ namespace UnityEngine
 			foreach (Transform c in t.children.ToArray()) Collect(c, list);
 		}
 
-		internal static GameObject Find(string name)
+		/// <summary>GameObject.Find by name or path; stand-in only: includeInactive finds inactive objects too.</summary>
+		public static GameObject Find(string name, bool includeInactive = false)
 		{
 			bool rooted = name.StartsWith("/");
 			string[] parts = name.TrimStart('/').Split('/');
 			foreach (GameObject g in AllSceneObjects()) {
-				if (g.name != parts[parts.Length - 1] || !g.activeInHierarchy) continue;
+				if (g.name != parts[parts.Length - 1] || (!includeInactive && !g.activeInHierarchy)) continue;
 				Transform t = g.transform;
 				bool ok = true;
 				for (int i = parts.Length - 2; i >= 0 && ok; i--) {
