@@ -16,7 +16,12 @@ public static class HostSetup
 		Application.version = Environment.GetEnvironmentVariable("GVG_APP_VERSION") ?? (string)settings["version"];
 		Application.identifier = (string)settings["identifier"];
 		GvGMenu.NtpHost = (string)settings["ntpHost"];
-		Ntp.NtpServer.Start();
+		// port 123 needs root or CAP_NET_BIND_SERVICE: without it the game runs on, SyncDate gets no answer
+		try {
+			Ntp.NtpServer.Start();
+		} catch (System.Net.Sockets.SocketException e) {
+			Debug.Log("NTP stand-in not running: " + e.Message);
+		}
 		profilePath = profilePath ?? Path.Combine(dir, "profile.json");
 		if (Environment.GetEnvironmentVariable("GVG_PREFS") == null) {
 			PlayerPrefs.Path = Path.GetFileNameWithoutExtension(profilePath) + ".prefs";
@@ -37,9 +42,13 @@ public static class HostSetup
 	{
 		JsonObject profile = JsonNode.Parse(File.ReadAllText(profilePath)).AsObject();
 		foreach (var pair in profile) {
-			if (PlayerPrefs.HasKey(pair.Key)) continue;
-			if (pair.Value.GetValueKind() == System.Text.Json.JsonValueKind.Number) PlayerPrefs.SetInt(pair.Key, (int)pair.Value);
-			else PlayerPrefs.SetString(pair.Key, (string)pair.Value);
+			bool number = pair.Value.GetValueKind() == System.Text.Json.JsonValueKind.Number;
+			if (!PlayerPrefs.HasKey(pair.Key)) {
+				if (number) PlayerPrefs.SetInt(pair.Key, (int)pair.Value);
+				else PlayerPrefs.SetString(pair.Key, (string)pair.Value);
+			}
+			// Unity's own prefs hold the same numbers (GvGSubMenu reads langId there)
+			if (number) UnityEngine.PlayerPrefs.SetInt(pair.Key, PlayerPrefs.GetInt(pair.Key));
 		}
 		PlayerPrefs.Flush();
 	}

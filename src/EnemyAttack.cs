@@ -3,12 +3,4 @@
 /// </summary>
 public class EnemyAttack : UnitAttack
 {
-	public EnemyAttack() {
-		coolTime = 1.0f;
-		DisTarget = 3.0f;
-	}
-
-	protected override void hit(UnitHP target) {
-		target.damage(attack, gameObject);
-	}
 }

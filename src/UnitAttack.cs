@@ -6,8 +6,8 @@ using UnityEngine;
 public abstract class UnitAttack : Photon.MonoBehaviour
 {
 	public float attack;	//攻撃力
-	public float coolTime;	//攻撃間隔
-	public float DisTarget;	//攻撃が届く距離
+	public float coolTime = 1.0f;	//攻撃間隔
+	public float DisTarget = 3.0f;	//攻撃が届く距離
 	private float fireCoolTime;
 	private GvGTimer gvgTimer;
 
@@ -30,6 +30,8 @@ public abstract class UnitAttack : Photon.MonoBehaviour
 		}
 	}
 
-	// 狙った敵への攻撃
-	protected abstract void hit(UnitHP target);
+	// 狙った敵への攻撃 (近接: すぐダメージを与える)
+	protected virtual void hit(UnitHP target) {
+		target.damage(attack, gameObject);
+	}
 }

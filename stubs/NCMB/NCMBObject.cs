@@ -30,7 +30,6 @@ namespace NCMB
 
 		public string ObjectId { get; set; }
 		public DateTime? CreateDate { get; set; }
-		public DateTime? UpdateDate { get; set; }
 
 		public object this[string key] {
 			get { return fields[key]; }
@@ -83,7 +82,6 @@ namespace NCMB
 					row[pair.Key] = (value is double d) ? (object)(d + pair.Value) : Convert.ToInt64(value ?? 0L) + pair.Value;
 					fields[pair.Key] = row[pair.Key];
 				}
-				row[NCMBStore.UpdateDateKey] = now;
 				Fill(row);
 				dirty.Clear();
 				increments.Clear();
@@ -110,7 +108,6 @@ namespace NCMB
 		{
 			ObjectId = (string)row[NCMBStore.ObjectIdKey];
 			CreateDate = (DateTime)row[NCMBStore.CreateDateKey];
-			UpdateDate = (DateTime)row[NCMBStore.UpdateDateKey];
 		}
 	}
 }

@@ -17,13 +17,12 @@ namespace NCMB
 	/// 代替だけの API. 全クラスの行を JSON ファイル (Path) に置き, 操作のたびにロックして読み直し・書き戻す
 	/// (同じファイルを複数プロセスで共有できる). ファイルがなければ NCMB/seed.json (アセンブリの横) から始める.
 	/// 形式: { "クラス名": [ { "列": 値, ... }, ... ], ... }. 日付は {"__type":"Date","iso":"2026-12-01T00:00:00.000Z"}.
-	/// 保存ファイルの行は "objectId", "createDate", "updateDate" も持つ (seed の行にはなくてよい).
+	/// 保存ファイルの行は "objectId", "createDate" も持つ (seed の行にはなくてよい).
 	/// </summary>
 	public static class NCMBStore
 	{
 		internal const string ObjectIdKey = "objectId";
 		internal const string CreateDateKey = "createDate";
-		internal const string UpdateDateKey = "updateDate";
 		private const string DateFormat = "yyyy-MM-dd'T'HH:mm:ss.fff'Z'";
 
 		private static readonly object sync = new object();
@@ -122,7 +121,7 @@ namespace NCMB
 
 		internal static bool IsSystemKey(string key)
 		{
-			return key == ObjectIdKey || key == CreateDateKey || key == UpdateDateKey;
+			return key == ObjectIdKey || key == CreateDateKey;
 		}
 
 		// 保存できる形へ: 整数 -> long, 小数 -> double, 日付 (ミリ秒まで), 配列 -> List, 連想配列 -> Dictionary
@@ -220,9 +219,6 @@ namespace NCMB
 						}
 						if (!row.ContainsKey(CreateDateKey)) {
 							row[CreateDateKey] = now;
-						}
-						if (!row.ContainsKey(UpdateDateKey)) {
-							row[UpdateDateKey] = now;
 						}
 						rows.Add(row);
 					}

@@ -1,7 +1,4 @@
-// Plain stand-in for Photon PUN / Photon Chat (ExitGames.Client.Photon: Hashtable, ConnectionProtocol, DebugLevel),
-// written from the game's calls.
-using System.Collections.Generic;
-
+// Plain stand-in for Photon's DebugLevel (ExitGames.Client.Photon).
 namespace ExitGames.Client.Photon
 {
 	public enum DebugLevel

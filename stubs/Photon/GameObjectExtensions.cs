@@ -1,8 +1,4 @@
-// Plain stand-in for Photon PUN classic 1.x (PhotonView, PhotonTargets, PunRPC, PhotonMessageInfo,
-// GameObjectExtensions), written from the game's calls.
-using System;
-using System.Linq;
-using System.Reflection;
+// Plain stand-in for Photon PUN classic 1.x's GameObjectExtensions (GetPhotonView).
 using UnityEngine;
 
 public static class GameObjectExtensions

@@ -1,5 +1,4 @@
-// Plain stand-in for Photon PUN / Photon Chat (ExitGames.Client.Photon: Hashtable, ConnectionProtocol, DebugLevel),
-// written from the game's calls.
+// Plain stand-in for Photon's Hashtable (ExitGames.Client.Photon).
 using System.Collections.Generic;
 
 namespace ExitGames.Client.Photon

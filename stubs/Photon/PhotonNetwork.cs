@@ -10,8 +10,7 @@ using Object = UnityEngine.Object;
 
 public static class PhotonNetwork
 {
-	// チャットの AppID は設定 (環境変数 GVG_CHAT_APPID) から
-	public static ServerSettings PhotonServerSettings = new ServerSettings { ChatAppID = Environment.GetEnvironmentVariable("GVG_CHAT_APPID") ?? "gvg-chat" };
+	public static ServerSettings PhotonServerSettings = new ServerSettings();
 
 	private static bool connected, busy;
 	private static int lastUsedViewSubId, lastUsedViewSubIdStatic;

@@ -1,5 +1,4 @@
-// Plain stand-in for Photon PUN classic 1.x (PhotonPlayer), written from the game's calls.
-
+// Plain stand-in for Photon PUN classic 1.x's PhotonPlayer, written from the game's calls.
 public class PhotonPlayer
 {
 	internal PhotonPlayer() { }

@@ -1,10 +1,8 @@
 // Plain stand-in for the Photon PUN classic 1.x game server, written from the game's calls: the rooms live in this
-// process. This program's client is PhotonNetwork.player; a test may join other players to a room here.
+// process. This program's client is PhotonNetwork.player.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("GvG.Tests")]
 
 internal static class PhotonServer
 {

@@ -1,6 +1,4 @@
-// Plain stand-in for Photon PUN classic 1.x (PhotonView, PhotonTargets, PunRPC, PhotonMessageInfo,
-// GameObjectExtensions), written from the game's calls.
-using System;
+// Plain stand-in for Photon PUN classic 1.x's PhotonView: viewID, ownership and RPC to the [PunRPC] methods.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Plain stand-in for Photon PUN classic 1.x (Photon.MonoBehaviour, Photon.PunBehaviour), written from the game's calls.
-
+// Plain stand-in for Photon PUN classic 1.x's Photon.PunBehaviour.
 namespace Photon
 {
 	public class PunBehaviour : MonoBehaviour

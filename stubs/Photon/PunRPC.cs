@@ -1,9 +1,5 @@
-// Plain stand-in for Photon PUN classic 1.x (PhotonView, PhotonTargets, PunRPC, PhotonMessageInfo,
-// GameObjectExtensions), written from the game's calls.
+// Plain stand-in for Photon PUN classic 1.x's PunRPC attribute.
 using System;
-using System.Linq;
-using System.Reflection;
-using UnityEngine;
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute

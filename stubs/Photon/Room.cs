@@ -1,5 +1,4 @@
-// Plain stand-in for Photon PUN classic 1.x (RoomInfo, Room, RoomOptions, TypedLobby, ServerSettings,
-// DisconnectCause), written from the game's calls.
+// Plain stand-in for Photon PUN classic 1.x's Room: the room this client is in.
 using System.Collections.Generic;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 

@@ -1,8 +1,4 @@
-// Plain stand-in for Photon PUN classic 1.x (RoomInfo, Room, RoomOptions, TypedLobby, ServerSettings,
-// DisconnectCause), written from the game's calls.
-using System.Collections.Generic;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
-
+// Plain stand-in for Photon PUN classic 1.x's ServerSettings (the chat AppID).
 public class ServerSettings
 {
 	public string ChatAppID;

@@ -10,7 +10,7 @@ namespace PreviewLabs
 	/// <summary>
 	/// 型付きの値をメモリに持ち, Flush でファイルに書く. 最初の呼び出しで読む.
 	/// ファイル: 1 行 1 キー "型\tキー\t値" (型は int, long, float, bool, string. \ \t \n \r はエスケープ).
-	/// 代替だけの API: Path (既定: 環境変数 GVG_PREFS, なければ作業フォルダの playerprefs.txt. 設定すると読み直す), DeleteAll.
+	/// 代替だけの API: Path (既定: 環境変数 GVG_PREFS, なければ作業フォルダの playerprefs.txt. 設定すると読み直す).
 	/// </summary>
 	public static class PlayerPrefs
 	{
@@ -44,7 +44,6 @@ namespace PreviewLabs
 
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { Prefs.Remove(key); }
-		public static void DeleteAll() { Prefs.Clear(); }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return HasKey(key) ? Convert.ToInt32(Prefs[key]) : defaultValue; }

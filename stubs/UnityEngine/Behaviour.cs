@@ -1,8 +1,4 @@
-// Stand-in for the Unity engine (GameObject): object tree, components, active state, tags, layers, placeholders.
-using System;
-using System.Collections.Generic;
-using System.Linq;
-
+// Stand-in for the Unity engine's Behaviour: a component that can be enabled.
 namespace UnityEngine
 {
 	public partial class Behaviour : Component

@@ -1,8 +1,4 @@
-// Stand-in for the Unity engine (GameObject): object tree, components, active state, tags, layers, placeholders.
-using System;
-using System.Collections.Generic;
-using System.Linq;
-
+// Stand-in for the Unity engine's Component: attached to a GameObject of the object tree.
 namespace UnityEngine
 {
 	public partial class Component : Object

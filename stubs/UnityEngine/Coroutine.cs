@@ -1,7 +1,5 @@
-// Stand-in for the Unity engine (MonoBehaviour, coroutines, yield instructions).
-using System;
+// Stand-in for the Unity engine's Coroutine: its stack of iterators, resumed by the frame loop (Engine).
 using System.Collections;
-using System.Reflection;
 
 namespace UnityEngine
 {

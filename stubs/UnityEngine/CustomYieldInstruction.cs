@@ -1,7 +1,5 @@
-// Stand-in for the Unity engine (MonoBehaviour, coroutines, yield instructions).
-using System;
+// Stand-in for the Unity engine's CustomYieldInstruction (a coroutine waits while keepWaiting).
 using System.Collections;
-using System.Reflection;
 
 namespace UnityEngine
 {

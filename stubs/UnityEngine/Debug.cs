@@ -1,7 +1,5 @@
-// Stand-in for the Unity engine: Time, Debug, Application, Camera, renderers, audio, physics (all plain: values kept,
-// nothing drawn, played or simulated).
+// Stand-in for the Unity engine's Debug: log lines go to the console.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

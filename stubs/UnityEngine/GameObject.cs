@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (GameObject): object tree, components, active state, tags, layers, placeholders.
+// Stand-in for the Unity engine's GameObject: object tree, components, active state, tags, layers, placeholders.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,4 @@
-// Stand-in for the Unity engine: Time, Debug, Application, Camera, renderers, audio, physics (all plain: values kept,
-// nothing drawn, played or simulated).
-using System;
+// Stand-in for the Unity engine's LayerMask: layer names to numbers.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's value types: Vector2, Vector3, Quaternion, Color, Mathf, Random.
+// Stand-in for the Unity engine's Mathf.
 using System;
 
 namespace UnityEngine

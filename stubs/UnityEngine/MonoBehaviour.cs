@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine (MonoBehaviour, coroutines, yield instructions).
-using System;
+// Stand-in for the Unity engine's MonoBehaviour: coroutines and Invoke, run by the frame loop (Engine).
 using System.Collections;
 using System.Reflection;
 

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Object): a plain object tree, no renderer. Written from the game's calls.
-using System;
+// Stand-in for the Unity engine's UnityEngine.Object: Instantiate, Destroy (at the end of the frame), FindObjectOfType.
 using System.Collections.Generic;
 
 namespace UnityEngine

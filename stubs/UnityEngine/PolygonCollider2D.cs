@@ -1,8 +1,4 @@
-// Stand-in for the Unity engine: Time, Debug, Application, Camera, renderers, audio, physics (all plain: values kept,
-// nothing drawn, played or simulated).
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine's PolygonCollider2D: values kept, no physics.
 namespace UnityEngine
 {
 	public partial class PolygonCollider2D : Collider2D { }

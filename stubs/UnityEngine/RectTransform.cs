@@ -1,7 +1,4 @@
-// Stand-in for the Unity engine (Transform, RectTransform): hierarchy and plain positions (no rotation maths).
-using System.Collections;
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine's RectTransform: plain sizes and positions.
 namespace UnityEngine
 {
 	public partial class RectTransform : Transform

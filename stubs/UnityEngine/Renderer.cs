@@ -1,8 +1,4 @@
-// Stand-in for the Unity engine: Time, Debug, Application, Camera, renderers, audio, physics (all plain: values kept,
-// nothing drawn, played or simulated).
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine's Renderer: values kept, nothing drawn.
 namespace UnityEngine
 {
 	public partial class Renderer : Component

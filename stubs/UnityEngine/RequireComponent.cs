@@ -1,6 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.Object): a plain object tree, no renderer. Written from the game's calls.
+// Stand-in for the Unity engine's RequireComponent attribute.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

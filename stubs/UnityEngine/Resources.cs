@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
-using System.Text.Json.Nodes;
 
 namespace UnityEngine
 {
@@ -13,8 +11,8 @@ namespace UnityEngine
 	{
 		private static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-		/// <summary>Stand-in only: folder of the data assets (default: Resources beside the program).</summary>
-		public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
+		// folder of the data assets: Resources beside the program
+		private static readonly string root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		internal static void clearCache() { cache.Clear(); }
 
@@ -34,7 +32,7 @@ namespace UnityEngine
 		private static Object make(string path, Type type)
 		{
 			string last = path.Substring(path.LastIndexOf('/') + 1);
-			string file = Path.Combine(Root, path + ".json");
+			string file = Path.Combine(root, path + ".json");
 			if (File.Exists(file)) {
 				Type t = type != null && typeof(ScriptableObject).IsAssignableFrom(type) ? type : Engine.FindType("Entity_" + last);
 				if (t != null) {

@@ -1,8 +1,4 @@
-// Stand-in for the Unity engine: Time, Debug, Application, Camera, renderers, audio, physics (all plain: values kept,
-// nothing drawn, played or simulated).
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine's Rigidbody2D: values kept, nothing simulated.
 namespace UnityEngine
 {
 	public partial class Rigidbody2D : Component

@@ -1,8 +1,4 @@
-// Stand-in for the Unity engine: Time, Debug, Application, Camera, renderers, audio, physics (all plain: values kept,
-// nothing drawn, played or simulated).
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine's RigidbodyConstraints2D.
 namespace UnityEngine
 {
 	public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezeAll = 7 }

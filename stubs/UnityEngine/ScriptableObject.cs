@@ -1,7 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Object): a plain object tree, no renderer. Written from the game's calls.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine's ScriptableObject: data assets that Resources.Load reads from JSON.
 namespace UnityEngine
 {
 	public partial class ScriptableObject : Object { }

@@ -1,7 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Object): a plain object tree, no renderer. Written from the game's calls.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine's Sprite: a blank one, nothing drawn.
 namespace UnityEngine
 {
 	public partial class Sprite : Object { }

@@ -1,8 +1,4 @@
-// Stand-in for the Unity engine: Time, Debug, Application, Camera, renderers, audio, physics (all plain: values kept,
-// nothing drawn, played or simulated).
-using System;
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine's Time: advanced by the frame loop (Engine).
 namespace UnityEngine
 {
 	public static partial class Time

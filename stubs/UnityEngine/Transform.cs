@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (Transform, RectTransform): hierarchy and plain positions (no rotation maths).
+// Stand-in for the Unity engine's Transform: hierarchy and plain positions (no rotation maths).
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,6 +1,4 @@
-// Stand-in for the Unity engine's value types: Vector2, Vector3, Quaternion, Color, Mathf, Random.
-using System;
-
+// Stand-in for the Unity engine's Vector2 value type.
 namespace UnityEngine
 {
 	public partial struct Vector2

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's value types: Vector2, Vector3, Quaternion, Color, Mathf, Random.
+// Stand-in for the Unity engine's Vector3 value type.
 using System;
 
 namespace UnityEngine

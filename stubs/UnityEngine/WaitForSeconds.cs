@@ -1,8 +1,4 @@
-// Stand-in for the Unity engine (MonoBehaviour, coroutines, yield instructions).
-using System;
-using System.Collections;
-using System.Reflection;
-
+// Stand-in for the Unity engine's WaitForSeconds (a coroutine resumes after that much game time).
 namespace UnityEngine
 {
 	public sealed partial class WaitForSeconds : YieldInstruction

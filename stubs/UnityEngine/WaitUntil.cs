@@ -1,7 +1,5 @@
-// Stand-in for the Unity engine (MonoBehaviour, coroutines, yield instructions).
+// Stand-in for the Unity engine's WaitUntil (a coroutine resumes when the condition holds).
 using System;
-using System.Collections;
-using System.Reflection;
 
 namespace UnityEngine
 {

@@ -1,7 +1,5 @@
-// Stand-in for the Unity engine (MonoBehaviour, coroutines, yield instructions).
+// Stand-in for the Unity engine's WaitWhile (a coroutine resumes when the condition fails).
 using System;
-using System.Collections;
-using System.Reflection;
 
 namespace UnityEngine
 {

@@ -1,9 +1,7 @@
 // Covert actions (謀略): scouting, counter-scouting, recruiting and its answer, expulsion and its vote, history tabs.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using NCMB;
 using UnityEngine;
 using Xunit;
 
@@ -20,40 +18,9 @@ public class BouryakuTests
 		// 合戦時間の外で (合戦中は追放・調略の通知が出ない)
 		GameHost.SetBattleWindow((DateTime.Now.Hour + 2) % 24 * 100, 60);
 		HostSetup.Enter();
-		Join(0);
-		Play("profile2", p2Slot);
-	}
-
-	/// <summary>First entry: first busyo, the daimyo slot given.</summary>
-	static void Join(int daimyoSlot)
-	{
-		const string B = P + "FirstGvGBoard(Clone)";
-		GameHost.Run(2);
-		GameHost.Click(B + "/Busyo", "GvGStart.OnClick");
-		GameHost.Run(0.5f);
-		GameHost.Click(P + "FirstGvGBoardBusyoSelect(Clone)/ScrollView/Content/BusyoSlot[1]", "GvGStart.OnClick");
-		GameHost.Click(P + "FirstGvGBoardBusyoSelect(Clone)/BusyoSelect", "GvGStart.OnClick");
-		GameHost.Click(B + "/Daimyo", "GvGStart.OnClick");
-		GameHost.Run(0.5f);
-		GameHost.Click(P + "FirstGvGBoardDaimyoSelect(Clone)/ScrollView/Content/DaimyoSlot[" + daimyoSlot + "]", "GvGStart.OnClick");
-		GameHost.Click(P + "FirstGvGBoardDaimyoSelect(Clone)/DaimyoSelect", "GvGStart.OnClick");
-		GameHost.Run(0.5f);
-		GameHost.Click(B + "/Start", "GvGStart.OnClick");
-		GameHost.Run(1);
-		GameHost.Click(P + "FirstGvGBoardConfirm(Clone)/ConfirmYes", "GvGStart.OnClick");
-		GameHost.Run(4);
-	}
-
-	/// <summary>The other player takes the device: his prefs, GvG entered again (first entry when joinSlot given).</summary>
-	static void Play(string profile, int joinSlot = -1)
-	{
-		UnityEngine.Object.Destroy(GvGDataStore.getInstance().gameObject);
-		GameHost.Run(0.1f);
-		GameHost.UsePrefs(profile);
-		HostSetup.LoadProfile(Path.Combine(AppContext.BaseDirectory, profile + ".json"));
-		HostSetup.Enter();
-		if (joinSlot >= 0) Join(joinSlot);
-		else GameHost.Run(3);
+		GameHost.Join(0);
+		GameHost.Play("profile2");
+		GameHost.Join(p2Slot);
 	}
 
 	static GvGPlayer Me { get { return GvGDataStore.getInstance().MyGvGPlayer; } }
@@ -77,21 +44,7 @@ public class BouryakuTests
 	/// <summary>A notice (chat row) to a clan.</summary>
 	static bool Notice(int daimyoId, int messageId, params object[] args)
 	{
-		List<NCMBObject> rows = null;
-		NCMBQuery<NCMBObject> q = new NCMBQuery<NCMBObject>("gvgChat");
-		q.WhereEqualTo("gvgDaimyoId", daimyoId);
-		q.WhereEqualTo("message", string.Format(Message.GetMessage(messageId), args));
-		q.FindAsync((list, e) => rows = list);
-		GameHost.Run(0.2f);
-		return rows.Count > 0;
-	}
-
-	static int Count(string table)
-	{
-		int n = -1;
-		new NCMBQuery<NCMBObject>(table).FindAsync((list, e) => n = list.Count);
-		GameHost.Run(0.2f);
-		return n;
+		return GameHost.Notice(daimyoId, string.Format(Message.GetMessage(messageId), args));
 	}
 
 	/// <summary>The next success roll (Random.value) gives v.</summary>
@@ -189,14 +142,14 @@ public class BouryakuTests
 	public void CounterScoutingRemovesAScoutRowByChance()
 	{
 		TwoClans();
-		Play("profile");
+		GameHost.Play("profile");
 		// 藤吉郎が源五郎の国を調べる
 		int kuniId = Player("user0002bb").Location;
 		OpenBouryaku(kuniId);
 		Click("Bouryaku(Clone)/ScrollView/Content/Cyouhou");
 		Roll(0);
 		Click("CyouhouConfirm(Clone)/CyouhouConfirm");
-		Play("profile2");
+		GameHost.Play("profile2");
 		OpenBouryaku(kuniId);
 		Action<double> boucyou = roll => {
 			Click("Bouryaku(Clone)/ScrollView/Content/Boucyou");
@@ -223,7 +176,7 @@ public class BouryakuTests
 	static void Offer(int steps)
 	{
 		GvGDataStore.addKunkou(Me.ObjectId, 150);
-		Play("profile");
+		GameHost.Play("profile");
 		OpenBouryaku(Player("user0002bb").Location);
 		Click("Bouryaku(Clone)/ScrollView/Content/Betray");
 		GameHost.Find(P + "CyouryakuConfirm(Clone)/Slider").GetComponent<UnityEngine.UI.Slider>().value = steps;
@@ -260,7 +213,7 @@ public class BouryakuTests
 	public void TooFewKunkouLeavesNoOneToRecruit()
 	{
 		TwoClans();
-		Play("profile");
+		GameHost.Play("profile");
 		OpenBouryaku(Player("user0002bb").Location);
 		Click("Bouryaku(Clone)/ScrollView/Content/Betray");
 		Assert.True(Shown(321));
@@ -271,7 +224,7 @@ public class BouryakuTests
 	static void Answer(string button)
 	{
 		Offer(1);
-		Play("profile2");
+		GameHost.Play("profile2");
 		GameHost.Click(P + "RoomView/Content/chouryaku_to", "GvGChouryakuButton.OnClick");
 		GameHost.Run(0.5f);
 		GameHost.Click(P + "BetrayConfirmBoard(Clone)/" + button, "MessageDialog.OnClick");
@@ -283,13 +236,9 @@ public class BouryakuTests
 	{
 		TwoClans();
 		// 339 は gvgMain を読み直す前に出る
-		List<string> log = new List<string>();
-		Action<string> output = Debug.Output;
-		Debug.Output = s => { log.Add(s); output(s); };
 		Answer("YesButton");
 		GameHost.Run(4);
-		Debug.Output = output;
-		Assert.Contains(string.Format(Message.GetMessage(339), "織田"), log);
+		Assert.Contains(string.Format(Message.GetMessage(339), "織田"), GameHost.Log);
 		// gvgMain を読み直して織田家の者として
 		Assert.Equal(1, Me.GvGDaimyoId);
 		Assert.Equal(1, Me.Betray);
@@ -317,7 +266,7 @@ public class BouryakuTests
 	{
 		TwoClans(3);
 		GvGDataStore.addKunkou(Me.ObjectId, 150);
-		Play("profile");
+		GameHost.Play("profile");
 		OpenBouryaku(Player("user0002bb").Location);
 		Click("Bouryaku(Clone)/ScrollView/Content/Tsuihou");
 		Click("TsuihouConfirm(Clone)/TsuihouConfirm");
@@ -362,12 +311,12 @@ public class BouryakuTests
 		Assert.True(Shown(345));
 		Assert.Null(GameHost.Find(P + "RoomView/Content/tsuihou"));
 		// 源五郎の 150 で決まる (可決なら浪人に)
-		Play("profile2");
+		GameHost.Play("profile2");
 		Vote(button);
 		Assert.True(Shown(result, "源五郎"));
 		Assert.Equal(daimyoId, Player("user0002bb").GvGDaimyoId);
 		Assert.Empty(Rows());
-		Assert.Equal(0, Count("gvgVote"));
+		Assert.Empty(GameHost.Rows("gvgVote"));
 		Assert.True(Notice(1, result, "源五郎"));
 		Assert.Empty(Engine.Errors);
 	}
@@ -377,7 +326,7 @@ public class BouryakuTests
 	{
 		TwoClans();
 		GvGDataStore.addKunkou(Me.ObjectId, 150);
-		Play("profile");
+		GameHost.Play("profile");
 		GameHost.Click(P + "SubButtonViewLeft/Bouryaku");
 		GameHost.Run(1);
 		Click("Bouryaku(Clone)/UpperView/CyouryakuTab");

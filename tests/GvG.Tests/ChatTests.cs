@@ -1,4 +1,4 @@
-// The chat jobs (C1-C7): the clan log, clan chat, private, espionage and negotiation chat, notices, unread badges.
+// The chat jobs: the clan log, clan chat, private, espionage and negotiation chat, notices, unread badges.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,11 +18,7 @@ public class ChatTests
 		GameHost.Start();
 		GameHost.Run(2);
 		before?.Invoke();
-		EntryTests.PickBusyoAndDaimyo();
-		GameHost.Click("Canvas/Panel/FirstGvGBoard(Clone)/Start", "GvGStart.OnClick");
-		GameHost.Run(1);
-		GameHost.Click("Canvas/Panel/FirstGvGBoardConfirm(Clone)/ConfirmYes", "GvGStart.OnClick");
-		GameHost.Run(4);
+		GameHost.Join();
 	}
 
 	static void Say(string text)
@@ -62,16 +58,12 @@ public class ChatTests
 	public void TheClanLogLoadsAndANewMemberIsAnnouncedOnce()
 	{
 		// 窓が閉じている間の ChangeChat はスクロールしない (止まった窓でコルーチンを始めない)
-		List<string> errors = new List<string>();
-		Action<string> output = Debug.Output;
-		Debug.Output = s => { if (s.StartsWith("[Error]")) errors.Add(s); };
 		Join(() => GvGDataStore.insertChatAsync("3", "cpu03001", "山県昌景", 0, 3, "甲斐を守れ", DateTime.Now));
 		string notice = "藤吉郎が武田家に加わりました。";
 		Assert.Equal(new[] { "甲斐を守れ", notice }, Shown());
 		Assert.Equal(notice, Rows("3")[0].Message);
 		Assert.False(PreviewLabs.PlayerPrefs.HasKey(GvGConsts.Key.newEntryUserGvG));
-		Debug.Output = output;
-		Assert.Empty(errors);
+		Assert.DoesNotContain(GameHost.Log, l => l.StartsWith("[Error]"));
 		Assert.Empty(Engine.Errors);
 	}
 

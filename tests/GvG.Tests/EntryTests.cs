@@ -1,6 +1,4 @@
 // The start (host/): enter GvG, first entry, the map, hyourou.
-using System.Linq;
-using NCMB;
 using UnityEngine;
 using Xunit;
 
@@ -9,31 +7,13 @@ public class EntryTests
 {
 	const string Board = "Canvas/Panel/FirstGvGBoard(Clone)";
 
-	internal static void PickBusyoAndDaimyo()
-	{
-		GameHost.Click(Board + "/Busyo", "GvGStart.OnClick");
-		GameHost.Run(0.5f);
-		GameHost.Click("Canvas/Panel/FirstGvGBoardBusyoSelect(Clone)/ScrollView/Content/BusyoSlot[1]", "GvGStart.OnClick");
-		GameHost.Click("Canvas/Panel/FirstGvGBoardBusyoSelect(Clone)/BusyoSelect", "GvGStart.OnClick");
-		GameHost.Click(Board + "/Daimyo", "GvGStart.OnClick");
-		GameHost.Run(0.5f);
-		GameHost.Click("Canvas/Panel/FirstGvGBoardDaimyoSelect(Clone)/ScrollView/Content/DaimyoSlot[2]", "GvGStart.OnClick");
-		GameHost.Click("Canvas/Panel/FirstGvGBoardDaimyoSelect(Clone)/DaimyoSelect", "GvGStart.OnClick");
-		GameHost.Run(0.5f);
-	}
-
 	[Fact]
 	public void FirstEntryStoresThePlayerAndOpensTheMap()
 	{
 		GameHost.Start();
 		GameHost.Run(2);
 		Assert.Equal("藤吉郎", GameHost.Find(Board + "/InputField").GetComponent<UnityEngine.UI.InputField>().text);
-		PickBusyoAndDaimyo();
-		GameHost.Type(Board + "/InputField", "真田源五郎");
-		GameHost.Click(Board + "/Start", "GvGStart.OnClick");
-		GameHost.Run(1);
-		GameHost.Click("Canvas/Panel/FirstGvGBoardConfirm(Clone)/ConfirmYes", "GvGStart.OnClick");
-		GameHost.Run(4);
+		GameHost.Join(2, "真田源五郎");
 
 		GvGPlayer me = GvGDataStore.getInstance().MyGvGPlayer;
 		Assert.Equal("真田源五郎", me.UserName);

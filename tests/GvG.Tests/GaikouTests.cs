@@ -1,8 +1,7 @@
-// 外交 (JOBS-MENUS J8-J14, JOBS-MAIN J5): 交渉, 同盟, 同盟への投票, 同盟破棄とその投票, 外交ボードのタブ.
+// 外交: 交渉, 同盟, 同盟への投票, 同盟破棄とその投票, 外交ボードのタブ.
 // 自分 user0001aa は武田家 (3, 甲斐 5・信濃 6), 相手 user0002bb は徳川家 (2, 三河 3・遠江 4).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using NCMB;
 using UnityEngine;
@@ -22,7 +21,7 @@ public class GaikouTests
 		Member("user0002bb", "松平太郎", 2, 10);
 		Member("user0003cc", "望月六郎", 3, 20);
 		GameHost.SetBattleWindow((DateTime.Now.Hour + 3) % 24 * 100, 60);
-		Enter("profile");
+		GameHost.Play("profile");
 	}
 
 	static void Member(string userId, string name, int daimyoId, int kunkouAcm)
@@ -30,17 +29,6 @@ public class GaikouTests
 		GvGDataStore.getInstance().InsertGvGPlayer(userId, name, 14, daimyoId, 1000, 80, 70, 60, null);
 		GameHost.Run(0.2f);
 		Set(GvGPlayer.Table, "userId", userId, "kunkouAcm", kunkouAcm);
-	}
-
-	// 別の host で入るのと同じ: 画面を作り直し、その人の prefs で入る (store は共有)
-	static void Enter(string profile)
-	{
-		Engine.Reset();
-		GameHost.UsePrefs(profile);
-		HostSetup.LoadProfile(Path.Combine(AppContext.BaseDirectory, profile + ".json"));
-		Scenes.Register();
-		HostSetup.Enter();
-		GameHost.Run(4);
 	}
 
 	static void Set(string table, string key, object value, string column, object to)
@@ -70,11 +58,6 @@ public class GaikouTests
 	{
 		GvGDataStore.getGvGPlayerListAsyncFromUserId(new List<string> { userId }, (e, l) => GvGDataStore.InsertGvGVoteAsync(type, (int)type, rowId, l[0], agree, null));
 		GameHost.Run(0.3f);
-	}
-
-	static bool Notice(string text, int daimyoId)
-	{
-		return GameHost.Rows(GvGChat.Table).Any(r => (string)r["message"] == text && Convert.ToInt32(r["gvgDaimyoId"]) == daimyoId);
 	}
 
 	// 前のボードを閉じ、国を押して外交メニューを開く
@@ -139,12 +122,12 @@ public class GaikouTests
 		Assert.Equal("徳川家と交渉しました。", Confirm("Kousyou", 10, ""));
 		Paid(90, 1, GvGGaikou.Type.Kousyou);
 		string notice = "武田家の真田源五郎が徳川家と交渉しました。";
-		Assert.True(Notice(notice, 3) && Notice(notice, 2));
+		Assert.True(GameHost.Notice(3, notice) && GameHost.Notice(2, notice));
 		Assert.Equal(Message.GetMessage(392), Click(Menu + "Kousyou"));
 		Assert.Empty(Engine.Errors);
 
 		// 相手の側からも同じ組は交渉中. 誰もいない国 (武蔵) には 325
-		Enter("profile2");
+		GameHost.Play("profile2");
 		Open(5);
 		Assert.Equal(Message.GetMessage(392), Click(Menu + "Kousyou"));
 		Set(GvGPlayer.Table, "userId", "cpu04002", "location", 7);
@@ -162,7 +145,7 @@ public class GaikouTests
 		Assert.False((bool)Paid(50, 5, GvGGaikou.Type.Doumei)["isDoumei"]);
 		Assert.False(GameHost.Find(Menu + "Doumei").activeSelf);
 		string notice = "武田家の真田源五郎が徳川家に同盟を申し込みました。";
-		Assert.True(Notice(notice, 3) && Notice(notice, 2));
+		Assert.True(GameHost.Notice(3, notice) && GameHost.Notice(2, notice));
 
 		Open(3);
 		Assert.Equal(Message.GetMessage(393), Click(Menu + "Doumei"));
@@ -183,7 +166,7 @@ public class GaikouTests
 		GameHost.Run(0.2f);
 		Vote("cpu02001", GvGVote.VoteType.Doumei, Gaikou(GvGGaikou.Type.Doumei)[0].ObjectId, false);
 
-		Enter("profile2");
+		GameHost.Play("profile2");
 		foreach (string button in new[] { "DoumeiConfirm", "DoumeiConfirmNo", "DoumeiConfirm" }) {
 			Click("Canvas/Panel/RoomView/Content/doumei", "GvGDoumeiButton.onClick");
 			Assert.EndsWith("家から同盟の申し入れがありました。同盟しますか？", GameHost.Text("Canvas/Panel/DoumeiConfirm(Clone)/Text"));
@@ -206,7 +189,7 @@ public class GaikouTests
 		// 武田家の人の勲功累計 10 + 20 (CPU の分は数えない)
 		Assert.Equal(30L, (long)Paid(50, 5, GvGGaikou.Type.Doumeihaki)["score"]);
 		Assert.False(GameHost.Find(Menu + "DoumeiHaki").activeSelf);
-		Assert.True(Notice("真田源五郎が徳川家に同盟破棄を申し入れました。", 3) && Notice("武田家が当家に同盟破棄を申し入れました。", 2));
+		Assert.True(GameHost.Notice(3, "真田源五郎が徳川家に同盟破棄を申し入れました。") && GameHost.Notice(2, "武田家が当家に同盟破棄を申し入れました。"));
 		Open(3);
 		Assert.Equal(Message.GetMessage(454), Click(Menu + "DoumeiHaki"));
 		Assert.Empty(Engine.Errors);
@@ -233,7 +216,7 @@ public class GaikouTests
 		Assert.Equal("徳川家との同盟破棄は否決されました。", VoteHaki(20, "DoumeiHakiConfirmNo"));
 		Assert.Single(Gaikou(GvGGaikou.Type.Doumeihaki));
 		Assert.Single(Gaikou(GvGGaikou.Type.Doumei));
-		Assert.True(Notice("徳川家との同盟破棄は否決されました。", 3) && Notice("武田家による徳川家との同盟破棄は否決されました。", 2));
+		Assert.True(GameHost.Notice(3, "徳川家との同盟破棄は否決されました。") && GameHost.Notice(2, "武田家による徳川家との同盟破棄は否決されました。"));
 
 		Assert.Equal("徳川家との同盟を破棄しました。", VoteHaki(20, "DoumeiHakiConfirm"));
 		Assert.Empty(Gaikou(GvGGaikou.Type.Doumei));
@@ -242,7 +225,7 @@ public class GaikouTests
 		NCMBObject note = Assert.Single(GameHost.Rows(GvGNotification.Table));
 		Dictionary<string, object> dic = (Dictionary<string, object>)note["dictionary"];
 		Assert.Equal((462L, 3L, 2L), ((long)note["stringId"], Convert.ToInt64(dic["daimyoId"]), Convert.ToInt64(dic["daimyoId2"])));
-		Assert.True(Notice("武田家と徳川家の同盟が破棄されました。", 3) && Notice("武田家と徳川家の同盟が破棄されました。", 2));
+		Assert.True(GameHost.Notice(3, "武田家と徳川家の同盟が破棄されました。") && GameHost.Notice(2, "武田家と徳川家の同盟が破棄されました。"));
 		Assert.Empty(Engine.Errors);
 	}
 

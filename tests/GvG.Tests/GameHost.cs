@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using NCMB;
 using UnityEngine;
@@ -9,15 +10,21 @@ using Xunit;
 
 public static class GameHost
 {
+	static readonly Action<string> console = Debug.Output;
+
+	/// <summary>The log lines since the start (a Message popup logs its text too); the console still gets them.</summary>
+	public static readonly List<string> Log = new List<string>();
+
 	/// <summary>Starts the program as the host does, on a fresh NCMB store (from the seed) and fresh prefs.</summary>
 	public static void Start(string profile = "profile.json", bool enter = true)
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "gvgtest-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		Engine.Reset();
+		Log.Clear();
+		Debug.Output = line => { Log.Add(line); console(line); };
 		NCMB.NCMBStore.Path = Path.Combine(dir, "ncmb-store.json");
 		PreviewLabs.PlayerPrefs.Path = Path.Combine(dir, "test.prefs");
-		PreviewLabs.PlayerPrefs.DeleteAll();
 		foreach (Type t in new[] { typeof(Hyourou), typeof(BusyoDama) })
 			t.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		UnityEngine.Random.Generator = new System.Random(1);
@@ -26,12 +33,45 @@ public static class GameHost
 		if (enter) HostSetup.Enter();
 	}
 
-	/// <summary>Switches the prefs to another player's (the store stays shared), as a second host would.</summary>
-	public static void UsePrefs(string name)
+	/// <summary>Another player takes the device: the program starts again on his prefs and enters GvG (the store stays shared).</summary>
+	public static void Play(string profile)
 	{
-		PreviewLabs.PlayerPrefs.Path = Path.Combine(Path.GetDirectoryName(NCMB.NCMBStore.Path), name + ".prefs");
+		Assert.Empty(Engine.Errors);
+		Engine.Reset();
+		PreviewLabs.PlayerPrefs.Path = Path.Combine(Path.GetDirectoryName(NCMB.NCMBStore.Path), profile + ".prefs");
 		foreach (Type t in new[] { typeof(Hyourou), typeof(BusyoDama) })
 			t.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		HostSetup.LoadProfile(Path.Combine(AppContext.BaseDirectory, profile + ".json"));
+		Scenes.Register();
+		HostSetup.Enter();
+		Run(4);
+	}
+
+	/// <summary>First entry on the board: the first busyo, the daimyo slot given (2: 武田家), the name typed when given.</summary>
+	public static void Join(int daimyoSlot = 2, string name = null)
+	{
+		const string P = "Canvas/Panel/";
+		Run(2);
+		Click(P + "FirstGvGBoard(Clone)/Busyo", "GvGStart.OnClick");
+		Run(0.5f);
+		Click(P + "FirstGvGBoardBusyoSelect(Clone)/ScrollView/Content/BusyoSlot[1]", "GvGStart.OnClick");
+		Click(P + "FirstGvGBoardBusyoSelect(Clone)/BusyoSelect", "GvGStart.OnClick");
+		Click(P + "FirstGvGBoard(Clone)/Daimyo", "GvGStart.OnClick");
+		Run(0.5f);
+		Click(P + "FirstGvGBoardDaimyoSelect(Clone)/ScrollView/Content/DaimyoSlot[" + daimyoSlot + "]", "GvGStart.OnClick");
+		Click(P + "FirstGvGBoardDaimyoSelect(Clone)/DaimyoSelect", "GvGStart.OnClick");
+		Run(0.5f);
+		if (name != null) Type(P + "FirstGvGBoard(Clone)/InputField", name);
+		Click(P + "FirstGvGBoard(Clone)/Start", "GvGStart.OnClick");
+		Run(1);
+		Click(P + "FirstGvGBoardConfirm(Clone)/ConfirmYes", "GvGStart.OnClick");
+		Run(4);
+	}
+
+	/// <summary>Whether a clan got a notice (a row of its chat) with this text.</summary>
+	public static bool Notice(int daimyoId, string text)
+	{
+		return Rows(GvGChat.Table).Any(r => (string)r["message"] == text && Convert.ToInt32(r["gvgDaimyoId"]) == daimyoId);
 	}
 
 	/// <summary>Runs frames of simulated time.</summary>

@@ -1,9 +1,7 @@
 // 合戦 (gvgKassen): 出陣, 時間切れと結果, 国の奪取, 次の城, 退却と討死・復活, 調略と策, 部屋の出入りとマスター交代.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using NCMB;
 using UnityEngine;
 using Xunit;
@@ -11,15 +9,11 @@ using Xunit;
 [Collection("engine")]
 public class KassenTests
 {
-	static readonly List<string> log = new List<string>();
-
 	// 徳川家 (三河) の自分 (兵を hpNow まで回復済み) と, 一日中の合戦時間. 尾張 (織田家, 三河の隣) を攻める.
 	// 尾張の本丸は建っている (持ち主が内政を開いた後)
 	static void Enter(int hpNow = 1200)
 	{
 		GameHost.Start(enter: false);
-		log.Clear();
-		Debug.Output = s => log.Add(s);
 		GameHost.SetBattleWindow(0, 24 * 60);
 		Save("gvgShiro", null, "gvgKuniId", 1, "gvgStageId", 10, "hp", 500, "atk", 0, "dfc", 0);
 		Save("gvgPlayer", null, "userId", "user0001aa", "userName", "真田源五郎", "gvgDaimyoId", 2, "gvgBusyoId", 14, "hp", 1200, "hpNow", 0,
@@ -56,17 +50,16 @@ public class KassenTests
 		o.SaveAsync();
 	}
 
-	static JsonObject[] Rows(string table, string key = null, object value = null)
+	static NCMBObject[] Rows(string table, string key = null, object value = null)
 	{
-		JsonNode t = JsonNode.Parse(File.ReadAllText(NCMBStore.Path))[table];
-		return t == null ? new JsonObject[0] : t.AsArray().Select(n => n.AsObject()).Where(r => key == null || (r[key] != null && r[key].ToString() == value.ToString())).ToArray();
+		return GameHost.Rows(table).Where(r => key == null || (r.ContainsKey(key) && r[key].ToString() == value.ToString())).ToArray();
 	}
 
-	static JsonObject Row(string table, string key, object value) { return Rows(table, key, value).Single(); }
+	static NCMBObject Row(string table, string key, object value) { return Rows(table, key, value).Single(); }
 
-	static string Id(string table, string key, object value) { return (string)Row(table, key, value)["objectId"]; }
+	static string Id(string table, string key, object value) { return Row(table, key, value).ObjectId; }
 
-	static bool Logged(int messageId, params object[] args) { return log.Contains(string.Format(Message.GetMessage(messageId), args)); }
+	static bool Logged(int messageId, params object[] args) { return GameHost.Log.Contains(string.Format(Message.GetMessage(messageId), args)); }
 
 	[Fact]
 	public void AttackOpensTheBattleAgainstTheProvincesCpuDefenders()
@@ -77,7 +70,7 @@ public class KassenTests
 		Attack();
 		GameHost.Run(4);
 		Assert.Equal("gvgKassen", Engine.ActiveSceneName);
-		Assert.Equal(10, (int)Row("gvgShiro", "gvgKuniId", 1)["gvgStageId"]);
+		Assert.Equal(10, Convert.ToInt32(Row("gvgShiro", "gvgKuniId", 1)["gvgStageId"]));
 		Assert.Equal(90, Hyourou.get());
 		Assert.Equal("Kassen1", PhotonNetwork.room.Name);
 		foreach (string busyo in new[] { "1", "5", "6" }) Assert.Equal("Enemy", GameObject.Find(busyo).tag);
@@ -89,7 +82,7 @@ public class KassenTests
 		GameHost.Run(3);
 		Assert.Equal(GvGTimer.PHASE.BATTLE, Phase);
 		foreach (string user in new[] { "user0001aa", "cpu01001", "cpu02001" }) {
-			Assert.Equal(1, (int)Row("gvgPlayer", "userId", user)["kassenKuniId"]);
+			Assert.Equal(1, Convert.ToInt32(Row("gvgPlayer", "userId", user)["kassenKuniId"]));
 			Assert.True((bool)Row("gvgPlayer", "userId", user)["inKassen"]);
 		}
 		Assert.Empty(Engine.Errors);
@@ -133,23 +126,25 @@ public class KassenTests
 		Save("gvgToride", null, "gvgKuniId", 1, "gvgStageId", 10, "gvgTorideId", 4, "gvgTorideName", "北砦", "hp", 800, "atk", 10, "dfc", 10);
 		GvGMainTimer.getInstance().isDebugEnableKassenAnytime = true;
 		GvGMainTimer.getInstance().debugKassenRemainSecond = 8;
-		string fortSaved = Row("gvgToride", "gvgKuniId", 1)["updateDate"].ToJsonString();
 		Attack();
+		// 砦が戦で 123 まで減ったとする
+		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 10);
+		Engine.AllSceneObjects().Select(g => g.GetComponent<GvGShiroInstance>()).Single(s => s != null && s.Type == GvGShiroInstance.TYPE.Toride).GetComponent<EnemyHP>().life = 123;
 		RunUntil(() => GameObject.Find("winlose") != null, 20);
 		Assert.Equal(Message.GetMessage(286), GameObject.Find("winlose").GetComponent<TextMesh>().text);
 		Assert.Equal("尾張攻め 第1陣", GameHost.Text("Canvas/itemList(Clone)/stageName/stageNameValue"));
 		int life = int.Parse(GameHost.Text("Canvas/itemList(Clone)/life/lifeText"));
 		GameHost.Run(1);
 		// 兵力の書き戻し (城は最低500), CPUの育成 (勲功10で能力を上げる)
-		Assert.Equal(life, (int)Row("gvgPlayer", "userId", "user0001aa")["hpNow"]);
-		Assert.Equal(500, (int)Row("gvgShiro", "gvgKuniId", 1)["hp"]);
-		Assert.NotEqual(fortSaved, Row("gvgToride", "gvgKuniId", 1)["updateDate"].ToJsonString());
-		Assert.Contains(Rows("gvgPlayer", "kassenKuniId", 1), r => (int)r["kunkou"] == 90);
-		Assert.Equal(2, (int)Rows("gvgSyncData").Single()["kassen"]);
+		Assert.Equal(life, Convert.ToInt32(Row("gvgPlayer", "userId", "user0001aa")["hpNow"]));
+		Assert.Equal(500, Convert.ToInt32(Row("gvgShiro", "gvgKuniId", 1)["hp"]));
+		Assert.Equal(123, Convert.ToInt32(Row("gvgToride", "gvgKuniId", 1)["hp"]));
+		Assert.Contains(Rows("gvgPlayer", "kassenKuniId", 1), r => Convert.ToInt32(r["kunkou"]) == 90);
+		Assert.Equal(2, Convert.ToInt32(Rows("gvgSyncData").Single()["kassen"]));
 		Assert.True(Logged(472));
 		GameHost.Run(3);
 		Assert.Equal("gvgMain", Engine.ActiveSceneName);
-		Assert.Equal(1, (int)Row("gvgKuni", "gvgKuniId", 1)["gvgDaimyoId"]);
+		Assert.Equal(1, Convert.ToInt32(Row("gvgKuni", "gvgKuniId", 1)["gvgDaimyoId"]));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -164,16 +159,16 @@ public class KassenTests
 		RunUntil(() => GameObject.Find("winlose") != null, 60);
 		Assert.Equal(string.Format(Message.GetMessage(365), "清洲城"), GameObject.Find("winlose").GetComponent<TextMesh>().text);
 		RunUntil(() => Engine.ActiveSceneName == "gvgMain", 10);
-		Assert.Equal(2, (int)Row("gvgKuni", "gvgKuniId", 1)["gvgDaimyoId"]);
-		JsonObject castle = Row("gvgShiro", "gvgKuniId", 1);
-		Assert.Equal(new[] { 500, 0, 0 }, new[] { (int)castle["hp"], (int)castle["atk"], (int)castle["dfc"] });
-		Assert.Equal(1, (int)Rows("gvgInfo").Single()["mapUpdateCounter"]);
-		Assert.Equal(1, (int)Row("gvgPlayer", "userId", "user0001aa")["location"]);
-		Assert.Equal("{\"kuniId\":1,\"daimyoId\":2}", Row("gvgNotification", "stringId", 420)["dictionary"].ToJsonString());
+		Assert.Equal(2, Convert.ToInt32(Row("gvgKuni", "gvgKuniId", 1)["gvgDaimyoId"]));
+		NCMBObject castle = Row("gvgShiro", "gvgKuniId", 1);
+		Assert.Equal(new[] { 500, 0, 0 }, new[] { Convert.ToInt32(castle["hp"]), Convert.ToInt32(castle["atk"]), Convert.ToInt32(castle["dfc"]) });
+		Assert.Equal(1, Convert.ToInt32(Rows("gvgInfo").Single()["mapUpdateCounter"]));
+		Assert.Equal(1, Convert.ToInt32(Row("gvgPlayer", "userId", "user0001aa")["location"]));
+		Assert.Equal(new Dictionary<string, object> { { "kuniId", 1L }, { "daimyoId", 2L } }, Row("gvgNotification", "stringId", 420)["dictionary"]);
 		// 国のなくなった織田家は滅び, 家臣は浪人に
 		Assert.Single(Rows("gvgNotification", "stringId", 446));
 		Assert.Empty(Rows("gvgPlayer", "gvgDaimyoId", 1));
-		Assert.Equal(0, (int)Row("gvgPlayer", "userId", "cpu01001")["gvgDaimyoId"]);
+		Assert.Equal(0, Convert.ToInt32(Row("gvgPlayer", "userId", "cpu01001")["gvgDaimyoId"]));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -229,8 +224,8 @@ public class KassenTests
 		Assert.Equal("gvgMain", Engine.ActiveSceneName);
 		Assert.Empty(Rows("gvgPlayer", "inKassen", true));
 		Assert.Empty(Rows("gvgPlayer", "kassenKuniId", 1));
-		Assert.Equal(0, (int)Row("gvgPlayer", "userId", "user0001aa")["hpNow"]);
-		Assert.Equal(2, (int)Rows("gvgSyncData").Single()["kassen"]);
+		Assert.Equal(0, Convert.ToInt32(Row("gvgPlayer", "userId", "user0001aa")["hpNow"]));
+		Assert.Equal(2, Convert.ToInt32(Rows("gvgSyncData").Single()["kassen"]));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -279,7 +274,7 @@ public class KassenTests
 		Assert.True(Logged(363, "真田源五郎", "織田"));
 		Assert.Equal(1, GvGDataStore.getInstance().MyGvGPlayer.GvGDaimyoId);
 		Assert.False(GvGDataStore.getInstance().MyGvGPlayer.IsAttack);
-		Assert.Equal(1, (int)Row("gvgPlayer", "userId", "user0001aa")["gvgDaimyoId"]);
+		Assert.Equal(1, Convert.ToInt32(Row("gvgPlayer", "userId", "user0001aa")["gvgDaimyoId"]));
 		Assert.Single(Rows("gvgNotification", "stringId", 414));
 		Assert.Empty(Engine.Errors);
 	}

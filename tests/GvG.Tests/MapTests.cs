@@ -1,4 +1,4 @@
-// The map of gvgMain (issue 10): province menu, boards, popups, alert buttons, map refresh, clear, rank-up, resume.
+// The map of gvgMain: province menu, boards, popups, alert buttons, map refresh, clear, rank-up, resume.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,15 +10,12 @@ public class MapTests
 	const string Panel = "Canvas/Panel";
 	const string Menu = "Canvas/Panel/GvGMenu(Clone)";
 	const string Skill = "Canvas/Panel/Player(Clone)/Skill";
-	static readonly System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
 
 	// 登録済みの自分 (既定は武田家) で地図に入る
 	// 合戦時間は無し (合戦中はタイマーのデバッグ切替 isDebugEnableKassenAnytime で作る)
 	static GvGPlayer Enter(int daimyoId = 3)
 	{
 		GameHost.Start("profile.json", false);
-		log.Clear();
-		Debug.Output = log.Add;
 		GvGDataStore.getInstance().InsertGvGPlayer(PreviewLabs.PlayerPrefs.GetString("userId"), "藤吉郎", 14, daimyoId, 1340, 100, 90, 80, null);
 		GameHost.SetBattleWindow(0, 0);
 		HostSetup.Enter();
@@ -65,7 +62,7 @@ public class MapTests
 
 	// 出た文言 (Message のポップアップは Debug.Log にも出る)
 	static bool Shown(int msgId) { return Shown(Message.GetMessage(msgId)); }
-	static bool Shown(string text) { return log.Contains(text); }
+	static bool Shown(string text) { return GameHost.Log.Contains(text); }
 
 	static bool Enabled(string path) { return HostShell.Locate(path, true).GetComponent<Button>().enabled; }
 
@@ -555,9 +552,9 @@ public class MapTests
 		Assert.Equal("1410", GameHost.Text(Panel + "/Header/HP/Value"));
 		Assert.Equal(1410, Server(me.UserId).HPNow);
 
-		log.Clear();
+		GameHost.Log.Clear();
 		Reload();
-		Assert.DoesNotContain(log, l => l.StartsWith("階級が"));
+		Assert.DoesNotContain(GameHost.Log, l => l.StartsWith("階級が"));
 	}
 
 	[Fact]

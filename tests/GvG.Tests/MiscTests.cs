@@ -12,7 +12,6 @@ using PlayerPrefs = PreviewLabs.PlayerPrefs;
 [Collection("engine")]
 public class MiscTests
 {
-	// the rows of an NCMB class, as the store holds them now
 	[Fact]
 	public void VersionCheckOffersTheStoreToAnOlderAppAndSays406OutsideTheGvGPeriod()
 	{
@@ -23,7 +22,7 @@ public class MiscTests
 			GameHost.Run(1);
 			Assert.Contains(Message.GetMessage(407), GameHost.Show("Canvas"));
 			GameHost.Click("Canvas/TouchBackForGvGKassen(Clone)/ConfirmDialog(Clone)/YesButton", "GvGKassenConfirmDialog.OnClickYes");
-			Assert.Equal("https://play.google.com/store/apps/details?id=" + Application.identifier, Application.OpenedURLs.Last());
+			Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=" + Application.identifier, GameHost.Log);
 			GameHost.Run(1);
 			Assert.Null(GameHost.Find("Canvas/TouchBackForGvGKassen(Clone)"));
 			Assert.Equal("mainStage", Engine.ActiveSceneName);
@@ -41,7 +40,7 @@ public class MiscTests
 	}
 
 	[Fact]
-	public void ReviewAlertLaterKeepsTheFlagRefuseClearsItReviewAlsoRecordsTheRequest()
+	public void ReviewAlertLaterKeepsTheFlagReviewAndRefuseClearIt()
 	{
 		GameHost.Start(enter: false);
 		foreach (string handler in new[] { "Later", "Refuse", "Review" }) {
@@ -51,7 +50,6 @@ public class MiscTests
 			GameHost.Run(0.1f);
 			Assert.True(alert == null);
 			Assert.Equal(handler != "Later", PlayerPrefs.HasKey("reviewRequest") && !PlayerPrefs.GetBool("reviewRequest"));
-			Assert.Equal(handler == "Review", PlayerPrefs.GetBool("reviewRequested"));
 		}
 	}
 
@@ -60,16 +58,10 @@ public class MiscTests
 	{
 		GameHost.Start(enter: false);
 		((GameObject)Resources.Load("Prefabs/Player/3")).GetComponent<Heisyu>().heisyu = "YR";
-		List<string> log = new List<string>();
-		Action<string> output = Debug.Output;
-		Debug.Output = log.Add;
-		try {
-			new GameObject("ReleaseChecker").AddComponent<ReleaseChecker>();
-			GameHost.Run(0.1f);
-		} finally {
-			Debug.Output = output;
-		}
-		Assert.Equal(new[] { "Error Heisyu:3", "Error!" }, log);
+		GameHost.Log.Clear();
+		new GameObject("ReleaseChecker").AddComponent<ReleaseChecker>();
+		GameHost.Run(0.1f);
+		Assert.Equal(new[] { "Error Heisyu:3", "Error!" }, GameHost.Log);
 	}
 
 	[Fact]

@@ -1,6 +1,5 @@
-// 内政 (issue 11): the castle screen of the player's own province, building castles and forts, reinforcing them.
+// 内政: the castle screen of the player's own province, building castles and forts, reinforcing them.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using NCMB;
 using UnityEngine;

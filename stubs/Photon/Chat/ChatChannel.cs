@@ -1,5 +1,4 @@
-// Plain stand-in for Photon Chat (c. 2017; ExitGames.Client.Photon.Chat: IChatClientListener, ChatChannel,
-// ChatState, AuthenticationValues), written from the game's calls.
+// Plain stand-in for Photon Chat's ChatChannel (c. 2017; ExitGames.Client.Photon.Chat): its messages.
 using System.Collections.Generic;
 
 namespace ExitGames.Client.Photon.Chat

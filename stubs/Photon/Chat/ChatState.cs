@@ -1,7 +1,4 @@
-// Plain stand-in for Photon Chat (c. 2017; ExitGames.Client.Photon.Chat: IChatClientListener, ChatChannel,
-// ChatState, AuthenticationValues), written from the game's calls.
-using System.Collections.Generic;
-
+// Plain stand-in for Photon Chat's ChatState (c. 2017; ExitGames.Client.Photon.Chat).
 namespace ExitGames.Client.Photon.Chat
 {
 	// この代替は状態の変化を知らせない

@@ -1,7 +1,5 @@
-// Plain stand-in for Photon Chat (c. 2017; ExitGames.Client.Photon.Chat: IChatClientListener, ChatChannel,
-// ChatState, AuthenticationValues), written from the game's calls.
-using System.Collections.Generic;
-
+// Plain stand-in for Photon Chat's IChatClientListener (c. 2017; ExitGames.Client.Photon.Chat), written from the game's
+// calls.
 namespace ExitGames.Client.Photon.Chat
 {
 	public interface IChatClientListener

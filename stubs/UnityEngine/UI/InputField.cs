@@ -1,12 +1,6 @@
-// Stand-in for UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems and UnityEngine.SceneManagement:
-// values are kept, nothing is drawn; a click is Engine.Click.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine.UI's InputField: the text the host types.
 namespace UnityEngine.UI
 {
-	using UnityEngine.Events;
-
 	public partial class InputField : Selectable
 	{
 		private string value = "";

@@ -1,8 +1,4 @@
-// Stand-in for UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems and UnityEngine.SceneManagement:
-// values are kept, nothing is drawn; a click is Engine.Click.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine.SceneManagement's Scene.
 namespace UnityEngine.SceneManagement
 {
 	public partial struct Scene

@@ -1,12 +1,6 @@
-// Stand-in for UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems and UnityEngine.SceneManagement:
-// values are kept, nothing is drawn; a click is Engine.Click.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine.UI's ScrollRect: values kept, nothing scrolls.
 namespace UnityEngine.UI
 {
-	using UnityEngine.Events;
-
 	public partial class ScrollRect : Behaviour
 	{
 		public float horizontalNormalizedPosition { get; set; }

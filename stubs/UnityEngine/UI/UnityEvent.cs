@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems and UnityEngine.SceneManagement:
-// values are kept, nothing is drawn; a click is Engine.Click.
-using System;
+// Stand-in for UnityEngine.Events' UnityEvent: runtime listeners.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
