@@ -1,4 +1,4 @@
-// NCMB Unity SDK の代替 (動く置き換え): ゲームの呼び出しから書いたもの
+// NCMB Unity SDK の NCMBCallback の代替 (動く置き換え): ゲームの呼び出しから書いたもの
 namespace NCMB
 {
 	// 保存・削除の結果 (e は成功なら null)

@@ -1,4 +1,4 @@
-// NCMB Unity SDK の代替 (動く置き換え): ゲームの呼び出しから書いたもの
+// NCMB Unity SDK の NCMBQuery の代替 (動く置き換え): ゲームの呼び出しから書いたもの
 using System;
 using System.Collections;
 using System.Collections.Generic;

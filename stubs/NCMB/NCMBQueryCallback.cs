@@ -1,4 +1,4 @@
-// NCMB Unity SDK の代替 (動く置き換え): ゲームの呼び出しから書いたもの
+// NCMB Unity SDK の NCMBQueryCallback の代替 (動く置き換え): ゲームの呼び出しから書いたもの
 using System.Collections.Generic;
 
 namespace NCMB

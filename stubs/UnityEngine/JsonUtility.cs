@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine's Resources and JsonUtility: data assets are JSON files under src/Resources
-// (copied beside the program); a prefab with no file is a blank placeholder, a sprite a blank Sprite.
+// Stand-in for the Unity engine's JsonUtility: public fields to and from JSON (the data assets that Resources loads).
 using System;
 using System.Text.Json;
 using System.Text.Json.Nodes;

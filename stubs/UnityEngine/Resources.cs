@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's Resources and JsonUtility: data assets are JSON files under src/Resources
-// (copied beside the program); a prefab with no file is a blank placeholder, a sprite a blank Sprite.
+// Stand-in for the Unity engine's Resources: data assets are JSON files under src/Resources (copied beside the
+// program); a prefab with no file is a blank placeholder, a sprite a blank Sprite.
 using System;
 using System.Collections.Generic;
 using System.IO;
