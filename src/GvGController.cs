@@ -382,8 +382,8 @@ public class GvGController : MonoBehaviour
     }
 
     /// <summary>
-    /// The stored rank is compared with the server rank and then saved. At rank 2 or higher there
-    /// is an alert, HP is fully restored, and the callback runs after the server update. Otherwise
+    /// The stored rank is compared with the server rank and then saved. A rise to rank 2 or higher
+    /// gives an alert, HP is fully restored, and the callback runs after the server update. Otherwise
     /// the callback runs at once with null.
     /// </summary>
     public static void CheckRankUp(NCMBCallback callback = null) {
@@ -397,7 +397,7 @@ public class GvGController : MonoBehaviour
         if (oldGvGRank != get_rankId) {
             SetOldGvGRank(get_rankId);
             // A lower rank is still saved, but silently, so a later rise is measured from it.
-            if (get_rankId >= 2) {   // 階級C以上はお知らせ
+            if (get_rankId > oldGvGRank && get_rankId >= 2) {   // 階級C以上に上がればお知らせ
                 isWorkAlert = true;
                 AudioSource[] audioSources = GameObject.Find("SEController").GetComponents<AudioSource>();
                 audioSources[3].Play();

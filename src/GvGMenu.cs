@@ -188,9 +188,9 @@ public class GvGMenu : MonoBehaviour
                         // StartDate. For example, a start on the 10th at 15:00 ends on the 14th at
                         // 00:00. The time part is dropped by rebuilding the string at 00:00:00.
                         DateTime doumeiEndDate = DateTime.Parse(gvgGaikou.StartDate.AddDays(4).ToShortDateString().Trim() + " 00:00:00");
-                        // Now is taken as UTC plus 9 hours so it matches the Japan-time midnight
-                        // above. A past end date gives negative parts in the message.
-                        TimeSpan doumeiRestTime = doumeiEndDate - DateTime.UtcNow.AddHours(9);
+                        // Now is the local clock that StartDate was stored with, so it matches the
+                        // midnight above. A past end date gives negative parts in the message.
+                        TimeSpan doumeiRestTime = doumeiEndDate - DateTime.Now;
                         //X日X時間Y分Z秒
                         string doumeiTimeRemaining = doumeiRestTime.Days + "日 " + doumeiRestTime.Hours + "時間 " + doumeiRestTime.Minutes + "分 " + doumeiRestTime.Seconds + "秒";
                         Message.MakeMessage("同盟残時間 : " + doumeiTimeRemaining);
@@ -251,7 +251,7 @@ public class GvGMenu : MonoBehaviour
                     {
                         //交渉期限切れ残り時間を表示
                         DateTime koushouEndDate = DateTime.Parse(gvgGaikou.StartDate.AddDays(1).ToShortDateString().Trim() + " 00:00:00");
-                        TimeSpan koushouRestTime = koushouEndDate - DateTime.UtcNow.AddHours(9);
+                        TimeSpan koushouRestTime = koushouEndDate - DateTime.Now;
                         string koushouTimeRemaining = koushouRestTime.Days + "日 " + koushouRestTime.Hours + "時間 " + koushouRestTime.Minutes + "分 " + koushouRestTime.Seconds + "秒";
                         Message.MakeMessage("交渉残時間 : " + koushouTimeRemaining);
                     }
@@ -531,7 +531,7 @@ public class GvGMenu : MonoBehaviour
                                                                         timerObj.transform.localScale = new Vector2(1.0f, 1.0f);
                                                                         timerObj.transform.localPosition = new Vector2(0, 390);
                                                                         DateTime doumeiEndDate = DateTime.Parse(curgvgDoumei.StartDate.AddDays(4).ToShortDateString().Trim() + " 00:00:00");
-                                                                        TimeSpan doumeiRestTime = doumeiEndDate - DateTime.UtcNow.AddHours(9);
+                                                                        TimeSpan doumeiRestTime = doumeiEndDate - DateTime.Now;
                                                                         // The countdown starts from the same
                                                                         // fourth-day-midnight end as the tap message. For
                                                                         // example, 1 day and 2 hours left gives 93600
@@ -667,7 +667,7 @@ public class GvGMenu : MonoBehaviour
                 // On the sub slot, the negotiation tab shows time left until the first midnight
                 // after StartDate. This requires gvgGaikou to be set.
                 DateTime koushouEndDate = DateTime.Parse(gvgGaikou.StartDate.AddDays(1).ToShortDateString().Trim() + " 00:00:00");
-                TimeSpan koushouRestTime = koushouEndDate - DateTime.UtcNow.AddHours(9);
+                TimeSpan koushouRestTime = koushouEndDate - DateTime.Now;
                 string koushouTimeRemaining = koushouRestTime.Days + "日 " + koushouRestTime.Hours + "時間 " + koushouRestTime.Minutes + "分 " + koushouRestTime.Seconds + "秒";
                 Message.MakeMessage("交渉残時間 : " + koushouTimeRemaining);
             }

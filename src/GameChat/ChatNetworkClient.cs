@@ -218,11 +218,11 @@ namespace GameChat
                             };
                         })
                         .ToArray();
-                    // Passing an empty array adds nothing and leaves the existing candidates in
-                    // place.
-                    RegisterOtherGuildList(guildList);
+                    // Passing an empty array adds nothing and drops only the espionage candidates;
+                    // the negotiation ones stay in place.
+                    RegisterOtherGuildList(guildList, ChatOtherGuildData.ChatType.Espionage);
 
-                    foreach (var chatOtherGuildData in _targetGuildCandidateList)
+                    foreach (var chatOtherGuildData in _targetGuildCandidateList.Where(x => x.Type == ChatOtherGuildData.ChatType.Espionage))
                     {
                         ChatMessageStateManager.getInstance().RegisterUpdateAction(chatOtherGuildData.GuildChatName,
                             GvGAlertImage.getAction("Canvas/ChatWindow/Content/ChatView/Header/ChangeChatButtonBouryaku"));
@@ -268,9 +268,9 @@ namespace GameChat
                             };
                         })
                         .ToArray();
-                    RegisterOtherGuildList(guildList);
+                    RegisterOtherGuildList(guildList, ChatOtherGuildData.ChatType.Negotiation);
 
-                    foreach (var chatOtherGuildData in _targetGuildCandidateList)
+                    foreach (var chatOtherGuildData in _targetGuildCandidateList.Where(x => x.Type == ChatOtherGuildData.ChatType.Negotiation))
                     {
                         ChatMessageStateManager.getInstance().RegisterUpdateAction(chatOtherGuildData.GuildChatName,
                             GvGAlertImage.getAction("Canvas/ChatWindow/Content/ChatView/Header/ChangeChatButtonNegotiation"));
@@ -351,16 +351,16 @@ namespace GameChat
             }
         }
         
-        private void RegisterOtherGuildList(IList<ChatOtherGuildData> guildList)
+        private void RegisterOtherGuildList(IList<ChatOtherGuildData> guildList, ChatOtherGuildData.ChatType type)
         {
             // 購読していなかったので、値が追加された別の大名家候補チャンネル
             var addGuildList = guildList
                 .Where(x => _targetGuildCandidateList.All(y => x.Type != y.Type || y.DaimyoId != x.DaimyoId))
                 .ToArray();
             
-            // リストに存在していたが、値が消えてしまった、もしくは変わってしまった別の大名家候補チャンネル
+            // 同じ種類のリストに存在していたが、値が消えてしまった、もしくは変わってしまった別の大名家候補チャンネル
             var removeGuildList = _targetGuildCandidateList
-                .Where(x => guildList.All(y => x.Type == y.Type && y.DaimyoId != x.DaimyoId))
+                .Where(x => x.Type == type && guildList.All(y => y.DaimyoId != x.DaimyoId))
                 .ToArray();
 
             if (0 < addGuildList.Length)

@@ -301,6 +301,17 @@ public class BouryakuTests
 	}
 
 	[Fact]
+	public void DefectingDownARankIsNotAnnouncedAsARise()
+	{
+		TwoClans();
+		Answer("YesButton");
+		GameHost.Run(2);
+		Assert.Equal(2, Me.RankId);
+		Assert.False(Shown(405, "足軽組頭"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void RefusingDeletesTheOffer()
 	{
 		TwoClans();

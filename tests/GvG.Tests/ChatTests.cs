@@ -144,6 +144,20 @@ public class ChatTests
 	}
 
 	[Fact]
+	public void AnEmptyEspionageListKeepsTheNegotiationChat()
+	{
+		Join(() => GvGDataStore.InsertGaikouAsync("cpu02001", GvGGaikou.Type.Kousyou, 2, 3));
+		GameHost.Click("Canvas/Panel/Chat");
+		Pick("ChangeChatButtonNegotiation", "ChatSelectCellNegotiation(Clone)");
+		Say("和睦の条件を示されよ");
+		GameHost.Click(Header + "ChangeChatButtonBouryaku");
+		GameHost.Run(0.5f);
+		Pick("ChangeChatButtonNegotiation", "ChatSelectCellNegotiation(Clone)");
+		Assert.Equal(new[] { "和睦の条件を示されよ" }, Shown());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void NoticesReachAnotherClanOrOnlyTheStoreWithoutAChatWindow()
 	{
 		// 参陣前はチャット窓が動いていないので店の行だけ
@@ -172,6 +186,23 @@ public class ChatTests
 		Assert.True(Badge("Canvas/Panel/Chat"));
 		GameHost.Click(Header + "ChangeChatButtonPrivate");
 		Assert.False(Badge(Header + "ChangeChatButtonPrivate"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ANegotiationMessageLightsOnlyTheNegotiationBadge()
+	{
+		Join(() => {
+			GvGDataStore.InsertBouryakuAsync("user0001aa", "", GvGBouryaku.Type.Chouhou, 3, 1, 84, 2);
+			GvGDataStore.InsertGaikouAsync("cpu02001", GvGGaikou.Type.Kousyou, 2, 3);
+		});
+		GameHost.Click("Canvas/Panel/Chat");
+		Pick("ChangeChatButtonNegotiation", "ChatSelectCellNegotiation(Clone)");
+		Pick("ChangeChatButtonBouryaku", "ChatSelectCellBouryaku(Clone)");
+		Pick("ChangeChatButtonNegotiation", "ChatSelectCellNegotiation(Clone)");
+		Say("和睦の条件を示されよ");
+		Assert.True(Badge(Header + "ChangeChatButtonNegotiation"));
+		Assert.False(Badge(Header + "ChangeChatButtonBouryaku"));
 		Assert.Empty(Engine.Errors);
 	}
 }

@@ -273,4 +273,17 @@ public class GaikouTests
 		Assert.Equal("100%", GameHost.Text("Canvas/Panel/PlayerList(Clone)/Agree(Clone)/AgreeValue"));
 		Assert.Empty(Engine.Errors);
 	}
+
+	[Fact]
+	public void KousyouTimeLeftRunsToTheNextMidnightOfThisMachinesClock()
+	{
+		Setup();
+		GvGDataStore.InsertGaikouAsync("user0001aa", GvGGaikou.Type.Kousyou, 3, 2);
+		GameHost.Click("Canvas/Panel/SubButtonViewLeft/Gaikou", "GvGSubMenu.OnClick");
+		GameHost.Run(1);
+		string text = Click("Canvas/Panel/Gaikou(Clone)/KuniIconView/3", "GvGMenu.OnClick");
+		TimeSpan left = TimeSpan.ParseExact(text, @"'交渉残時間 : 'd'日 'h'時間 'm'分 's'秒'", null);
+		Assert.InRange((DateTime.Today.AddDays(1) - DateTime.Now - left).TotalSeconds, -2, 2);
+		Assert.Empty(Engine.Errors);
+	}
 }
