@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 public static class HostShell
 {
-	public const string Help = "commands: click PATH [Component.Method] | type PATH TEXT (or a slider's value) | add PATH Component | call Class.Method | wait SECONDS | show [PATH] | scene NAME | quit";
+	public const string Help = "commands: click PATH [Component.Method] | type PATH TEXT (or a slider's value) | add PATH Component | call Class.Method | touch X Y | pause on|off | disconnect | wait SECONDS | show [PATH] | scene NAME | quit";
 
 	/// <summary>Finds an object by name or path: active ones first (GameObject.Find), then inactive ones.</summary>
 	public static GameObject Locate(string path, bool grow = false)
@@ -31,12 +31,12 @@ public static class HostShell
 		return Engine.Find(path.TrimEnd('/'), true);
 	}
 
-	// the objects of a path that are missing, under the part that exists
+	// the objects of a path that are missing (plain ones, not grown by a placeholder), under the part that exists
 	private static GameObject MakePath(string path)
 	{
 		GameObject parent = null;
 		foreach (string part in path.Split('/')) {
-			GameObject next = parent == null ? Locate(part) : parent.transform.Find(part)?.gameObject;
+			GameObject next = parent == null ? Locate(part) : parent.transform.Cast<Transform>().FirstOrDefault(t => t.name == part)?.gameObject;
 			if (next == null) {
 				next = new GameObject(part);
 				if (parent != null) next.transform.SetParent(parent.transform, false);
@@ -108,6 +108,16 @@ public static class HostShell
 				else Engine.Post(() => m.Invoke(null, null));
 				break;
 			}
+			// the player's finger: a tap at that screen position for one frame
+			case "touch": {
+				string[] a = rest.Split(' ');
+				Input.Press(new Vector3(float.Parse(a[0], CultureInfo.InvariantCulture), float.Parse(a[1], CultureInfo.InvariantCulture), 0));
+				break;
+			}
+			// the app goes to the background (on) and comes back (off): Unity tells every script
+			case "pause" when rest == "on" || rest == "off": Engine.Broadcast("OnApplicationPause", rest == "on"); break;
+			// the network is lost
+			case "disconnect": PhotonNetwork.LoseConnection(); break;
 			default: Console.WriteLine(Help); break;
 			}
 		} catch (Exception e) {
@@ -116,7 +126,7 @@ public static class HostShell
 		return true;
 	}
 
-	/// <summary>The subtree under PATH (or the whole scene): names, active state, texts, slider values.</summary>
+	/// <summary>The subtree under PATH (or the whole scene): names, active state, texts, slider values, units' HP and place.</summary>
 	public static string Show(string path)
 	{
 		StringBuilder sb = new StringBuilder();
@@ -141,6 +151,7 @@ public static class HostShell
 			else if (c is TextMesh tm && tm.text.Length > 0) sb.Append(" \"").Append(tm.text).Append('"');
 			else if (c is Slider s) sb.Append(" [slider ").Append(s.value).Append('/').Append(s.maxValue).Append(']');
 			else if (c is Button b && (!b.interactable || !b.enabled)) sb.Append(" [disabled]");
+			else if (c is UnitHP u) sb.Append(" [hp ").Append(u.getTotalLife()).Append(" at ").Append((Vector2)g.transform.position).Append(']');
 		}
 		sb.Append('\n');
 		foreach (Transform c in t) Dump(c, depth + 1, sb);

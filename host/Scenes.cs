@@ -368,6 +368,10 @@ public static class Scenes
 				saku.AddComponent<GvGSakuInstantiate>();
 			}
 		}
+		// the units a saku makes (ambush, gun mercenary): SakuMaker.setupUnit gives them their side's HP and attack
+		GameObject hukuhei = (GameObject)Resources.Load(SakuMaker.HukuheiPath, typeof(GameObject));
+		hukuhei.IsPlaceholder = false;
+		foreach (Type t in new[] { typeof(Rigidbody2D), typeof(Heisyu), typeof(UnitMover), typeof(GvGHukuheiInstance) }) hukuhei.AddComponent(t);
 		foreach (string name in new[] { "eShiro", "eToride" }) {
 			GameObject building = (GameObject)Resources.Load("Prefabs/Kassen/" + name, typeof(GameObject));
 			if (name == "eToride") building.transform.Find(Consts.Name.BusyoDtlEnemy);

@@ -64,6 +64,11 @@ public class GvGAttackButton : MonoBehaviour
 		if (isMovingToKassen) {
 			return;
 		}
+		// 兵がいなければ出陣できない (次の合戦と同じ)
+		if (GvGDataStore.getInstance().MyGvGPlayer.HPNow == 0) {
+			Message.MakeMessage(400);
+			return;
+		}
 		if (useHyourou) {
 			if (Hyourou.get() < USE_HYOUROU) {
 				Message.HyourouMovieMessage(false);

@@ -1300,7 +1300,7 @@ public class GvGGameScene : MonoBehaviour
         obj.GetComponent<Saku>().sakuId = int.Parse(sakuInfo[0]);
         obj.GetComponent<Saku>().sakuEffect = int.Parse(sakuInfo[4]);
 
-        if (sakuInfo[0] == "3")
+        if (sakuInfo[0] == "3" || sakuInfo[0] == "5")
         {
             obj.GetComponent<Saku>().sakuHeisyu = info.getHeisyu(myBusyoId);
             GvGRank rankUtil = new GvGRank();//RANKで変動させるため直接ステータス持ってない

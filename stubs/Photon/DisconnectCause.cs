@@ -3,7 +3,8 @@
 using System.Collections.Generic;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
-// この代替は接続が切れないので値はない
+// 回線が切れた時 (PhotonNetwork.LoseConnection) の理由だけ
 public enum DisconnectCause
 {
+	DisconnectByClientTimeout = 1040,
 }

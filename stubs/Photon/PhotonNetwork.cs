@@ -1,6 +1,6 @@
 // Plain stand-in for Photon PUN classic 1.x (PhotonNetwork), written from the game's calls. One running program is
 // one client of the in-process server (PhotonServer). Callbacks reach every active MonoBehaviour by method name on a
-// later frame, as PUN's do.
+// later frame, as PUN's do. Stand-in only, for the host: LoseConnection.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -125,16 +125,40 @@ public static class PhotonNetwork
 		}
 		busy = true;
 		Engine.Post(() => {
-			PhotonServer.leave(room, player);
-			room = null;
-			player.ID = -1;
-			busy = false;
-			foreach (GameObject go in instantiated) if (go != null) Object.Destroy(go);
-			instantiated.Clear();
-			Engine.SendToAll("OnLeftRoom");
+			leftRoom();
 			Engine.Post(joinLobby);
 		});
 		return true;
+	}
+
+	// 部屋を離れた後の片付け (PUN の LeftRoomCleanup)
+	private static void leftRoom()
+	{
+		PhotonServer.leave(room, player);
+		room = null;
+		player.ID = -1;
+		busy = false;
+		foreach (GameObject go in instantiated) if (go != null) Object.Destroy(go);
+		instantiated.Clear();
+		Engine.SendToAll("OnLeftRoom");
+	}
+
+	/// <summary>The host's disconnect: this client's network is lost. As PUN on a timeout: OnConnectionFail, then
+	/// the room (OnLeftRoom) or the lobby (OnLeftLobby) is left and the state is disconnected
+	/// (OnDisconnectedFromPhoton); ConnectUsingSettings connects afresh after that.</summary>
+	public static void LoseConnection()
+	{
+		if (!connected) return;
+		Engine.Post(() => {
+			Engine.SendToAll("OnConnectionFail", DisconnectCause.DisconnectByClientTimeout);
+			connected = busy = false;
+			if (room != null) leftRoom();
+			if (insideLobby) {
+				insideLobby = false;
+				Engine.SendToAll("OnLeftLobby");
+			}
+			Engine.SendToAll("OnDisconnectedFromPhoton");
+		});
 	}
 
 	// 部屋一覧はロビーにいる間だけ届く

@@ -116,8 +116,13 @@ public class CoreTests
 	[Fact]
 	public void GvGNetworkEndsInTheChatRoom()
 	{
-		GameHost.Start(enter: false);
-		new GameObject("Net").AddComponent<GvGNetwork>();
+		// 入口で接続済み: 回線が切れた後に足すと新しく接続する
+		GameHost.Start();
+		GameHost.Run(1);
+		GameHost.Command("disconnect");
+		GameHost.Run(5);
+		Assert.False(PhotonNetwork.insideLobby);
+		GameHost.Command("add Net GvGNetwork");
 		GameHost.Run(0.5f);
 		Assert.True(PhotonNetwork.inRoom);
 		Assert.Equal("chatroom", PhotonNetwork.room.Name);

@@ -76,5 +76,12 @@ public static class GameHost
 
 	public static string Show(string path = "") { return HostShell.Show(path); }
 
+	/// <summary>A typed host command (touch, pause, disconnect, add, ...), as the host runs it.</summary>
+	public static void Command(string line)
+	{
+		float wait;
+		HostShell.Execute(line, out wait);
+	}
+
 	public static string Text(string path) { return Find(path).GetComponent<UnityEngine.UI.Text>().text; }
 }

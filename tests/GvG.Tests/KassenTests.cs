@@ -1,4 +1,4 @@
-// 合戦 (gvgKassen): 出陣, 時間切れと結果, 国の奪取, 次の城, 退却と討死・復活, 調略と策, 部屋の出入りとマスター交代.
+// 合戦 (gvgKassen): 出陣, 時間切れと結果, 国の奪取, 次の城, 退却と討死・復活, 調略と策 (伏兵・短筒), 兵のいない出陣, 部屋の出入りとマスター交代, 回線切れ.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,20 +15,19 @@ public class KassenTests
 
 	// 徳川家 (三河) の自分 (兵を hpNow まで回復済み) と, 一日中の合戦時間. 尾張 (織田家, 三河の隣) を攻める.
 	// 尾張の本丸は建っている (持ち主が内政を開いた後)
-	static void Enter(int hpNow = 1200)
+	static void Enter(int hpNow = 1200, int busyoId = 14)
 	{
 		GameHost.Start(enter: false);
 		log.Clear();
 		Debug.Output = s => log.Add(s);
 		GameHost.SetBattleWindow(0, 24 * 60);
 		Save("gvgShiro", null, "gvgKuniId", 1, "gvgStageId", 10, "hp", 500, "atk", 0, "dfc", 0);
-		Save("gvgPlayer", null, "userId", "user0001aa", "userName", "真田源五郎", "gvgDaimyoId", 2, "gvgBusyoId", 14, "hp", 1200, "hpNow", 0,
+		Save("gvgPlayer", null, "userId", "user0001aa", "userName", "真田源五郎", "gvgDaimyoId", 2, "gvgBusyoId", busyoId, "hp", 1200, "hpNow", hpNow,
 			"atk", 90, "dfc", 80, "spd", 80, "senpouLv", 1, "sakuLv", 1, "kunkou", 0, "kunkouAcm", 0, "lastLogin", DateTime.Now,
 			"kassenKuniId", 0, "inKassen", false, "isDead", false, "stagePlaceId", 0, "stageJinkeiId", 0, "betray", 0,
 			"kunkouKassen", 0, "rewardFlag", false, "kassenDoumeiDaimyoId", 0, "location", 3);
 		HostSetup.Enter();
 		GameHost.Run(3);
-		GvGDataStore.updateHpNow(GvGDataStore.getInstance().MyGvGPlayer.ObjectId, hpNow);
 	}
 
 	// 国メニューの出陣
@@ -258,13 +257,15 @@ public class KassenTests
 			"startDate", DateTime.Now, "fromGvGDaimyoId", 1, "toGvGDaimyoId", 2, "score", 100, "location", 1);
 		Attack();
 		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 10);
-		// 策: スロットを押して戦場を触ると, マスターがその場に策を出す
+		// 策 (伏兵): スロットを押して城の前を触ると, マスターがそこに攻撃側の伏兵3隊を出し, 伏兵は城を撃つ
 		GameHost.Click("Canvas/ScrollView/Content/Slot(Clone)", "Saku.OnClick");
-		Input.Press(new Vector3(-60, 5, 0));
+		GameHost.Command("touch 10 0");
 		GameHost.Run(0.2f);
-		SakuMaker hukuhei = UnityEngine.Object.FindObjectsOfType<SakuMaker>().Single();
-		Assert.Equal(new object[] { 3, 3, true, true }, new object[] { hukuhei.sakuId, hukuhei.sakuEffect, hukuhei.isMineInGvG, hukuhei.isGvGAttack });
-		Assert.Equal(new Vector2(-60, 5), hukuhei.vect);
+		GameObject[] hukuhei = Engine.AllSceneObjects().Where(g => g.name == "hukuhei").ToArray();
+		Assert.Equal(new[] { new Vector3(10, 0, 0), new Vector3(10, 5, 0), new Vector3(10, 10, 0) }, hukuhei.Select(g => g.transform.position));
+		Assert.All(hukuhei, g => Assert.Equal("Player", g.tag));
+		GameHost.Run(0.5f);
+		Assert.True(GameObject.Find("shiro").GetComponent<EnemyHP>().life < 500f);
 		Assert.False(GvGGameScene.getInstance().sakuFlg);
 
 		// 調略 (織田家から): 寝返ると自分の武将は防衛側に
@@ -281,6 +282,48 @@ public class KassenTests
 		Assert.False(GvGDataStore.getInstance().MyGvGPlayer.IsAttack);
 		Assert.Equal(1, (int)Row("gvgPlayer", "userId", "user0001aa")["gvgDaimyoId"]);
 		Assert.Single(Rows("gvgNotification", "stringId", 414));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void AShortGunTouchedOnAnEnemyUnitHurtsIt()
+	{
+		Enter(busyoId: 16);
+		Attack();
+		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 10);
+		EnemyHP enemy = GameObject.Find("5").GetComponent<EnemyHP>();
+		float life = enemy.getTotalLife(), damage = 100f * 100f / (100f + enemy.dfc);
+		GameHost.Click("Canvas/ScrollView/Content/Slot(Clone)", "Saku.OnClick");
+		GameHost.Command(FormattableString.Invariant($"touch {enemy.transform.position.x} {enemy.transform.position.y}"));
+		GameHost.Run(0.2f);
+		Assert.Equal(life - damage, enemy.getTotalLife(), 2);
+		Assert.Equal("2,3,0", PreviewLabs.PlayerPrefs.GetString("nanbanItem"));
+		Assert.Null(GameObject.Find("Canvas/ScrollView/Content/Slot(Clone)"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ABusyoWithoutTroopsCannotAttack()
+	{
+		Enter(hpNow: 0);
+		Attack();
+		GameHost.Run(2);
+		Assert.True(Logged(400));
+		Assert.Equal(100, Hyourou.get());
+		Assert.Equal("gvgMain", Engine.ActiveSceneName);
+	}
+
+	[Fact]
+	public void ALostConnectionInBattleGoesBackToTheMapWithTheError()
+	{
+		Enter();
+		Attack();
+		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 10);
+		GameHost.Command("disconnect");
+		GameHost.Run(1);
+		Assert.True(Logged(315));
+		Assert.False(PhotonNetwork.inRoom);
+		RunUntil(() => Engine.ActiveSceneName == "gvgMain", 6);
 		Assert.Empty(Engine.Errors);
 	}
 

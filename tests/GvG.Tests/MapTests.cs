@@ -565,13 +565,14 @@ public class MapTests
 	{
 		Enter();
 		GvGDataStore store = GvGDataStore.getInstance();
-		Engine.SendToAll("OnApplicationPause", true);
-		Engine.SendToAll("OnApplicationPause", false);
+		GameHost.Command("pause on");
+		GameHost.Run(0.1f);
+		GameHost.Command("pause off");
 		GameHost.Run(4);
 		Assert.NotSame(store, GvGDataStore.getInstance());
 		Assert.Equal("藤吉郎", GameHost.Text(Panel + "/Header/Name/Value"));
 
-		Engine.SendToAll("OnConnectionFail", default(DisconnectCause));
+		GameHost.Command("disconnect");
 		GameHost.Run(1);
 		Assert.True(Shown(471));
 		GameHost.Run(4);

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (Input): the mouse/touch press that AppUtil.GetTouchPosition reads.
-// Nothing is pressed unless the host or a test calls the stand-in-only Press.
+// Stand-in for the Unity engine's Input: the mouse/touch press that AppUtil.GetTouchPosition reads.
+// Nothing is pressed unless the player taps (the host's `touch X Y`, which calls Press).
 namespace UnityEngine
 {
 	public static partial class Input
@@ -10,7 +10,7 @@ namespace UnityEngine
 
 		public static bool GetMouseButtonDown(int button) { return button == 0 && pressFrame == Engine.FrameCount; }
 
-		/// <summary>Stand-in only: a press at the screen position pos, seen during the next frame.</summary>
+		/// <summary>A tap at the screen position pos, seen during the next frame.</summary>
 		public static void Press(Vector3 pos) { mousePosition = pos; pressFrame = Engine.FrameCount + 1; }
 	}
 }
