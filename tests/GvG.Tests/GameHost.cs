@@ -24,13 +24,19 @@ public static class GameHost
 		Log.Clear();
 		Debug.Output = line => { Log.Add(line); console(line); };
 		NCMB.NCMBStore.Path = Path.Combine(dir, "ncmb-store.json");
-		PreviewLabs.PlayerPrefs.Path = Path.Combine(dir, "test.prefs");
-		foreach (Type t in new[] { typeof(Hyourou), typeof(BusyoDama) })
-			t.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		UsePrefs(Path.Combine(dir, "test.prefs"));
 		UnityEngine.Random.Generator = new System.Random(1);
 		HostSetup.LoadProfile(Path.Combine(AppContext.BaseDirectory, profile));
 		Scenes.Register();
 		if (enter) HostSetup.Enter();
+	}
+
+	// the prefs file, read afresh (hyourou and busyoDama keep theirs in memory)
+	static void UsePrefs(string path)
+	{
+		PreviewLabs.PlayerPrefs.Path = path;
+		foreach (Type t in new[] { typeof(Hyourou), typeof(BusyoDama) })
+			t.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
 	/// <summary>Another player takes the device: the program starts again on his prefs and enters GvG (the store stays shared).</summary>
@@ -38,9 +44,7 @@ public static class GameHost
 	{
 		Assert.Empty(Engine.Errors);
 		Engine.Reset();
-		PreviewLabs.PlayerPrefs.Path = Path.Combine(Path.GetDirectoryName(NCMB.NCMBStore.Path), profile + ".prefs");
-		foreach (Type t in new[] { typeof(Hyourou), typeof(BusyoDama) })
-			t.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		UsePrefs(Path.Combine(Path.GetDirectoryName(NCMB.NCMBStore.Path), profile + ".prefs"));
 		HostSetup.LoadProfile(Path.Combine(AppContext.BaseDirectory, profile + ".json"));
 		Scenes.Register();
 		HostSetup.Enter();
