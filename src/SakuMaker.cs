@@ -96,15 +96,10 @@ public class SakuMaker : MonoBehaviour
 		UnitMover mover = obj.GetComponent<UnitMover>();
 		mover.heisyu = heisyu;
 		mover.speed = speed;
+		obj.GetComponent<UnitAttack>().attack = atk;
 		if (isLong) {
-			AttackLong attack = obj.GetComponent<AttackLong>();
-			attack.attack = atk;
 			string side = isPlayer ? "Prefabs/Player/Player" : "Prefabs/Enemy/Enemy";
-			attack.bullet = Resources.Load(side + (heisyu == "YM" ? "Arrow" : "Bullet")) as GameObject;
-		} else if (isPlayer) {
-			obj.GetComponent<PlayerAttack>().attack = atk;
-		} else {
-			obj.GetComponent<EnemyAttack>().attack = atk;
+			obj.GetComponent<AttackLong>().bullet = Resources.Load(side + (heisyu == "YM" ? "Arrow" : "Bullet")) as GameObject;
 		}
 	}
 
