@@ -25,14 +25,6 @@ public class BouryakuTests
 
 	static GvGPlayer Me { get { return GvGDataStore.getInstance().MyGvGPlayer; } }
 
-	static GvGPlayer Player(string userId)
-	{
-		GvGPlayer found = null;
-		GvGDataStore.getGvGPlayerListAsyncFromUserId(new List<string> { userId }, (e, list) => found = list[0]);
-		GameHost.Run(0.2f);
-		return found;
-	}
-
 	static List<GvGBouryaku> Rows()
 	{
 		List<GvGBouryaku> rows = null;
@@ -67,17 +59,12 @@ public class BouryakuTests
 		GameHost.Run(0.5f);
 	}
 
-	static bool Shown(int messageId, params object[] args)
-	{
-		return GameHost.Show(P).Contains(string.Format(Message.GetMessage(messageId), args));
-	}
-
 	[Fact]
 	public void MenuShowsScoutingOddsForAnotherClanAndExpulsionForTheOwn()
 	{
 		TwoClans();
 		Assert.Equal(3, Me.GvGDaimyoId);
-		OpenBouryaku(Player("user0001aa").Location);
+		OpenBouryaku(GameHost.Player("user0001aa").Location);
 		// 源五郎の防御 / その国にいる織田家の者の防御の合計
 		int total = GvGMenuInfo.getInfo().gvgPlayerList.Sum(p => p.DFC);
 		Assert.Equal(Mathf.CeilToInt(Me.DFC * 100f / total) + "%", GameHost.Text(Board + "ScrollView/Content/Cyouhou/Ratio"));
@@ -99,7 +86,7 @@ public class BouryakuTests
 	/// <summary>源五郎 scouts 藤吉郎's province with the roll given.</summary>
 	static int Scout(double roll)
 	{
-		int kuniId = Player("user0001aa").Location;
+		int kuniId = GameHost.Player("user0001aa").Location;
 		OpenBouryaku(kuniId);
 		Click("Bouryaku(Clone)/ScrollView/Content/Cyouhou");
 		Roll(roll);
@@ -112,15 +99,15 @@ public class BouryakuTests
 	{
 		TwoClans();
 		int kuniId = Scout(0);
-		Assert.True(Shown(317));
+		Assert.True(GameHost.Shown(317));
 		Assert.Equal(90, Hyourou.get());
-		Assert.Equal(1, Player("user0002bb").Kunkou);
+		Assert.Equal(1, GameHost.Player("user0002bb").Kunkou);
 		GvGBouryaku row = Rows().Single();
 		Assert.Equal((GvGBouryaku.Type.Chouhou, 3, 1, kuniId), (row.BouryakuId, row.FromGvGDaimyoId, row.ToGvGDaimyoId, row.Location));
 		Assert.True(Notice(3, 410, "源五郎", KuniInfo.GetKuniName(kuniId)));
 		// 調査済みの国
 		Click("Bouryaku(Clone)/ScrollView/Content/Cyouhou");
-		Assert.True(Shown(390));
+		Assert.True(GameHost.Shown(390));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -129,12 +116,12 @@ public class BouryakuTests
 	{
 		TwoClans();
 		Scout(0.99);
-		Assert.True(Shown(318));
+		Assert.True(GameHost.Shown(318));
 		Assert.Equal(90, Hyourou.get());
 		Assert.Empty(Rows());
 		Hyourou.set(9);
 		Click("Bouryaku(Clone)/ScrollView/Content/Cyouhou");
-		Assert.True(Shown(66));
+		Assert.True(GameHost.Shown(66));
 		Assert.Null(GameHost.Find(P + "CyouhouConfirm(Clone)"));
 	}
 
@@ -144,7 +131,7 @@ public class BouryakuTests
 		TwoClans();
 		GameHost.Play("profile");
 		// 藤吉郎が源五郎の国を調べる
-		int kuniId = Player("user0002bb").Location;
+		int kuniId = GameHost.Player("user0002bb").Location;
 		OpenBouryaku(kuniId);
 		Click("Bouryaku(Clone)/ScrollView/Content/Cyouhou");
 		Roll(0);
@@ -157,17 +144,17 @@ public class BouryakuTests
 			Click("BoucyouConfirm(Clone)/BoucyouConfirm");
 		};
 		boucyou(0.99);
-		Assert.True(Shown(350));
+		Assert.True(GameHost.Shown(350));
 		Assert.Single(Rows());
 		boucyou(0);
-		Assert.True(Shown(351, "織田"));
+		Assert.True(GameHost.Shown(351, "織田"));
 		Assert.Empty(Rows());
-		Assert.Equal(1, Player("user0002bb").Kunkou);
+		Assert.Equal(1, GameHost.Player("user0002bb").Kunkou);
 		Assert.True(Notice(3, 411, "源五郎"));
 		Assert.True(Notice(1, 427, "武田"));
 		boucyou(0);
 		// 調査がなくても兵糧は減る
-		Assert.True(Shown(349));
+		Assert.True(GameHost.Shown(349));
 		Assert.Equal(70, Hyourou.get());
 		Assert.Empty(Engine.Errors);
 	}
@@ -177,7 +164,7 @@ public class BouryakuTests
 	{
 		GvGDataStore.addKunkou(Me.ObjectId, 150);
 		GameHost.Play("profile");
-		OpenBouryaku(Player("user0002bb").Location);
+		OpenBouryaku(GameHost.Player("user0002bb").Location);
 		Click("Bouryaku(Clone)/ScrollView/Content/Betray");
 		GameHost.Find(P + "CyouryakuConfirm(Clone)/Slider").GetComponent<UnityEngine.UI.Slider>().value = steps;
 		Click("CyouryakuConfirm(Clone)/CyouryakuConfirm");
@@ -188,7 +175,7 @@ public class BouryakuTests
 	{
 		TwoClans();
 		Offer(3);
-		Assert.True(Shown(322, "源五郎"));
+		Assert.True(GameHost.Shown(322, "源五郎"));
 		Assert.Equal(70, Hyourou.get());
 		Assert.Equal(3, Me.Kunkou);
 		GvGBouryaku row = Rows().Single();
@@ -196,14 +183,14 @@ public class BouryakuTests
 		Assert.True(Notice(1, 412, "藤吉郎", "武田", "源五郎"));
 		// 調略中の相手はもう選べない
 		Click("Bouryaku(Clone)/ScrollView/Content/Betray");
-		Assert.True(Shown(321));
+		Assert.True(GameHost.Shown(321));
 		// 調略中の通知から積み増す (1目盛り)
 		GameHost.Run(11);
 		GameHost.Click(P + "RoomView/Content/chouryaku_from", "GvGChouryakuButton.OnClick");
 		GameHost.Run(1);
 		Assert.Equal(string.Format(Message.GetMessage(329), "藤吉郎", "武田", "源五郎", 30), GameHost.Text(P + "CyouryakuConfirm(Clone)/Text"));
 		Click("CyouryakuConfirm(Clone)/CyouryakuConfirm");
-		Assert.True(Shown(332));
+		Assert.True(GameHost.Shown(332));
 		Assert.Equal(4, Rows().Single().Score);
 		Assert.Equal(60, Hyourou.get());
 		Assert.Empty(Engine.Errors);
@@ -214,9 +201,9 @@ public class BouryakuTests
 	{
 		TwoClans();
 		GameHost.Play("profile");
-		OpenBouryaku(Player("user0002bb").Location);
+		OpenBouryaku(GameHost.Player("user0002bb").Location);
 		Click("Bouryaku(Clone)/ScrollView/Content/Betray");
-		Assert.True(Shown(321));
+		Assert.True(GameHost.Shown(321));
 		Assert.Null(GameHost.Find(P + "CyouryakuConfirm(Clone)"));
 	}
 
@@ -256,7 +243,7 @@ public class BouryakuTests
 		Answer("YesButton");
 		GameHost.Run(2);
 		Assert.Equal(2, Me.RankId);
-		Assert.False(Shown(405, "足軽組頭"));
+		Assert.False(GameHost.Shown(405, "足軽組頭"));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -265,7 +252,7 @@ public class BouryakuTests
 	{
 		TwoClans();
 		Answer("NoButton");
-		Assert.True(Shown(340));
+		Assert.True(GameHost.Shown(340));
 		Assert.Empty(Rows());
 		Assert.Null(GameHost.Find(P + "RoomView/Content/chouryaku_to"));
 		Assert.Equal(3, Me.GvGDaimyoId);
@@ -278,7 +265,7 @@ public class BouryakuTests
 		TwoClans(3);
 		GvGDataStore.addKunkou(Me.ObjectId, 150);
 		GameHost.Play("profile");
-		OpenBouryaku(Player("user0002bb").Location);
+		OpenBouryaku(GameHost.Player("user0002bb").Location);
 		Click("Bouryaku(Clone)/ScrollView/Content/Tsuihou");
 		Click("TsuihouConfirm(Clone)/TsuihouConfirm");
 	}
@@ -287,17 +274,17 @@ public class BouryakuTests
 	public void ExpulsionProposalCostsFiftyHyourou()
 	{
 		ProposeExpulsion();
-		Assert.True(Shown(323, "源五郎"));
+		Assert.True(GameHost.Shown(323, "源五郎"));
 		Assert.Equal(50, Hyourou.get());
-		Assert.Equal(5, Player("user0001aa").Kunkou);
+		Assert.Equal(5, GameHost.Player("user0001aa").Kunkou);
 		GvGBouryaku row = Rows().Single();
 		Assert.Equal((GvGBouryaku.Type.Tsuihou, "user0002bb", 1, 1, Me.DFC), (row.BouryakuId, row.TargetUserId, row.FromGvGDaimyoId, row.ToGvGDaimyoId, row.Score));
 		// 提案中の者は選べない, 兵糧50未満は動画
 		Click("Bouryaku(Clone)/ScrollView/Content/Tsuihou");
-		Assert.True(Shown(325));
+		Assert.True(GameHost.Shown(325));
 		Hyourou.set(49);
 		Click("Bouryaku(Clone)/ScrollView/Content/Tsuihou");
-		Assert.True(Shown(66));
+		Assert.True(GameHost.Shown(66));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -319,13 +306,13 @@ public class BouryakuTests
 		ProposeExpulsion();
 		// 藤吉郎の賛成 5 / 155: まだ決まらない
 		Vote("TsuihouConfirm");
-		Assert.True(Shown(345));
+		Assert.True(GameHost.Shown(345));
 		Assert.Null(GameHost.Find(P + "RoomView/Content/tsuihou"));
 		// 源五郎の 150 で決まる (可決なら浪人に)
 		GameHost.Play("profile2");
 		Vote(button);
-		Assert.True(Shown(result, "源五郎"));
-		Assert.Equal(daimyoId, Player("user0002bb").GvGDaimyoId);
+		Assert.True(GameHost.Shown(result, "源五郎"));
+		Assert.Equal(daimyoId, GameHost.Player("user0002bb").GvGDaimyoId);
 		Assert.Empty(Rows());
 		Assert.Empty(GameHost.Rows("gvgVote"));
 		Assert.True(Notice(1, result, "源五郎"));
@@ -346,7 +333,7 @@ public class BouryakuTests
 		Assert.Equal(Message.GetMessage(362), GameHost.Text(Board + "Tsuihou/Text"));
 		UnityEngine.Object.Destroy(GameHost.Find(P + "Bouryaku(Clone)"));
 		// 源五郎の国を調べ, 源五郎を調略し, 追放を提案する
-		int kuniId = Player("user0002bb").Location;
+		int kuniId = GameHost.Player("user0002bb").Location;
 		OpenBouryaku(kuniId);
 		Click("Bouryaku(Clone)/ScrollView/Content/Cyouhou");
 		Roll(0);
@@ -370,7 +357,7 @@ public class BouryakuTests
 		Click("Bouryaku(Clone)/UpperView/TsuihouTab");
 		Assert.Equal("0/0", GameHost.Text(Board + "Tsuihou/ScrollView/Content/SubTsuihouSlot/AgreeKunkouValue"));
 		Click("Bouryaku(Clone)/Tsuihou/ScrollView/Content/SubTsuihouSlot");
-		Assert.True(Shown(402));
+		Assert.True(GameHost.Shown(402));
 		Assert.Empty(Engine.Errors);
 	}
 }

@@ -78,6 +78,27 @@ public static class GameHost
 		return Rows(GvGChat.Table).Any(r => (string)r["message"] == text && Convert.ToInt32(r["gvgDaimyoId"]) == daimyoId);
 	}
 
+	/// <summary>Whether a message (with its arguments) was shown since the start: a Message popup logs its text.</summary>
+	public static bool Logged(int messageId, params object[] args)
+	{
+		return Log.Contains(string.Format(Message.GetMessage(messageId), args));
+	}
+
+	/// <summary>Whether a message (with its arguments) is on the map's panel now.</summary>
+	public static bool Shown(int messageId, params object[] args)
+	{
+		return Show("Canvas/Panel").Contains(string.Format(Message.GetMessage(messageId), args));
+	}
+
+	/// <summary>A player's row on the server.</summary>
+	public static GvGPlayer Player(string userId)
+	{
+		GvGPlayer found = null;
+		GvGDataStore.getGvGPlayerFromUserId(userId, (e, o, p) => found = p);
+		Run(0.2f);
+		return found;
+	}
+
 	/// <summary>Runs frames of simulated time.</summary>
 	public static void Run(float seconds, float dt = 0.1f)
 	{

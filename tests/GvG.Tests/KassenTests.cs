@@ -58,8 +58,6 @@ public class KassenTests
 
 	static string Id(string table, string key, object value) { return Row(table, key, value).ObjectId; }
 
-	static bool Logged(int messageId, params object[] args) { return GameHost.Log.Contains(string.Format(Message.GetMessage(messageId), args)); }
-
 	[Fact]
 	public void AttackOpensTheBattleAgainstTheProvincesCpuDefenders()
 	{
@@ -76,7 +74,7 @@ public class KassenTests
 		foreach (string busyo in new[] { "2", "7", "8", "14" }) Assert.Equal("Player", GameObject.Find(busyo).tag);
 		Assert.Same(GameObject.Find("14"), GvGGameScene.getInstance().MyBusyoObject);
 		Assert.Equal(500f, GameObject.Find("shiro").GetComponent<EnemyHP>().life);
-		Assert.True(Logged(364, "清洲城"));
+		Assert.True(GameHost.Logged(364, "清洲城"));
 		Assert.Equal(GvGTimer.PHASE.WAIT_START, Phase);
 		GameHost.Run(3);
 		Assert.Equal(GvGTimer.PHASE.BATTLE, Phase);
@@ -95,7 +93,7 @@ public class KassenTests
 		Save("gvgShiro", Id("gvgShiro", "gvgKuniId", 1), "hp", 100);
 		Attack();
 		GameHost.Run(2);
-		Assert.True(Logged(335));
+		Assert.True(GameHost.Logged(335));
 		Assert.Equal(100, Hyourou.get());
 		Assert.Equal("gvgMain", Engine.ActiveSceneName);
 
@@ -104,7 +102,7 @@ public class KassenTests
 		Attack();
 		Save("gvgKuni", Id("gvgKuni", "gvgKuniId", 1), "gvgDaimyoId", 3);
 		GameHost.Run(2);
-		Assert.True(Logged(439));
+		Assert.True(GameHost.Logged(439));
 		Assert.Equal(100, Hyourou.get());
 		GameHost.Run(5);
 		Assert.Equal("gvgMain", Engine.ActiveSceneName);
@@ -140,7 +138,7 @@ public class KassenTests
 		Assert.Equal(123, Convert.ToInt32(Row("gvgToride", "gvgKuniId", 1)["hp"]));
 		Assert.Contains(Rows("gvgPlayer", "kassenKuniId", 1), r => Convert.ToInt32(r["kunkou"]) == 90);
 		Assert.Equal(2, Convert.ToInt32(Rows("gvgSyncData").Single()["kassen"]));
-		Assert.True(Logged(472));
+		Assert.True(GameHost.Logged(472));
 		GameHost.Run(3);
 		Assert.Equal("gvgMain", Engine.ActiveSceneName);
 		Assert.Equal(1, Convert.ToInt32(Row("gvgKuni", "gvgKuniId", 1)["gvgDaimyoId"]));
@@ -184,7 +182,7 @@ public class KassenTests
 		Assert.Empty(Rows("gvgShiro", "gvgStageId", 9));
 		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 40);
 		Assert.Equal(10, GvGDataStore.getInstance().KassenShiro.GvGStageId);
-		Assert.True(Logged(364, "清洲城"));
+		Assert.True(GameHost.Logged(364, "清洲城"));
 		Assert.Equal(7, new[] { "1", "5", "6", "2", "7", "8", "14" }.Count(n => GameObject.Find(n) != null));
 		Assert.Empty(Engine.Errors);
 	}
@@ -218,7 +216,7 @@ public class KassenTests
 		GameHost.Click("Canvas/GiveupBtn");
 		Assert.Equal(Message.GetMessage(377), GameHost.Text("ConfirmDialog(Clone)/TextMessage"));
 		GameHost.Click("ConfirmDialog(Clone)/YesButton", "GvGKassenConfirmDialog.OnClickYes");
-		Assert.True(Logged(401, "真田源五郎"));
+		Assert.True(GameHost.Logged(401, "真田源五郎"));
 		GameHost.Run(4);
 		Assert.Equal("gvgMain", Engine.ActiveSceneName);
 		Assert.Empty(Rows("gvgPlayer", "inKassen", true));
@@ -234,7 +232,7 @@ public class KassenTests
 		DieInBattle();
 		BusyoDama.set(50);
 		GameHost.Click("DeadDialog(Clone)/RebirthButton", "GvGDeadDialog.OnClickRebirth");
-		Assert.True(Logged(2));
+		Assert.True(GameHost.Logged(2));
 		Assert.Null(GameObject.Find("ConfirmDialog(Clone)"));
 		GameHost.Click("DeadDialog(Clone)/WatchButton", "GvGDeadDialog.OnClickWatch");
 		GameHost.Run(0.5f);
@@ -272,7 +270,7 @@ public class KassenTests
 		GameObject me = GvGGameScene.getInstance().MyBusyoObject;
 		Assert.Equal("Enemy", me.tag);
 		Assert.NotNull(me.GetComponent<EnemyHP>());
-		Assert.True(Logged(363, "真田源五郎", "織田"));
+		Assert.True(GameHost.Logged(363, "真田源五郎", "織田"));
 		Assert.Equal(1, GvGDataStore.getInstance().MyGvGPlayer.GvGDaimyoId);
 		Assert.False(GvGDataStore.getInstance().MyGvGPlayer.IsAttack);
 		Assert.Equal(1, Convert.ToInt32(Row("gvgPlayer", "userId", "user0001aa")["gvgDaimyoId"]));
@@ -303,7 +301,7 @@ public class KassenTests
 		Enter(hpNow: 0);
 		Attack();
 		GameHost.Run(2);
-		Assert.True(Logged(400));
+		Assert.True(GameHost.Logged(400));
 		Assert.Equal(100, Hyourou.get());
 		Assert.Equal("gvgMain", Engine.ActiveSceneName);
 	}
@@ -316,7 +314,7 @@ public class KassenTests
 		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 10);
 		GameHost.Command("disconnect");
 		GameHost.Run(1);
-		Assert.True(Logged(315));
+		Assert.True(GameHost.Logged(315));
 		Assert.False(PhotonNetwork.inRoom);
 		RunUntil(() => Engine.ActiveSceneName == "gvgMain", 6);
 		Assert.Empty(Engine.Errors);

@@ -29,14 +29,6 @@ public class MapTests
 		GameHost.Run(4);
 	}
 
-	static GvGPlayer Server(string userId)
-	{
-		GvGPlayer p = null;
-		GvGDataStore.getGvGPlayerFromUserId(userId, (e, o, g) => p = g);
-		GameHost.Run(0.2f);
-		return p;
-	}
-
 	// 他家 (CPU) との外交の記録を入れて、その記録を返す
 	static GvGGaikou Gaikou(GvGGaikou.Type type, int from, int to)
 	{
@@ -59,10 +51,6 @@ public class MapTests
 	{
 		return GameHost.Find(Panel + "/RoomView/Content").transform.Cast<Transform>().Select(t => t.name).OrderBy(n => n).ToArray();
 	}
-
-	// 出た文言 (Message のポップアップは Debug.Log にも出る)
-	static bool Shown(int msgId) { return Shown(Message.GetMessage(msgId)); }
-	static bool Shown(string text) { return GameHost.Log.Contains(text); }
 
 	static bool Enabled(string path) { return HostShell.Locate(path, true).GetComponent<Button>().enabled; }
 
@@ -100,7 +88,7 @@ public class MapTests
 		GameHost.Click(Menu + "/Move");
 		GameHost.Run(1);
 
-		Assert.Equal(to, Server(me.UserId).Location);
+		Assert.Equal(to, GameHost.Player(me.UserId).Location);
 		Assert.NotNull(GameHost.Find(Panel + "/KuniIconView/" + to + "/BusyoUnit"));
 		Assert.Equal(0, GameHost.Find(Panel + "/KuniIconView/" + (11 - to)).transform.childCount);
 		Assert.Equal(KuniInfo.GetKuniName(to), GameHost.Text(Panel + "/Header/Location/Value"));
@@ -153,7 +141,7 @@ public class MapTests
 		me.ObjectId = "gone";
 		GameHost.Click(Menu + "/Move");
 		GameHost.Run(0.5f);
-		Assert.True(Shown(335));
+		Assert.True(GameHost.Logged(335));
 		Assert.NotNull(GameHost.Find(Menu));
 		Assert.NotNull(GameHost.Find(Panel + "/Message(Clone)"));
 		GameHost.Run(2);
@@ -177,7 +165,7 @@ public class MapTests
 		OpenPlayerBoard("HR");
 		GameHost.Click(Panel + "/Player(Clone)/HR/ScrollView/Content/Resign");
 		GameHost.Run(5);
-		Assert.Equal(0, Server(me.UserId).GvGDaimyoId);
+		Assert.Equal(0, GameHost.Player(me.UserId).GvGDaimyoId);
 		int talks = -1;
 		GvGDataStore.getInstance().getGvGGaikouList(daimyoId, GvGGaikou.Type.Kousyou, (e, list) => talks = list.Count);
 		GameHost.Run(0.2f);
@@ -217,9 +205,9 @@ public class MapTests
 		GameHost.Click(Skill + "/Confirm");
 		GameHost.Run(0.5f);
 
-		GvGPlayer saved = Server(me.UserId);
+		GvGPlayer saved = GameHost.Player(me.UserId);
 		Assert.Equal((1360, 101, 0), (saved.HP, saved.ATK, saved.Kunkou));
-		Assert.True(Shown(296));
+		Assert.True(GameHost.Logged(296));
 		Assert.Null(GameHost.Find(Panel + "/Player(Clone)"));
 		Assert.Empty(Engine.Errors);
 	}
@@ -229,13 +217,13 @@ public class MapTests
 	{
 		GvGPlayer me = EnterWithKunkou(10);
 		GameHost.Click(Skill + "/Confirm");
-		Assert.True(Shown(290));
+		Assert.True(GameHost.Logged(290));
 		GameHost.Click(Skill + "/SpdAdd/SpdAdd");
-		Assert.True(Shown(293));
+		Assert.True(GameHost.Logged(293));
 		GameHost.Find(Skill + "/DfcSlider").GetComponent<Slider>().value = GameHost.Find(Skill + "/DfcSlider").GetComponent<Slider>().maxValue;
 		GameHost.Click(Skill + "/DfcAdd/DfcAdd");
-		Assert.True(Shown(291));
-		Assert.Equal(10, Server(me.UserId).Kunkou);
+		Assert.True(GameHost.Logged(291));
+		Assert.Equal(10, GameHost.Player(me.UserId).Kunkou);
 	}
 
 	[Fact]
@@ -251,10 +239,10 @@ public class MapTests
 		GameHost.Click(Panel + "/HpAddConfirm(Clone)/ConfirmYes");
 		GameHost.Run(0.5f);
 
-		Assert.Equal(1340, Server(me.UserId).HPNow);
+		Assert.Equal(1340, GameHost.Player(me.UserId).HPNow);
 		Assert.Equal(25, Hyourou.get());
 		Assert.Equal("1340", GameHost.Text(Panel + "/Header/HP/Value"));
-		Assert.True(Shown(295));
+		Assert.True(GameHost.Logged(295));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -263,7 +251,7 @@ public class MapTests
 	{
 		GvGPlayer me = Enter();
 		GameHost.Click(Panel + "/Header/HP/HpNowAdd");
-		Assert.True(Shown(292));
+		Assert.True(GameHost.Logged(292));
 
 		GvGDataStore.updateHpNow(me.ObjectId, 340);
 		Reload();
@@ -279,7 +267,7 @@ public class MapTests
 		Reload();
 		BusyoDama.set(0);
 		GameHost.Click(Panel + "/Header/HP/HpNowAdd");
-		Assert.True(Shown(66));
+		Assert.True(GameHost.Logged(66));
 		Assert.Null(GameHost.Find(Panel + "/HpAddConfirm(Clone)"));
 	}
 
@@ -312,7 +300,7 @@ public class MapTests
 	{
 		Enter(0);
 		GameHost.Click(Panel + "/SubButtonViewLeft/Bouryaku");
-		Assert.True(Shown(356));
+		Assert.True(GameHost.Logged(356));
 		GameHost.Click(Panel + "/SubButtonViewLeft/Gaikou");
 		GameHost.Run(0.5f);
 		Assert.Null(GameHost.Find(Panel + "/Bouryaku(Clone)"));
@@ -324,7 +312,7 @@ public class MapTests
 		GameHost.Run(0.5f);
 		Assert.NotNull(GameHost.Find(Panel + "/Bouryaku(Clone)"));
 		Assert.NotNull(GameHost.Find(Panel + "/Gaikou(Clone)"));
-		Assert.False(Shown(356));
+		Assert.False(GameHost.Logged(356));
 	}
 
 	[Fact]
@@ -460,14 +448,14 @@ public class MapTests
 		GameHost.Run(1);
 		Assert.Equal(new[] { "kassen_defence" }, Alerts());
 		Assert.Equal(string.Format(Message.GetMessage(297), 1), GameHost.Text(Panel + "/RoomView/Content/kassen_defence/Join"));
-		Assert.True(Shown(string.Format(Message.GetMessage(448), "甲斐")));
+		Assert.True(GameHost.Logged(448, "甲斐"));
 		Assert.NotNull(GameHost.Find(Panel + "/KuniIconView/5/KassenAnim"));
 
 		GvGMainTimer.getInstance().isDebugEnableKassenAnytime = false;
 		GameHost.Run(1.5f);
 		Assert.Empty(Alerts());
 		GameHost.Run(80, 1);
-		Assert.Equal(0, Server("cpu01001").KassenKuniId);
+		Assert.Equal(0, GameHost.Player("cpu01001").KassenKuniId);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -479,9 +467,9 @@ public class MapTests
 		row[GvGPlayer.Column.lastLogin] = new System.DateTime(2026, 12, 1);
 		row.SaveAsync();
 		GameHost.Run(590, 1);
-		Assert.Equal(new System.DateTime(2026, 12, 1), Server(me.UserId).LastLogin.Date);
+		Assert.Equal(new System.DateTime(2026, 12, 1), GameHost.Player(me.UserId).LastLogin.Date);
 		GameHost.Run(15, 1);
-		Assert.True(Server(me.UserId).LastLogin > System.DateTime.Now.AddMinutes(-1));
+		Assert.True(GameHost.Player(me.UserId).LastLogin > System.DateTime.Now.AddMinutes(-1));
 	}
 
 	[Fact]
@@ -492,7 +480,7 @@ public class MapTests
 		GameHost.Run(0.5f);
 		GvGDataStore.incrementGvGInfoMapCounter(null);
 		GameHost.Run(5.5f);
-		Assert.True(Shown(439));
+		Assert.True(GameHost.Logged(439));
 		GvGMenu owari = GameHost.Find(Panel + "/KuniIconView/1").GetComponent<GvGMenu>();
 		Assert.Equal((3, true), (owari.gvgDaimyoId, owari.gvgMyKuniFlg));
 		Daimyo daimyo = new Daimyo();
@@ -548,9 +536,9 @@ public class MapTests
 		GvGPlayer me = Enter();
 		GvGDataStore.addKunkou(me.ObjectId, 60);
 		Reload();
-		Assert.True(Shown(string.Format(Message.GetMessage(405), "足軽組頭")));
+		Assert.True(GameHost.Logged(405, "足軽組頭"));
 		Assert.Equal("1410", GameHost.Text(Panel + "/Header/HP/Value"));
-		Assert.Equal(1410, Server(me.UserId).HPNow);
+		Assert.Equal(1410, GameHost.Player(me.UserId).HPNow);
 
 		GameHost.Log.Clear();
 		Reload();
@@ -571,7 +559,7 @@ public class MapTests
 
 		GameHost.Command("disconnect");
 		GameHost.Run(1);
-		Assert.True(Shown(471));
+		Assert.True(GameHost.Logged(471));
 		GameHost.Run(4);
 		Assert.Equal("mainStage", Engine.ActiveSceneName);
 	}

@@ -13,8 +13,6 @@ public class NaiseiTests
 
 	static int Kunkou() { return Convert.ToInt32(GameHost.Rows(GvGPlayer.Table).First(r => "user0001aa".Equals(r["userId"]))["kunkou"]); }
 
-	static bool Said(int id) { return GameHost.Show("Canvas/Panel").Contains(Message.GetMessage(id)); }
-
 	/// <summary>A 武田家 player standing in `location`, a battle window now or 3 hours away, castles/forts put in first;
 	/// then 信濃's menu → Naisei.</summary>
 	static void OpenNaisei(int hyourou = 100, int busyoDama = 1000, int location = 6, bool battleNow = false, Action before = null)
@@ -51,11 +49,11 @@ public class NaiseiTests
 	public void TheCastleScreenOpensOnlyWhereThePlayerStandsAndOutsideBattleHours()
 	{
 		OpenNaisei(location: 5);
-		Assert.True(Said(476));
+		Assert.True(GameHost.Shown(476));
 		Assert.Null(GameHost.Find(N));
 
 		OpenNaisei(battleNow: true);
-		Assert.True(Said(399));
+		Assert.True(GameHost.Shown(399));
 		Assert.Null(GameHost.Find(N));
 		Assert.Empty(GameHost.Rows(GvGShiro.Table));
 		Assert.Empty(Engine.Errors);
@@ -69,17 +67,17 @@ public class NaiseiTests
 		Assert.Equal("深志城", GameHost.Text("Canvas/Panel/ShiroAddConfirm(Clone)/Title"));
 		GameHost.Click("Canvas/Panel/ShiroAddConfirm(Clone)/ConfirmNew");
 		GameHost.Click(N + "/ShirNo/ShiroAdd");
-		Assert.True(Said(319));
+		Assert.True(GameHost.Shown(319));
 		GameHost.Run(1);
 
 		Assert.Equal((0, 1000, 10), (Hyourou.get(), BusyoDama.get(), Kunkou()));
 		NCMBObject shiro = GameHost.Rows(GvGShiro.Table).Single(r => Convert.ToInt32(r["gvgStageId"]) == 9);
 		Assert.Equal(100, Convert.ToInt32(shiro["hp"]));
-		Assert.True(Said(300));
+		Assert.True(GameHost.Shown(300));
 		Assert.Equal("残400", GameHost.Text(N + "/ScrollView/Content/9/Wip/Value"));
 		Assert.Equal("2", GameHost.Text(N + "/ShirNo/Now"));
 		GameHost.Click(N + "/ShirNo/ShiroAdd");
-		Assert.True(Said(320));
+		Assert.True(GameHost.Shown(320));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -88,18 +86,18 @@ public class NaiseiTests
 	{
 		OpenNaisei(hyourou: 30, busyoDama: 30);
 		GameHost.Click(N + "/ShirNo/ShiroAdd");
-		Assert.True(Said(66));
+		Assert.True(GameHost.Shown(66));
 		GameHost.Click(N + "/Preview/1");
 		GameHost.Type(N + "/Right/New/InputField", "北砦");
 		GameHost.Click(N + "/Right/New/ConfirmNew");
-		Assert.True(Said(302));
+		Assert.True(GameHost.Shown(302));
 		Assert.Empty(GameHost.Rows(GvGToride.Table));
 
 		OpenNaisei(before: () => {
 			for (int stage = 1; stage <= 10; stage++) GvGDataStore.InsertShiroAsync(6, stage, 500, 0, 0, null);
 		});
 		GameHost.Click(N + "/ShirNo/ShiroAdd");
-		Assert.True(Said(301));
+		Assert.True(GameHost.Shown(301));
 		Assert.Null(GameHost.Find("Canvas/Panel/ShiroAddConfirm(Clone)"));
 		Assert.Empty(Engine.Errors);
 	}
@@ -110,7 +108,7 @@ public class NaiseiTests
 		OpenNaisei();
 		GameHost.Click(N + "/Preview/1");
 		GameHost.Click(N + "/Right/New/ConfirmNew");
-		Assert.True(Said(298));
+		Assert.True(GameHost.Shown(298));
 		Assert.Equal(100, Hyourou.get());
 		GameHost.Type(N + "/Right/New/InputField", "北砦");
 		GameHost.Click(N + "/Right/New/ConfirmNew");
@@ -119,7 +117,7 @@ public class NaiseiTests
 		Assert.Equal((50, 5), (Hyourou.get(), Kunkou()));
 		NCMBObject toride = Assert.Single(GameHost.Rows(GvGToride.Table));
 		Assert.Equal(("北砦", 10, 1, 50), ((string)toride["gvgTorideName"], Convert.ToInt32(toride["gvgStageId"]), Convert.ToInt32(toride["gvgTorideId"]), Convert.ToInt32(toride["hp"])));
-		Assert.True(Said(299));
+		Assert.True(GameHost.Shown(299));
 		Assert.Equal("北砦", GameHost.Text(N + "/Right/Exist/Name/Value"));
 		Assert.Equal("550", GameHost.Text(N + "/ScrollView/Content/10/Hp"));
 		Assert.Empty(Engine.Errors);
@@ -134,7 +132,7 @@ public class NaiseiTests
 		});
 		string exist = N + "/Right/Exist/";
 		GameHost.Click(exist + "Confirm");
-		Assert.True(Said(290));
+		Assert.True(GameHost.Shown(290));
 		GameHost.Click(exist + "HpAdd/HpAdd");
 		GameHost.Click(exist + "Reset");
 		Assert.Equal("+0", GameHost.Text(exist + "HpAdd/Value"));
@@ -148,12 +146,12 @@ public class NaiseiTests
 		Assert.Equal((60, 4), (Hyourou.get(), Kunkou()));
 		NCMBObject shiro = Assert.Single(GameHost.Rows(GvGShiro.Table));
 		Assert.Equal((520, 1, 1), (Convert.ToInt32(shiro["hp"]), Convert.ToInt32(shiro["atk"]), Convert.ToInt32(shiro["dfc"])));
-		Assert.True(Said(296));
+		Assert.True(GameHost.Shown(296));
 		Assert.Equal("570", GameHost.Text(N + "/ScrollView/Content/10/Hp"));
 
 		GameHost.Click(N + "/Preview/3");
 		GameHost.Click(exist + "AtkAdd/AtkAdd");
-		Assert.True(Said(291));
+		Assert.True(GameHost.Shown(291));
 		GameHost.Click(exist + "HpAdd/HpAdd");
 		GameHost.Click(exist + "Confirm");
 		GameHost.Run(0.5f);
@@ -173,7 +171,7 @@ public class NaiseiTests
 		Assert.Equal(900, BusyoDama.get());
 		string up = N + "/Right/ShiroUp/";
 		GameHost.Click(up + "Confirm");
-		Assert.True(Said(290));
+		Assert.True(GameHost.Shown(290));
 		GameHost.Click(up + "HpAdd/HpAdd");
 		GameHost.Run(0.5f);
 		GameHost.Find("Canvas/Panel/StonePowerupConfirm(Clone)/StoneSlider").GetComponent<Slider>().value = 4;
@@ -182,7 +180,7 @@ public class NaiseiTests
 
 		Assert.Equal((500, 10 + 40), (BusyoDama.get(), Kunkou()));
 		Assert.Equal(500, Convert.ToInt32(GameHost.Rows(GvGShiro.Table).Single(r => Convert.ToInt32(r["gvgStageId"]) == 9)["hp"]));
-		Assert.True(Said(296));
+		Assert.True(GameHost.Shown(296));
 		Assert.Null(GameHost.Find(N + "/ScrollView/Content/9/Wip"));
 		Assert.Equal("500", GameHost.Text(N + "/ScrollView/Content/9/Hp"));
 		Assert.NotNull(GameHost.Find(N + "/Preview/shiro/lightning(Clone)"));
