@@ -59,7 +59,7 @@ namespace NCMB
 		// ObjectId なし: 全項目を登録. あり: 代入したキーと加算だけを更新
 		public void SaveAsync(NCMBCallback callback)
 		{
-			NCMBException error = NCMBStore.Run(true, () => {
+			NCMBException error = NCMBStore.Unreachable(className, "save") ?? NCMBStore.Run(true, () => {
 				List<Dictionary<string, object>> rows = NCMBStore.Table(className);
 				DateTime now = NCMBStore.Now();
 				Dictionary<string, object> row;
@@ -97,7 +97,7 @@ namespace NCMB
 
 		public void DeleteAsync(NCMBCallback callback)
 		{
-			NCMBException error = NCMBStore.Run(true, () => {
+			NCMBException error = NCMBStore.Unreachable(className, "delete") ?? NCMBStore.Run(true, () => {
 				int removed = NCMBStore.Table(className).RemoveAll(r => ObjectId != null && ObjectId.Equals(r[NCMBStore.ObjectIdKey]));
 				return (removed == 0) ? NCMBStore.NotFound() : null;
 			});

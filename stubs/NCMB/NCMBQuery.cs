@@ -81,7 +81,8 @@ namespace NCMB
 
 		public void FindAsync(NCMBQueryCallback<T> callback)
 		{
-			List<T> list = NCMBStore.Run(false, () => {
+			NCMBException error = NCMBStore.Unreachable(className, "find");
+			List<T> list = (error != null) ? null : NCMBStore.Run(false, () => {
 				IEnumerable<Dictionary<string, object>> rows = NCMBStore.Table(className).Where(Match);
 				if (order != null) {
 					Comparer<object> comparer = Comparer<object>.Create(NCMBStore.Order);
@@ -89,14 +90,15 @@ namespace NCMB
 				}
 				return rows.Skip(Skip).Take(limit).Select(r => (T)new NCMBObject(className, r)).ToList();
 			});
-			Engine.Post(() => callback(list, null));
+			Engine.Post(() => callback(list, error));
 		}
 
 		// Limit と Skip は見ない
 		public void CountAsync(NCMBCountCallback callback)
 		{
-			int count = NCMBStore.Run(false, () => NCMBStore.Table(className).Count(Match));
-			Engine.Post(() => callback(count, null));
+			NCMBException error = NCMBStore.Unreachable(className, "count");
+			int count = (error != null) ? 0 : NCMBStore.Run(false, () => NCMBStore.Table(className).Count(Match));
+			Engine.Post(() => callback(count, error));
 		}
 
 		private NCMBQuery<T> AddWhere(string key, string op, object value)

@@ -106,6 +106,14 @@ namespace NCMB
 			return new string(Enumerable.Range(0, 16).Select(i => chars[System.Random.Shared.Next(chars.Length)]).ToArray());
 		}
 
+		// 通信が切れた代わり (テストだけが設定する): (クラス名, "save"|"delete"|"find"|"count") が真なら操作せず通信エラーを返す
+		internal static Func<string, string, bool> Offline;
+
+		internal static NCMBException Unreachable(string className, string op)
+		{
+			return (Offline != null && Offline(className, op)) ? new NCMBException("E100001", "Network unreachable.") : null;
+		}
+
 		internal static NCMBException NotFound()
 		{
 			return new NCMBException("E404001", "No data available.");

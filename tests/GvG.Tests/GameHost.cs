@@ -24,6 +24,7 @@ public static class GameHost
 		Log.Clear();
 		Debug.Output = line => { Log.Add(line); console(line); };
 		NCMB.NCMBStore.Path = Path.Combine(dir, "ncmb-store.json");
+		NCMB.NCMBStore.Offline = null;
 		UsePrefs(Path.Combine(dir, "test.prefs"));
 		UnityEngine.Random.Generator = new System.Random(1);
 		HostSetup.LoadProfile(Path.Combine(AppContext.BaseDirectory, profile));
