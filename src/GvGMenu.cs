@@ -83,7 +83,8 @@ public class GvGMenu : MonoBehaviour
     {
         //スレッドを使ってUDPでNTPの通信を開始
         threadRunning = true;
-        // A background thread is used because UdpClient.Receive blocks until a reply arrives.
+        // A background thread is used because UdpClient.Receive blocks until a reply arrives or
+        // the receive timeout passes.
         // threadRunning is set before Start so WaitForRequest cannot see false before the thread
         // has run.
         thread = new Thread(new ThreadStart(Request));
@@ -100,15 +101,26 @@ public class GvGMenu : MonoBehaviour
         ipAny = new IPEndPoint(IPAddress.Any, 123);
         //ソケットを作成
         sock = new UdpClient();
+        //応答が5秒来なければ受信をやめる
+        sock.Client.ReceiveTimeout = 5000;
         //送信用のバイト変数を用意
         byte[] sendData = new byte[48];
         //送信用の値を初期化
         sendData[0] = 0x0B;
 
-        //送信用の値をサーバに送信
-        sock.Send(sendData, sendData.Length, NtpHost, 123);
-        //サーバからの値を受信
-        rcvData = sock.Receive(ref ipAny);
+        try
+        {
+            //送信用の値をサーバに送信
+            sock.Send(sendData, sendData.Length, NtpHost, 123);
+            //サーバからの値を受信
+            rcvData = sock.Receive(ref ipAny);
+        }
+        catch (SocketException)
+        {
+            //オフラインや応答なしの時はサーバ時刻を取得しない
+            rcvData = null;
+        }
+        sock.Close();
 
         //スレッドを終了する
         threadRunning = false;
@@ -126,6 +138,8 @@ public class GvGMenu : MonoBehaviour
             // because rcvData is written by the other thread.
             yield return 0;
         }
+        //応答が無ければ時刻は未取得のまま
+        if (rcvData == null) yield break;
         //取得したスタートアップ時の経過時間を代入
         rcvAppDate = Time.realtimeSinceStartup;
         //時刻変数を初期化

@@ -92,6 +92,11 @@ public class GvGStart : MonoBehaviour {
 
 		}else if(this.name == "BusyoSelect"){
 			audioSources[2].Play();
+			// 選べる武将がいない時はボードを閉じるだけ
+			if(SelectedSlot == null){
+				Destroy(this.transform.parent.gameObject);
+				return;
+			}
 			GvGStart slotScript = SelectedSlot.GetComponent<GvGStart>();
 
 			// changeFlg false is first entry: the choice is only copied back to the source button.
@@ -549,8 +554,10 @@ public class GvGStart : MonoBehaviour {
 
 		busyoSelect.GetComponent<GvGStart>().SelectedSlot = busyoSlot;
 
-		// Throws when every general was filtered out, leaving busyoSlot null.
-		busyoSlot.GetComponent<GvGStart>().OnClick();
-		EventSystem.current.SetSelectedGameObject(busyoSlot);
+		// Every general may be filtered out, leaving busyoSlot null: the list then stays empty.
+		if (busyoSlot != null) {
+			busyoSlot.GetComponent<GvGStart>().OnClick();
+			EventSystem.current.SetSelectedGameObject(busyoSlot);
+		}
 	}
 }

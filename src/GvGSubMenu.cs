@@ -121,8 +121,9 @@ public class GvGSubMenu : MonoBehaviour {
             GameObject slot = (GameObject)Instantiate(Resources.Load(path));
 
             // The board can be destroyed while the coroutine waits between slots; stop here once
-            // Content is gone. The slot made just above is then left without a parent.
+            // Content is gone, and drop the slot made just above.
             if (Content == null) {
+                Destroy(slot);
                 yield break;
             }
 
@@ -189,7 +190,10 @@ public class GvGSubMenu : MonoBehaviour {
         }
 
         // The loading panel is hidden only after every slot is built; an early exit above leaves
-        // it as it was.
+        // it as it was, and so does a board closed during the last wait.
+        if (BoardInstance == null) {
+            yield break;
+        }
         GameObject loadingPanel = BoardInstance.transform.Find("Rank/LoadingPanel").gameObject;
         if (loadingPanel != null) {
             loadingPanel.SetActive(false);
@@ -206,6 +210,8 @@ public class GvGSubMenu : MonoBehaviour {
             waitPanel.Close();
             if (e != null) {
                 Debug.LogErrorFormat("Error発生。空文字列を返します Error: {0}", e.ErrorMessage);
+                Destroy(BoardInstance);
+                Message.MakeMessage(335);
             }
             else {
                 // The reply can arrive after the board has been destroyed; a destroyed GameObject
@@ -261,6 +267,8 @@ public class GvGSubMenu : MonoBehaviour {
             waitPanel.Close();
             if(e != null) {
                 Debug.LogErrorFormat("Error発生。空文字列を返します Error: {0}", e.ErrorMessage);
+                Destroy(DaimyoBoardInstance);
+                Message.MakeMessage(335);
             }
             else {
                 //PlayerList自体はkunkouAcmの順に取得しているが、表示月のDaimyoIdから表示しているので、KunkouAcmの順になっていない事があるのでその取得対応
@@ -331,6 +339,8 @@ public class GvGSubMenu : MonoBehaviour {
             waitPanel.Close();
             if (e != null) {
                 Debug.LogErrorFormat("Error発生。空文字列を返します Error: {0}", e.ErrorMessage);
+                Destroy(BoardInstance);
+                Message.MakeMessage(335);
             }
             else {
                 BoardInstance.transform.Find("UpperView").transform.Find("CyouhouTab").GetComponent<GvGMenuBouryaku>().GvGBouryakuList = gvgBouryakuList.Where(x => x.BouryakuId == GvGBouryaku.Type.Chouhou && x.FromGvGDaimyoId == myGvGPlayer.GvGDaimyoId).ToList();
@@ -375,6 +385,8 @@ public class GvGSubMenu : MonoBehaviour {
             waitPanel.Close();
             if (e != null) {
                 Debug.LogErrorFormat("Error発生。空文字列を返します Error: {0}", e.ErrorMessage);
+                Destroy(BoardInstance);
+                Message.MakeMessage(335);
             }
             else {
                 // Both diplomacy tabs take entries where this clan is on either side.

@@ -147,7 +147,7 @@ public class GvGUpdateChecker : MonoBehaviour
                 continue;
             }
             // The pause flag stays set until the request finishes, so a second callback in the
-            // meantime just waits instead of sending an overlapping request. The error branch and
+            // meantime just waits instead of sending an overlapping request. The error branches and
             // updateSlotTsuihouButton clear it again.
             isPauseTsuihou = true;
 
@@ -174,6 +174,7 @@ public class GvGUpdateChecker : MonoBehaviour
                         if (e != null)
                         {
                             Debug.Log("get playerinfo error");
+                            isPauseTsuihou = false;
                             return;
                         }
                         StartCoroutine(getFilteredVoteList(list, listPlayer2));
@@ -1066,6 +1067,11 @@ public class GvGUpdateChecker : MonoBehaviour
             {
                 return script.GvGGaikou;
             }
+            GvGDoumeihakiButton script2 = obj.GetComponent<GvGDoumeihakiButton>();
+            if (script2)
+            {
+                return script2.GvGGaikou;
+            }
         }
         return null;
     }
@@ -1391,9 +1397,8 @@ public class GvGUpdateChecker : MonoBehaviour
                     name = info.Name.Substring(prefixRoomRelease.Length);
                     usingDebug = false;
                 }
-                // int.Parse throws on text that is not a number. The catch below then ends
-                // processing for the whole room list, not just that room.
-                kuniId = int.Parse(name);
+                // A name that does not end in a kuni id keeps -1, and only its name is logged.
+                if (!int.TryParse(name, out kuniId)) kuniId = -1;
                 if (kuniId != -1)
                 {
                     listString += string.Format(" {2}{0}({1})", kuniInfo.getKuniName(kuniId), kuniId, usingDebug ? "D" : string.Empty);

@@ -38,6 +38,12 @@ namespace GameChat
             Destroy(gameObject);
         }
 
+        // シーン切替や親の破棄で消えた時も購読を解除する
+        void OnDestroy()
+        {
+            _onDestroy.SafeInvoke();
+        }
+
         public static string GetOnlineStatusText(bool isOnline)
         {
             return isOnline ? "<color=#008000FF>online</color>" : "<color=grey>offline</color>";

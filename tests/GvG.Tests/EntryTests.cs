@@ -50,6 +50,25 @@ public class EntryTests
 	}
 
 	[Fact]
+	public void OnlyLordGeneralsGiveAnEmptyListThatTheSelectButtonCloses()
+	{
+		GameHost.Start();
+		PreviewLabs.PlayerPrefs.SetString("myBusyo", "1,3");
+		GameHost.Run(2);
+		GameHost.Click(Board + "/Busyo", "GvGStart.OnClick");
+		GameHost.Run(0.5f);
+		const string Select = "Canvas/Panel/FirstGvGBoardBusyoSelect(Clone)";
+		Assert.DoesNotContain("BusyoSlot", GameHost.Show(Select));
+		GameHost.Click(Select + "/BusyoSelect", "GvGStart.OnClick");
+		GameHost.Run(0.5f);
+		Assert.Null(GameHost.Find(Select));
+		GameHost.Click(Board + "/Start", "GvGStart.OnClick");
+		GameHost.Run(0.5f);
+		Assert.Contains(Message.GetMessage(287), GameHost.Show("Canvas/Panel"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void TheMapHeaderShowsHyourouRecoveringAndBusyoDama()
 	{
 		GameHost.Start(enter: false);

@@ -436,13 +436,31 @@ public class MapTests
 	}
 
 	[Fact]
-	public void BattleAlertComesWithItsRoomAndGoesAfterBattleHours()
+	public void AFailedLookupOfTheExpelledPlayerDoesNotStopLaterExpulsionAlerts()
+	{
+		GvGPlayer me = Enter();
+		NCMB.NCMBStore.Offline = (c, op) => c == GvGPlayer.Table && op == "find";
+		GvGDataStore.InsertBouryakuAsync("cpu01001", me.UserId, GvGBouryaku.Type.Tsuihou, 1, 3, 92);
+		GameHost.Run(3);
+		Assert.Empty(Alerts());
+		NCMB.NCMBStore.Offline = null;
+		GvGDataStore.InsertBouryakuAsync("cpu01002", me.UserId, GvGBouryaku.Type.Tsuihou, 1, 3, 92);
+		GameHost.Run(3);
+		Assert.Equal(new[] { "tsuihou" }, Alerts().Distinct());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(null)]
+	[InlineData("chatroom")]	// 国idで終わらない部屋 (GvGNetwork の部屋) が並んでいても
+	public void BattleAlertComesWithItsRoomAndGoesAfterBattleHours(string otherRoom)
 	{
 		Enter();
 		GvGPlayer[] oda = Clan(1);
 		GvGDataStore.getInstance().updateKassenInfo(oda[0].ObjectId, 5, 0, 0, 0);
 		GvGDataStore.getInstance().updateInKassen(oda[0].ObjectId, true);
 		GvGMainTimer.getInstance().isDebugEnableKassenAnytime = true;
+		if (otherRoom != null) PhotonServer.join(PhotonServer.create(otherRoom, new RoomOptions()), new PhotonPlayer());
 		PhotonServer.join(PhotonServer.create(GvGGameScene.getKassenRoomName(false, 5), new RoomOptions()), new PhotonPlayer());
 		Engine.Broadcast("OnReceivedRoomListUpdate");
 		GameHost.Run(1);

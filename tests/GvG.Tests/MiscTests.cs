@@ -120,4 +120,20 @@ public class MiscTests
 		Engine.SendToAll("OnApplicationQuit");
 		Assert.Empty(Engine.Errors);
 	}
+
+	[Theory]
+	[InlineData("127.0.0.2")]	// 答えの無い宛先 (NTP の代役は 127.0.0.1 だけで待つ)
+	[InlineData("ntp.invalid")]	// オフライン: 名前が引けない
+	public void WithoutAnAnswerTheTimeSyncEndsAndLeavesTheTimeUnset(string host)
+	{
+		GameHost.Start(enter: false);
+		GvGMenu.NtpHost = host;
+		GvGMenu menu = new GameObject("Kuni").AddComponent<GvGMenu>();
+		menu.SyncDate();
+		Thread thread = (Thread)typeof(GvGMenu).GetField("thread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(menu);
+		Assert.True(thread.Join(8000));
+		GameHost.Run(0.5f);
+		Assert.Equal(DateTime.MinValue, menu.Date);
+		Assert.Empty(Engine.Errors);
+	}
 }
