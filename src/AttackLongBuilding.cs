@@ -23,6 +23,7 @@ public class AttackLongBuilding : MonoBehaviour
     {
         if (AppUtil.isInGvGKassen())
         {
+            isGvG = true;
             gvgTimer = GvGTimer.getInstance();
         }
         //Tagを判定し、ターゲットを決める
@@ -43,7 +44,8 @@ public class AttackLongBuilding : MonoBehaviour
     // 毎フレームの攻撃処理
     void Update()
     {
-        if (gvgTimer != null && !gvgTimer.isMovableBusyoPhase()) {
+        // 合戦ではマスターが撃ち、他のクライアントには fireBulletForBuilding で同じ弾を出させる
+        if (gvgTimer != null && (!PhotonNetwork.isMasterClient || !gvgTimer.isMovableBusyoPhase())) {
             return;
         }
         if (fireFlg == true)
@@ -77,7 +79,7 @@ public class AttackLongBuilding : MonoBehaviour
                 {
                     
                     GvGSceneRPC.getPhotonView().RPC(GvGSceneRPC.Func.fireBulletForBuilding, 
-                        PhotonTargets.Others, this.transform.position, this.transform.rotation, aim);
+                        PhotonTargets.Others, GetComponent<PhotonView>().viewID, this.transform.position, this.transform.rotation, aim);
                 }
             }
         }
@@ -107,7 +109,7 @@ public class AttackLongBuilding : MonoBehaviour
             bul.parent = this.gameObject.transform;
             bul.aim = aim;
             AudioSource[] audioSources = GetComponents<AudioSource>();
-            if (audioSources.Length != 0)
+            if (audioSources.Length > 1)
             {
                 audioSourceBattle = audioSources[1];
                 audioSourceBattle.Play();  //Audioを鳴らす
