@@ -906,7 +906,7 @@ public class GvGGameScene : MonoBehaviour
         if (mapFront)
         {
             int move = arr[tempId];
-            mapFront.transform.localPosition = new Vector2(move, mapFront.transform.localScale.y);
+            mapFront.transform.localPosition = new Vector2(move, mapFront.transform.localPosition.y);
 
             if (mapSpecial != 0)
             {

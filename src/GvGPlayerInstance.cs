@@ -61,15 +61,15 @@ public class GvGPlayerInstance
 
 		// 2マス目 [左]
 		new Vector2( left  + offsetX , offsetY * -1), //0行目
-		new Vector2( right + offsetX , offsetY * -1), //1行目
+		new Vector2( right - offsetX , offsetY * -1), //1行目
 
 		// 3マス目 [右]
 		new Vector2( left  + offsetX*2 , offsetY *  1 ), //0行目
-		new Vector2( right + offsetX*2 , offsetY *  1 ), //1行目
+		new Vector2( right - offsetX*2 , offsetY *  1 ), //1行目
 
 		// 3マス目 [左]
 		new Vector2( left  + offsetX*2 , offsetY * -1), //0行目
-		new Vector2( right + offsetX*2 , offsetY * -1), //1行目
+		new Vector2( right - offsetX*2 , offsetY * -1), //1行目
 	};
 	
 	//

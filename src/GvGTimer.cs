@@ -227,7 +227,8 @@ public class GvGTimer : MonoBehaviour {
 			updateMessageNextKassen();
 			return;
 		}
-		if (remainKassenSec == 0) {
+		// 結果表示中は勝敗が出ているので時間切れにしない
+		if (remainKassenSec == 0 && phase != PHASE.RESULT) {
 			timeUp ();
 		}
 	}

@@ -34,9 +34,9 @@ public class KassenTests
 		GameHost.Click("Canvas/Panel/GvGMenu(Clone)/Attack", "GvGAttackButton.OnClick");
 	}
 
-	static void RunUntil(Func<bool> done, float seconds)
+	static void RunUntil(Func<bool> done, float seconds, float step = 0.5f)
 	{
-		for (float t = 0; t < seconds && !done(); t += 0.5f) GameHost.Run(0.5f);
+		for (float t = 0; t < seconds && !done(); t += step) GameHost.Run(step);
 		Assert.True(done(), "timed out");
 	}
 
@@ -74,6 +74,8 @@ public class KassenTests
 		foreach (string busyo in new[] { "2", "7", "8", "14" }) Assert.Equal("Player", GameObject.Find(busyo).tag);
 		Assert.Same(GameObject.Find("14"), GvGGameScene.getInstance().MyBusyoObject);
 		Assert.Equal(500f, GameObject.Find("shiro").GetComponent<EnemyHP>().life);
+		// 本丸 (清洲城) の戦場は map3: 前景は高さを変えずに横へずれる
+		Assert.Equal(0f, GameObject.Find("mapFront3gvg(Clone)").transform.localPosition.y);
 		Assert.True(GameHost.Logged(364, "清洲城"));
 		Assert.Equal(GvGTimer.PHASE.WAIT_START, Phase);
 		GameHost.Run(3);
@@ -153,7 +155,10 @@ public class KassenTests
 		Save("gvgKuni", Id("gvgKuni", "gvgKuniId", 2), "gvgDaimyoId", 2);
 		Save("gvgShiro", Id("gvgShiro", "gvgKuniId", 1), "atk", 5, "dfc", 5);
 		Attack();
-		RunUntil(() => GameObject.Find("winlose") != null, 60);
+		RunUntil(() => GameObject.Find("winlose") != null, 60, 0.1f);
+		// 勝った時に残りの合戦時間が結果表示より短くても, 時間切れの結果にはならない
+		GvGTimer.getInstance().remainKassenSec = 0.1f;
+		GameHost.Run(1);
 		Assert.Equal(string.Format(Message.GetMessage(365), "清洲城"), GameObject.Find("winlose").GetComponent<TextMesh>().text);
 		RunUntil(() => Engine.ActiveSceneName == "gvgMain", 10);
 		Assert.Equal(2, Convert.ToInt32(Row("gvgKuni", "gvgKuniId", 1)["gvgDaimyoId"]));
@@ -184,6 +189,18 @@ public class KassenTests
 		Assert.Equal(10, GvGDataStore.getInstance().KassenShiro.GvGStageId);
 		Assert.True(GameHost.Logged(364, "清洲城"));
 		Assert.Equal(7, new[] { "1", "5", "6", "2", "7", "8", "14" }.Count(n => GameObject.Find(n) != null));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void AClanAtALowerRightCampStandsBetweenTheCentreAndTheRightOuterCamp()
+	{
+		Enter();
+		// 同じ家の cpu02001 が既にこの合戦の6番の陣 (右の外陣から一マス内側, 下の列) にいる
+		Save("gvgPlayer", Id("gvgPlayer", "userId", "cpu02001"), "kassenKuniId", 1, "inKassen", true, "stagePlaceId", 6);
+		Attack();
+		RunUntil(() => Phase == GvGTimer.PHASE.WAIT_START, 10);
+		Assert.All(new[] { "2", "7", "8", "14" }, n => Assert.InRange(GameObject.Find(n).transform.position.x, 0f, 100f));
 		Assert.Empty(Engine.Errors);
 	}
 
