@@ -146,64 +146,68 @@ public class GvGAddParametor : MonoBehaviour
 			audios[3].Play();
 			WaitPanel waitPanel = WaitPanel.Show();
 			// The saved value is the full max HP, not the missing amount. Local state, headers and
-			// currency are changed right away without waiting for this callback, and the callback
-			// runs whatever the exception argument holds.
+			// currency change only once the server has it; on failure nothing changes and the
+			// dialog stays open.
 			GvGDataStore.updateHpNow(PlayerInfo.ObjectId, (int)this.maxValue, delegate(NCMB.NCMBException e){
 				waitPanel.Close();
+				if (e != null) {
+					Message.MakeMessage(113); //通信エラーメッセージ
+					return;
+				}
+				// HP回復 
+				this.PlayerInfo.HPNow = (int)this.maxValue;
+
+				// 戦陣ヘッダーのHP
+				if (!AppUtil.isInGvGKassen ()) {
+					// ヘッダーのHP部分を更新する
+					GameObject.Find("Header").transform.Find("HP").transform.Find("Value").GetComponent<Text>().text = this.maxValue.ToString ();
+					Slider headerSlider = GameObject.Find("Header").transform.Find("HP").transform.Find("HpSlider").GetComponent<Slider>();
+					// The header slider's maximum is set to the restored value, which equals max HP
+					// here.
+					headerSlider.maxValue = this.PlayerInfo.HPNow;
+					headerSlider.value = this.PlayerInfo.HPNow;
+				}
+
+				// 兵糧または武将玉を減らす
+				if(this.busyoDamaFlg) {
+					// 武将玉を使った場合
+					int busyodama = BusyoDama.sub(this.need, true);
+					if (!AppUtil.isInGvGKassen ()) {
+						GameObject.Find("Header").transform.Find("BusyoDama").transform.Find("Value").GetComponent<Text>().text = busyodama.ToString();
+					}
+				}
+				else {
+					// 兵糧を使った場合
+					int hyourou = Hyourou.sub(this.need, true);
+					if (!AppUtil.isInGvGKassen ()) {
+						GameObject.Find("Header").transform.Find("Hyourou").transform.Find("HyourouCurrentValue").GetComponent<Text>().text = hyourou.ToString();
+					}
+				}
+				// Flushes the locally stored provisions or token count after the subtraction above.
+				PreviewLabs.PlayerPrefs.Flush();
+
+				// 部隊編成画面ボードHPを増やして離れた場合
+				if (!AppUtil.isInGvGKassen ()) {
+					if(this.PlayerBoard != null && this.PlayerBoard.name != "Panel") {
+						Object.Destroy(this.PlayerBoard.gameObject);
+					}
+				} 
+				// 戦陣に表示されているHPを増やして離れた場合
+				else {
+					// During battle the life label and the field button's own player data are updated
+					// directly, since there is no header slider there.
+					GameObject.Find ("itemList(Clone)/life/lifeText").GetComponent<Text> ().text = string.Format ("{0}/{0}", (int)this.maxValue);
+					GameObject buttonGObj = GameObject.Find ("bttnList(Clone)/HpNowAdd").gameObject;
+					buttonGObj.GetComponent<GvGAddParametor> ().PlayerInfo.HPNow = (int)this.maxValue;
+				}
+				// 削除
+				Object.Destroy(this.transform.parent.gameObject);
+				// メッセージ表示
+				message.makeMessage(message.getMessage(295));
 				if (this.callback != null) {
 					this.callback(true);
 				}
             });
-			// HP回復 
-			this.PlayerInfo.HPNow = (int)this.maxValue;
-
-			// 戦陣ヘッダーのHP
-			if (!AppUtil.isInGvGKassen ()) {
-				// ヘッダーのHP部分を更新する
-				GameObject.Find("Header").transform.Find("HP").transform.Find("Value").GetComponent<Text>().text = this.maxValue.ToString ();
-				Slider headerSlider = GameObject.Find("Header").transform.Find("HP").transform.Find("HpSlider").GetComponent<Slider>();
-				// The header slider's maximum is set to the restored value, which equals max HP
-				// here.
-				headerSlider.maxValue = this.PlayerInfo.HPNow;
-				headerSlider.value = this.PlayerInfo.HPNow;
-			}
-
-			// 兵糧または武将玉を減らす
-			if(this.busyoDamaFlg) {
-				// 武将玉を使った場合
-				int busyodama = BusyoDama.sub(this.need, true);
-				if (!AppUtil.isInGvGKassen ()) {
-					GameObject.Find("Header").transform.Find("BusyoDama").transform.Find("Value").GetComponent<Text>().text = busyodama.ToString();
-				}
-			}
-			else {
-				// 兵糧を使った場合
-				int hyourou = Hyourou.sub(this.need, true);
-				if (!AppUtil.isInGvGKassen ()) {
-					GameObject.Find("Header").transform.Find("Hyourou").transform.Find("HyourouCurrentValue").GetComponent<Text>().text = hyourou.ToString();
-				}
-			}
-			// Flushes the locally stored provisions or token count after the subtraction above.
-			PreviewLabs.PlayerPrefs.Flush();
-
-			// 部隊編成画面ボードHPを増やして離れた場合
-			if (!AppUtil.isInGvGKassen ()) {
-				if(this.PlayerBoard != null && this.PlayerBoard.name != "Panel") {
-					Object.Destroy(this.PlayerBoard.gameObject);
-				}
-			} 
-			// 戦陣に表示されているHPを増やして離れた場合
-			else {
-				// During battle the life label and the field button's own player data are updated
-				// directly, since there is no header slider there.
-				GameObject.Find ("itemList(Clone)/life/lifeText").GetComponent<Text> ().text = string.Format ("{0}/{0}", (int)this.maxValue);
-				GameObject buttonGObj = GameObject.Find ("bttnList(Clone)/HpNowAdd").gameObject;
-				buttonGObj.GetComponent<GvGAddParametor> ().PlayerInfo.HPNow = (int)this.maxValue;
-			}
-			// 削除
-			Object.Destroy(this.transform.parent.gameObject);
-			// メッセージ表示
-			message.makeMessage(message.getMessage(295));
 		}
 		else if(this.name == "ConfirmNo") {
 			audios[1].Play();

@@ -236,6 +236,14 @@ public class MapTests
 		GameHost.Click(Panel + "/Header/HP/HpNowAdd");
 		GameHost.Run(0.2f);
 		Assert.Equal("-75", GameHost.Text(Panel + "/HpAddConfirm(Clone)/minus"));
+		// サーバに書けないときは通信エラー: 兵も兵糧もそのままで, 確認は開いたまま
+		NCMB.NCMBStore.Offline = (c, op) => c == "gvgPlayer" && op == "save";
+		GameHost.Click(Panel + "/HpAddConfirm(Clone)/ConfirmYes");
+		GameHost.Run(0.5f);
+		Assert.True(GameHost.Logged(113));
+		Assert.False(GameHost.Logged(295));
+		Assert.Equal((100, "340"), (Hyourou.get(), GameHost.Text(Panel + "/Header/HP/Value")));
+		NCMB.NCMBStore.Offline = null;
 		GameHost.Click(Panel + "/HpAddConfirm(Clone)/ConfirmYes");
 		GameHost.Run(0.5f);
 
