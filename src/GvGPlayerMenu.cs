@@ -270,11 +270,13 @@ public class GvGPlayerMenu : MonoBehaviour {
             countChild.GetComponent<Image>().sprite =
             Resources.Load(corpSpritesPathHeisyu, typeof(Sprite)) as Sprite;
             // Child icons must be named by integer index, since int.Parse throws otherwise; icons
-            // past the rank's troop count are dimmed, and those within it turn white only when
-            // they hold current HP.
+            // past the rank's troop count are dimmed, and those within it are white only when
+            // they hold current HP, else dimmed.
             if (int.Parse(countChild.name) <= RankBfr) {
                 if (int.Parse(countChild.name) <= childNow) {
                     countChild.GetComponent<Image>().color = white;
+                } else {
+                    countChild.GetComponent<Image>().color = black;
                 }
             } else {
                 countChild.GetComponent<Image>().color = black;

@@ -109,8 +109,10 @@ public class Hyourou : SecureValue {
 		if (restore_last == MAX) {
 			remain_sec = (int)MAX_TIMER;
 		}
-		// Stamping now keeps the same absence from being counted again.
-		Hyourou.UpdateLastTime ();
+		// Stamping now less the seconds already toward the next point keeps the same absence
+		// from being counted again, and keeps those seconds.
+		PreviewLabs.PlayerPrefs.SetString(KEY_LASTTIME, System.DateTime.Now.AddSeconds(remain_sec - MAX_TIMER).ToString());
+		PreviewLabs.PlayerPrefs.Flush(false);
 
 		return remain_sec;
 	}
