@@ -18,7 +18,7 @@ public class GvGDataStore : MonoBehaviour
 		if (obj != null) {
 			return obj.GetComponent<GvGDataStore>();
 		} else {
-			instance = new GvGDataStore();
+			instance = new GameObject("GvGDataStore").AddComponent<GvGDataStore>();
 		}
 		return instance;
 	}
@@ -521,7 +521,7 @@ public class GvGDataStore : MonoBehaviour
                 }
             }
         }
-        for (int count = 0; count < removeCount; ++count)
+        for (int count = 0; count < removeCount && listCPU.Count > 0; ++count)
         {
             int index = UnityEngine.Random.Range(0, listCPU.Count);
             GvGPlayer removePlayer = listCPU[index];
@@ -2315,7 +2315,7 @@ public class GvGDataStore : MonoBehaviour
 				return;
 			}
 			StartCoroutine(DeleteRecordForChangeDaimyoSync(gvgPlayer, callback));
-		}, false);
+		}, false, gvgPlayer);
 	}
 
 	private IEnumerator DeleteRecordForChangeDaimyoSync(GvGPlayer gvgPlayer, NCMBCallback callback)
@@ -2421,7 +2421,7 @@ public class GvGDataStore : MonoBehaviour
 
 		if (gvgBouryaku.BouryakuId != GvGBouryaku.Type.Tsuihou) {
 			yield return new WaitUntil(() => isCompleteDeleteBouryaku);
-			doCallback(null, callback);
+			doCallback(eResult, callback);
 			yield break;
 		} 
 
@@ -2628,12 +2628,15 @@ public class GvGDataStore : MonoBehaviour
 	}
 
 
-	public void clearBusyoParmForExitKassen(NCMBCallback callback, bool isHpNowClear = true) {
+	public void clearBusyoParmForExitKassen(NCMBCallback callback, bool isHpNowClear = true, GvGPlayer gvgPlayer = null) {
 		Debug.Log("clearBusyoParmForExitKassen");
-		NCMBObject gvgObj = createNCMBObject(MyGvGPlayer.ObjectId);
+		if (gvgPlayer == null) {
+			gvgPlayer = MyGvGPlayer;
+		}
+		NCMBObject gvgObj = createNCMBObject(gvgPlayer.ObjectId);
 		int hpNow = 0;
 		if (!isHpNowClear) {
-			hpNow = MyGvGPlayer.HPNow;
+			hpNow = gvgPlayer.HPNow;
 		}
 		gvgObj[GvGPlayer.Column.hpNow] = hpNow;
 		gvgObj[GvGPlayer.Column.kassenKuniId] = 0;
@@ -2859,7 +2862,7 @@ public class GvGDataStore : MonoBehaviour
 			if (result != null) {
 				break;
 			}
-		} while(isWorking);
+		} while(isWorking && !isEnd);
         doCallback(result, callback);
     }
 
@@ -2917,6 +2920,9 @@ public class GvGDataStore : MonoBehaviour
 				obj[updateKey] = currentLv + addUnit;
 				obj[GvGPlayer.Column.kunkou] = gvgPlayer.Kunkou - useKunkou;
 				obj.SaveAsync((NCMBException e2) => {
+					if (e2 != null) {
+						result = e2;
+					}
 					--count;
 				});
 			}
@@ -3191,6 +3197,8 @@ public class GvGDataStore : MonoBehaviour
 				}
 				GvGGaikou target = createGvGGaikou(objList[0]);
 				StartCoroutine(deleteDoumeiHakiRecordAsync(target, callback));
+			} else {
+				doCallback(null, callback);
 			}
 		});
 	}
@@ -3199,16 +3207,27 @@ public class GvGDataStore : MonoBehaviour
 		getGvGGaikouListForCheck(GvGGaikou.Type.Doumei, gvgGaikou.FromGvGDaimyoId, gvgGaikou.ToGvGDaimyoId, (NCMBException e, List<GvGGaikou> list) => {
 			if (e != null) {
 				UnityEngine.Debug.LogError("deleteDoumeiRecord:" + e.ErrorMessage);
+				doCallback(e, callback);
 			} else {
+				int count = 1;
+				NCMBException result = null;
 				foreach (GvGGaikou otherGvgGaikou in list) {
 					if (!otherGvgGaikou.IsDoumei) {
 						continue;
 					}
+					++count;
 					deleteRecordAsync(GvGGaikou.Table, otherGvgGaikou.ObjectId, (NCMBException e2) => {
 						if (e2 != null) {
 							UnityEngine.Debug.LogError("deleteRecordAsync:" + e2.ErrorMessage);
+							result = e2;
+						}
+						if (--count == 0) {
+							doCallback(result, callback);
 						}
 					});
+				}
+				if (--count == 0) {
+					doCallback(result, callback);
 				}
 			}
 		});

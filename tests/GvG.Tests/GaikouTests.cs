@@ -230,6 +230,20 @@ public class GaikouTests
 	}
 
 	[Fact]
+	public void DoumeiHakiVoteShowsEachDeleteThatTheServerRefuses()
+	{
+		Setup(10);
+		Alliance(2, 3);
+		// 同盟の行も破棄案の行も消せない: それぞれに 463
+		NCMBStore.Offline = (c, op) => c == GvGGaikou.Table && op == "delete";
+		VoteHaki(20, "DoumeiHakiConfirm");
+		Assert.Contains("徳川家との同盟を破棄しました。", GameHost.Log);
+		Assert.Single(Gaikou(GvGGaikou.Type.Doumei));
+		Assert.Equal(2, GameHost.Log.Count(l => l == Message.GetMessage(463)));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void DiplomacyBoardTabsLightTalksAlliesAndPendingProposals()
 	{
 		Setup();

@@ -86,6 +86,26 @@ public class KassenTests
 	}
 
 	[Fact]
+	public void AttackOpensWhenTheDefendersAlreadyHaveMoreCpusInTheBattleThanTheCap()
+	{
+		Enter();
+		// 尾張の合戦場に織田家の CPU が上限 (12) だけ居る: 残る CPU (総大将でない 2) を外しても上限を超える
+		for (int i = 0; i < 12; i++)
+			Save("gvgPlayer", null, "userId", "cpu019" + (10 + i), "userName", "足軽" + i, "gvgDaimyoId", 1, "gvgBusyoId", 13, "hp", 1000, "hpNow", 1000,
+				"atk", 50, "dfc", 50, "spd", 50, "senpouLv", 1, "sakuLv", 1, "kunkou", 0, "kunkouAcm", 0, "lastLogin", DateTime.Now,
+				"kassenKuniId", 1, "inKassen", true, "isDead", false, "stagePlaceId", 1, "stageJinkeiId", 1, "betray", 0,
+				"kunkouKassen", 0, "rewardFlag", false, "kassenDoumeiDaimyoId", 0, "location", 1);
+		Attack();
+		RunUntil(() => Phase == GvGTimer.PHASE.BATTLE, 10);
+		// 織田家は総大将の信長だけが出る
+		Assert.Equal("Enemy", GameObject.Find("1").tag);
+		Assert.Null(GameObject.Find("5"));
+		Assert.Null(GameObject.Find("6"));
+		Assert.Same(GameObject.Find("14"), GvGGameScene.getInstance().MyBusyoObject);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void AttackIsRefusedOrRefundedWhenTheProvinceCannotBeFought()
 	{
 		Enter();

@@ -490,6 +490,26 @@ public class MapTests
 	}
 
 	[Fact]
+	public void AClanThatLosesItsLastProvinceLeavesItsPlayersOutOfBattle()
+	{
+		GvGPlayer me = Enter();
+		// 北条家 (駿河 7・相模 8) の家臣が相模の合戦に残っている
+		NCMB.NCMBObject row = GameHost.Rows(GvGPlayer.Table).Single(r => (string)r["userId"] == "cpu04002");
+		row[GvGPlayer.Column.kassenKuniId] = 8;
+		row[GvGPlayer.Column.inKassen] = true;
+		row[GvGPlayer.Column.stagePlaceId] = 2;
+		row.SaveAsync();
+		foreach (int kuni in new[] { 7, 8 }) {
+			GvGDataStore.getInstance().addKuniToDaimyo(3, kuni);
+			GameHost.Run(1);
+		}
+		row = GameHost.Rows(GvGPlayer.Table).Single(r => (string)r["userId"] == "cpu04002");
+		Assert.Equal((0L, 0L, false, 0L), ((long)row["gvgDaimyoId"], (long)row["kassenKuniId"], (bool)row["inKassen"], (long)row["stagePlaceId"]));
+		Assert.Equal(3, GameHost.Player(me.UserId).GvGDaimyoId);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void ConquestReloadsTheMapWhenAProvinceMenuIsOpen()
 	{
 		Enter();
