@@ -17,11 +17,13 @@ public class GvGPlayerMaster : MonoBehaviour
 
 	public void Create()
 	{
-		// Rows are inserted only after Clear reports no error, so a failed delete leaves the table
-		// without new rows.
+		// Rows are inserted only after Clear reports no error, so a failed count or delete leaves the
+		// table without new rows and is logged.
 		StartCoroutine (Clear (delegate(NCMBException e) {
 			if (e == null) {
 				StartCoroutine (CreateAll ());
+			} else {
+				Debug.LogError ("Create failed: " + e.ErrorMessage);
 			}
 		}));
 	}
