@@ -209,11 +209,14 @@ public class GvGChouryakuButton : MonoBehaviour
             //ChatController.SendNotifyMessage取り消した大名ID宛
             ChatController.SendNotifyMessage(addText, this.GvGBouryaku.FromGvGDaimyoId);
 
-            // The success message and sync increment run even when the delete reports an error,
-            // because e is not checked.
             GvGDataStore.deleteBouryakuRecordAsync(this.GvGBouryaku, delegate (NCMBException e)
             {
                 waitPanel.Close();
+                if (e != null)
+                {
+                    Message.MakeMessage(113); //通信エラーメッセージ
+                    return;
+                }
                 Message.MakeMessage(340);
                 GvGSyncDataManager.IncrementData(GvGSyncData.Column.chouryaku, null);
 
@@ -287,9 +290,16 @@ public class GvGChouryakuButton : MonoBehaviour
       else
       {
           diff *= -1;
-          // No callback is passed, so failures here never set isError and nothing is awaited.
-          GvGDataStore.reduceKunkouAcm(objectId, diff);
-          isEndKokudaka = true;
+          GvGDataStore.reduceKunkouAcm(objectId, diff, delegate (NCMBException e)
+          {
+              if (e != null)
+              {
+                  Debug.LogError(e.ErrorMessage);
+                  isError = true;
+              }
+              isEndKokudaka = true;
+          }
+          );
       }
       // An active battle alliance is cleared, because it belonged to the old clan.
       if (GvGDataStore.getInstance().MyGvGPlayer.KassenDoumeiDaimyoId != 0)
@@ -352,6 +362,7 @@ public class GvGChouryakuButton : MonoBehaviour
       //待ち
       yield return new WaitUntil(() => isEndDaimyo);
       yield return new WaitUntil(() => isEndKokudaka);
+      yield return new WaitUntil(() => isEndDoumeiDaimyo);
       yield return new WaitUntil(() => isEndBetray);
       yield return new WaitUntil(() => isEndDelete);
       yield return new WaitUntil(() => isEndLocation);
@@ -360,7 +371,8 @@ public class GvGChouryakuButton : MonoBehaviour
       if (isError)
       {
         message = Message.MakeMessage(113);
-        // On error the wait panel stays open and the scene is not changed.
+        // On error the wait panel is closed and the scene is not changed.
+        waitPanel.Close();
         yield break;
       }
 

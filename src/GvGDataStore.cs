@@ -1158,10 +1158,10 @@ public class GvGDataStore : MonoBehaviour
 		gvgUpdateClass.SaveAsync();
 	}
 
-	public static void reduceKunkouAcm(string objectId, int kunkouAcm) {
+	public static void reduceKunkouAcm(string objectId, int kunkouAcm, NCMBCallback callback = null) {
 		NCMBObject gvgUpdateClass = new NCMBObject(GvGPlayer.Table){ObjectId = objectId};
 		gvgUpdateClass.Increment(GvGPlayer.Column.kunkouAcm, -kunkouAcm);
-		gvgUpdateClass.SaveAsync();
+		gvgUpdateClass.SaveAsync(callback);
 	}
 
 	public static void addHp(string objectId, int hp) {

@@ -860,6 +860,7 @@ public class GvGMenuBouryaku : MonoBehaviour
 				if (e != null)
 				{
 					Debug.LogErrorFormat("Error発生。空文字列を返します Error: {0}", e.ErrorMessage);
+					Message.MakeMessage(335); // サーバとの通信に失敗しました。
 				}
 				else
 				{
@@ -923,6 +924,7 @@ public class GvGMenuBouryaku : MonoBehaviour
 				if (e != null)
 				{
 					Debug.LogErrorFormat("Error発生。空文字列を返します Error: {0}", e.ErrorMessage);
+					Message.MakeMessage(335); // サーバとの通信に失敗しました。
 				}
 				else
 				{
@@ -960,6 +962,11 @@ public class GvGMenuBouryaku : MonoBehaviour
 					Daimyo scriptDaimyo = new Daimyo();
 
 					List<string> tmpUserIdList = new List<string>();
+					// 対象のプレイヤーが1人もいなければスロットは作られないので、ここで閉じる
+					if (gvgPlayerList.Count == 0)
+					{
+						waitPanel.Close();
+					}
 					foreach (GvGPlayer targetGvGPlayer in gvgPlayerList)
 					{
 						// Duplicate user ids in the server reply produce only one slot.
@@ -1214,6 +1221,12 @@ public class GvGMenuBouryaku : MonoBehaviour
 							GvGDataStore.deleteBouryakuRecordAsync(
 								gvgBouryaku,
 								exception => {
+									if (exception != null)
+									{
+										Message.MakeMessage(335); // サーバとの通信に失敗しました。
+										waitPanel.Close();
+										return;
+									}
 									// 《結果表示》
 									Daimyo scriptDaimyo = new Daimyo();
 									int langId = PreviewLabs.PlayerPrefs.GetInt("langId");

@@ -360,4 +360,38 @@ public class BouryakuTests
 		Assert.True(GameHost.Shown(402));
 		Assert.Empty(Engine.Errors);
 	}
+
+	[Fact]
+	public void AFailedDefectionClosesTheWaitPanelAndLeavesThePlayerWhereHeWas()
+	{
+		TwoClans();
+		Offer(1);
+		GameHost.Play("profile2");
+		GameHost.Click(P + "RoomView/Content/chouryaku_to", "GvGChouryakuButton.OnClick");
+		GameHost.Run(0.5f);
+		NCMB.NCMBStore.Offline = (c, op) => c == GvGPlayer.Table && op == "save";
+		GameHost.Click(P + "BetrayConfirmBoard(Clone)/YesButton", "MessageDialog.OnClick");
+		GameHost.Run(2);
+		Assert.True(GameHost.Shown(113));
+		Assert.Null(GameHost.Find(P + "WaitPanel(Clone)"));
+		Assert.Equal(3, GameHost.Player("user0002bb").GvGDaimyoId);
+	}
+
+	[Fact]
+	public void HistoryTabsOfATargetWhoIsGoneDoNotStayWaiting()
+	{
+		// 源五郎への調略と追放の提案が残ったまま, 源五郎の記録がなくなる
+		ProposeExpulsion();
+		GvGDataStore.InsertBouryakuAsync("user0001aa", "user0002bb", GvGBouryaku.Type.Chouryaku, 1, 3, 3);
+		GameHost.Rows(GvGPlayer.Table).Single(r => "user0002bb".Equals(r["userId"])).DeleteAsync();
+		GameHost.Run(0.2f);
+		UnityEngine.Object.Destroy(GameHost.Find(P + "Bouryaku(Clone)"));
+		GameHost.Click(P + "SubButtonViewLeft/Bouryaku");
+		GameHost.Run(1);
+		foreach (string tab in new[] { "CyouryakuTab", "TsuihouTab" }) {
+			Click("Bouryaku(Clone)/UpperView/" + tab);
+			Assert.Null(GameHost.Find(P + "WaitPanel(Clone)"));
+		}
+		Assert.Empty(Engine.Errors);
+	}
 }
