@@ -52,7 +52,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
     public bool busyoDamaFlg;
     /// <summary>
     /// While true, the build button refuses a new castle. It is set before the asynchronous insert
-    /// and cleared only in that insert's success callback, so a failed insert leaves it set.
+    /// and cleared in that insert's callback, whether the insert succeeded or failed.
     /// </summary>
     public bool registeringFlg;
     public GameObject touchBackObj;
@@ -457,6 +457,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
                             confirm.gvgKuniId = gvgKuniId;
                             confirm.newGvGStageId = stageId;
                             confirm.newGvGStageName = stageName;
+                            confirm.langId = langId;
                             confirm.NaiseiBoard = NaiseiBoard;
                             // busyoDama is used only when hyourou is short; when both are at least
                             // 100, hyourou is spent.
@@ -676,8 +677,8 @@ public class GvGAddParametorNaisei : MonoBehaviour
             // 押した時に加算される指定する値
             int beforeUp = up + unit;
 
-            // 現在の数値がMaxを越えない場合
-            if (0 < Slider.maxValue - Slider.value)
+            // 現在の数値と配分中の値がMaxを越えない場合
+            if (up < Slider.maxValue - Slider.value)
             {
                 SEAry[2].Play();
                 int needAf = Confirm.need + needUnit;
@@ -761,6 +762,26 @@ public class GvGAddParametorNaisei : MonoBehaviour
             rankSliderObj.GetComponent<Slider>().maxValue = totalKunkou;
             rankSliderObj.GetComponent<Slider>().value = totalKunkou;
         }
+    }
+
+    // 新規登録に失敗した場合、支払った兵糧(武将玉)と貢献度を戻してエラーを表示
+    private void refundNew(int kunkou)
+    {
+        if (!busyoDamaFlg)
+        {
+            Hyourou.set(Hyourou.get() + need, true);
+        }
+        else
+        {
+            BusyoDama.set(BusyoDama.get() + need, true);
+        }
+        GvGDataStore GvGDataStore = GameObject.Find("GvGDataStore").GetComponent<GvGDataStore>();
+        GvGPlayer GvGPlayer = GvGDataStore.MyGvGPlayer;
+        GvGDataStore.addKunkou(GvGPlayer.ObjectId, -kunkou, null);
+        GvGPlayer.Kunkou = GvGPlayer.Kunkou - kunkou;
+        GvGPlayer.KunkouAcm = GvGPlayer.KunkouAcm - kunkou;
+        headerUpdate(GvGPlayer);
+        Message.MakeMessage(113);
     }
 
     // 内政画面のパラメータを初期化
@@ -897,11 +918,11 @@ public class GvGAddParametorNaisei : MonoBehaviour
             shirObject.transform.Find("HpAdd").transform.Find("Value").GetComponent<Text>().text = "+0";
             if (shirObject.transform.Find("AtkAdd"))
             {
-                rightObject.transform.Find("AtkAdd").transform.Find("Value").GetComponent<Text>().text = "+0";
+                shirObject.transform.Find("AtkAdd").transform.Find("Value").GetComponent<Text>().text = "+0";
             }
             if (shirObject.transform.Find("DfcAdd"))
             {
-                rightObject.transform.Find("DfcAdd").transform.Find("Value").GetComponent<Text>().text = "+0";
+                shirObject.transform.Find("DfcAdd").transform.Find("Value").GetComponent<Text>().text = "+0";
             }
             if (shiroFlg)
             {
@@ -909,11 +930,11 @@ public class GvGAddParametorNaisei : MonoBehaviour
                 shirObject.transform.Find("Hp").transform.Find("Value").GetComponent<Text>().text = gvgShiro.HP.ToString();
                 if (shirObject.transform.Find("Atk"))
                 {
-                    rightObject.transform.Find("Atk").transform.Find("Value").GetComponent<Text>().text = gvgShiro.ATK.ToString();
+                    shirObject.transform.Find("Atk").transform.Find("Value").GetComponent<Text>().text = gvgShiro.ATK.ToString();
                 }
                 if (shirObject.transform.Find("Dfc"))
                 {
-                    rightObject.transform.Find("Dfc").transform.Find("Value").GetComponent<Text>().text = gvgShiro.DFC.ToString();
+                    shirObject.transform.Find("Dfc").transform.Find("Value").GetComponent<Text>().text = gvgShiro.DFC.ToString();
                 }
             }
             else
@@ -921,11 +942,11 @@ public class GvGAddParametorNaisei : MonoBehaviour
                 shirObject.transform.Find("Hp").transform.Find("Value").GetComponent<Text>().text = gvgToride.HP.ToString();
                 if (shirObject.transform.Find("Atk"))
                 {
-                    rightObject.transform.Find("Atk").transform.Find("Value").GetComponent<Text>().text = gvgToride.ATK.ToString();
+                    shirObject.transform.Find("Atk").transform.Find("Value").GetComponent<Text>().text = gvgToride.ATK.ToString();
                 }
                 if (shirObject.transform.Find("Dfc"))
                 {
-                    rightObject.transform.Find("Dfc").transform.Find("Value").GetComponent<Text>().text = gvgToride.DFC.ToString();
+                    shirObject.transform.Find("Dfc").transform.Find("Value").GetComponent<Text>().text = gvgToride.DFC.ToString();
                 }
             }
         }
@@ -1000,11 +1021,15 @@ public class GvGAddParametorNaisei : MonoBehaviour
         // 砦情報
         GvGDataStore.InsertTorideAsync(gvgKuniId, gvgStageId, gvgTorideId, gvgTorideName, hp, atk, dfc, (NCMBException e, string objectId) =>
         {
-            // On failure nothing is rolled back: the resource spent, the points granted and the 50
-            // HP added to sumHp all stay.
+            // On failure the resource spent, the points granted and the 50 HP added to sumHp are
+            // taken back.
             if (e != null)
             {
                 Debug.LogErrorFormat("Error発生。空文字列を返します Error: {0}", e.ErrorMessage);
+                refundNew(5);
+                slot.GetComponent<GvGMenuNaiseiSlot>().sumHp = slot.GetComponent<GvGMenuNaiseiSlot>().sumHp - hp;
+                slot.transform.Find("Hp").GetComponent<Text>().text = slot.GetComponent<GvGMenuNaiseiSlot>().sumHp.ToString();
+                paramInitNew();
             }
             else
             {
@@ -1058,11 +1083,13 @@ public class GvGAddParametorNaisei : MonoBehaviour
         // 新しく、大広間に城をくっつける
         GvGDataStore.InsertShiroAsync(gvgKuniId, gvgStageId, hp, atk, dfc, (NCMBException e, string objectId) =>
         {
-            // On failure registeringFlg stays true, which blocks further castle builds until the
-            // screen is rebuilt.
+            // On failure the resource spent and the points granted are taken back, and
+            // registeringFlg is cleared so that the castle can be built again.
             if (e != null)
             {
                 Debug.LogErrorFormat("Error発生。空文字列を返します Error: {0}", e.ErrorMessage);
+                refundNew(10);
+                GameObject.Find("ShiroAdd").GetComponent<GvGAddParametorNaisei>().registeringFlg = false;
             }
             else
             {

@@ -65,10 +65,12 @@ public class GvGMenuNaisei : MonoBehaviour {
 
         //城データ取得
         bool isComplete = false;
+        bool isError = false;
         GvGDataStore.getShiroListAsync(gvgKuniId, (NCMBException e, List<GvGShiro> list) => {
             if (e != null) {
                 //Error発生。空文字列を返しています。
                 Debug.LogErrorFormat("Error発生。空文字列を返します Error: {0}", e.ErrorMessage);
+                isError = true;
                 isComplete = true;
                 // The list is sorted by stage ID, highest first, so the first slot, which is
                 // clicked below, is the castle with the highest stage ID.
@@ -87,6 +89,7 @@ public class GvGMenuNaisei : MonoBehaviour {
         GvGDataStore.getTorideListAsync(gvgKuniId, (NCMBException e, List<GvGToride> list) => {
             if (e != null) {
                 Debug.LogErrorFormat("Error発生。空文字列を返します Error: {0}", e.ErrorMessage);
+                isError = true;
                 isComplete2 = true;
                 GvGTorideList = list;
             } else {
@@ -98,6 +101,12 @@ public class GvGMenuNaisei : MonoBehaviour {
         //データ取得完了待ち
         yield return new WaitUntil(() => isComplete == true);
         yield return new WaitUntil(() => isComplete2 == true);
+        // 取得に失敗した場合、城の無い国と見なして城を作らないよう、ここで終了する
+        if (isError) {
+            Message.MakeMessage(113);
+            waitPanel.Close();
+            yield break;
+        }
         
         // If the list is empty, a default castle is created instead of showing the menu.
         if (GvGShiroList.Count != 0) {
@@ -212,6 +221,7 @@ public class GvGMenuNaisei : MonoBehaviour {
             if (e != null) {
                 //Error発生。空文字列を返しています。
                 Debug.LogErrorFormat("Error発生。空文字列を返します Error: {0}", e.ErrorMessage);
+                Message.MakeMessage(113);
             } else {
                 // Runs OnClick again, so the battle-time and location checks are repeated before
                 // the new castle is listed.

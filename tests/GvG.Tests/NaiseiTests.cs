@@ -187,4 +187,80 @@ public class NaiseiTests
 		Assert.Null(GameHost.Find("Canvas/Panel/StonePowerupConfirm(Clone)"));
 		Assert.Empty(Engine.Errors);
 	}
+
+	[Fact]
+	public void WhenTheServerFailsNothingIsBuiltOrPaidAndBuildingGoesOn()
+	{
+		OpenNaisei();
+		// 城の一覧が取れない: 既定の城をもう一つ作らない
+		UnityEngine.Object.Destroy(GameHost.Find(N));
+		NCMBStore.Offline = (c, op) => c == GvGShiro.Table && op == "find";
+		GameHost.Click("Canvas/Panel/GvGMenu(Clone)/Naisei", "GvGMenuNaisei.OnClick");
+		GameHost.Run(1);
+		Assert.True(GameHost.Shown(113));
+		Assert.Null(GameHost.Find(N));
+		NCMBStore.Offline = null;
+		GameHost.Click("Canvas/Panel/GvGMenu(Clone)/Naisei", "GvGMenuNaisei.OnClick");
+		GameHost.Run(1);
+		Assert.Single(GameHost.Rows(GvGShiro.Table));
+
+		// 城も砦も登録に失敗すると兵糧と勲功が戻る
+		NCMBStore.Offline = (c, op) => (c == GvGShiro.Table || c == GvGToride.Table) && op == "save";
+		GameHost.Click(N + "/ShirNo/ShiroAdd");
+		GameHost.Click("Canvas/Panel/ShiroAddConfirm(Clone)/ConfirmNew");
+		GameHost.Run(1);
+		GameHost.Click(N + "/Preview/1");
+		GameHost.Type(N + "/Right/New/InputField", "北砦");
+		GameHost.Click(N + "/Right/New/ConfirmNew");
+		GameHost.Run(1);
+		Assert.Equal((100, 0), (Hyourou.get(), Kunkou()));
+		Assert.Empty(GameHost.Rows(GvGToride.Table));
+		Assert.Equal("500", GameHost.Text(N + "/ScrollView/Content/10/Hp"));
+		Assert.Equal("100/100", GameHost.Text(N + "/Hyourou/Value"));
+		Assert.True(GameHost.Shown(113));
+
+		// 登録中のままにならず, もう一度建てられる
+		NCMBStore.Offline = null;
+		GameHost.Click(N + "/ShirNo/ShiroAdd");
+		GameHost.Click("Canvas/Panel/ShiroAddConfirm(Clone)/ConfirmNew");
+		GameHost.Run(1);
+		Assert.Equal(2, GameHost.Rows(GvGShiro.Table).Count);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ArrowsStopAtTheMaximumCountingWhatIsAlreadyAdded()
+	{
+		OpenNaisei(before: () => GvGDataStore.InsertShiroAsync(6, 10, 480, 0, 0, null));
+		string up = N + "/Right/ShiroUp/";
+		GameHost.Click(up + "HpAdd/HpAdd");
+		GameHost.Click(up + "HpAdd/HpAdd");
+		GameHost.Click(up + "HpAdd/HpAdd");
+		Assert.True(GameHost.Shown(291));
+		Assert.Equal("+20", GameHost.Text(up + "HpAdd/Value"));
+		GameHost.Click(up + "Confirm");
+		GameHost.Run(0.5f);
+		Assert.Equal(500, Convert.ToInt32(Assert.Single(GameHost.Rows(GvGShiro.Table))["hp"]));
+		Assert.Equal((80, 2), (Hyourou.get(), Kunkou()));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheNextCastleIsNamedInThePlayersLanguage()
+	{
+		OpenNaisei(hyourou: 0, before: () => PreviewLabs.PlayerPrefs.SetInt("langId", 2));
+		GameHost.Click(N + "/ShirNo/ShiroAdd");
+		Assert.Equal("Fukashi Castle", GameHost.Text("Canvas/Panel/ShiroAddConfirm(Clone)/Title"));
+		GameHost.Click("Canvas/Panel/ShiroAddConfirm(Clone)/ConfirmNew");
+		GameHost.Run(1);
+		// 武将玉で建築中の城を仕上げる
+		GameHost.Click(N + "/Right/ShiroUp/HpAdd/HpAdd");
+		GameHost.Run(0.5f);
+		GameHost.Find("Canvas/Panel/StonePowerupConfirm(Clone)/StoneSlider").GetComponent<Slider>().value = 4;
+		GameHost.Click("Canvas/Panel/StonePowerupConfirm(Clone)/YesStonePowerup");
+		GameHost.Run(0.5f);
+		GameHost.Click(N + "/ShirNo/ShiroAdd");
+		Assert.Equal("Ueda Castle", GameHost.Text("Canvas/Panel/ShiroAddConfirm(Clone)/Title"));
+		Assert.Empty(Engine.Errors);
+	}
 }
