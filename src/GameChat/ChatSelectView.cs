@@ -50,12 +50,11 @@ namespace GameChat
         /// </summary>
         public void UpdateTargetCandidate(IList<ChatTargetUserData> targetUserList)
         {
-            var onLineOrderByList = targetUserList.OrderBy(f => f.IsOnline ? 0 : 1);
-            var targetChatList = onLineOrderByList.ToList();
+            var targetChatList = targetUserList.OrderBy(f => f.IsOnline ? 0 : 1).ToList();
             string myUserId = PreviewLabs.PlayerPrefs.GetString("userId");
             foreach (var data in targetChatList)
             {
-                var cell = Instantiate(_chatSelectCellViewPrefab, _content, false) as ChatSelectCellView;
+                var cell = Instantiate(_chatSelectCellViewPrefab, _content, false);
                 cell.Initialize(data);
                 cell.name = myUserId + ":" + data.UserId;
                 cell.SelectButton.onClick.AddListener(() =>
@@ -74,7 +73,7 @@ namespace GameChat
             foreach (var data in otherGuildList)
             {
                 var prefab = data.Type == ChatOtherGuildData.ChatType.Negotiation ? _chatSelectCellNegotiationPrefab : _chatSelectCellBouryakuViewPrefab;
-                var cell = Instantiate(prefab, _content, false) as ChatSelectCellView;
+                var cell = Instantiate(prefab, _content, false);
                 cell.Initialize(data);
                 cell.SelectButton.onClick.AddListener(() =>
                 {
@@ -94,7 +93,7 @@ namespace GameChat
                     continue;
                 }
 
-                child.gameObject.GetComponent<ChatSelectCellView>().Destroy();
+                child.GetComponent<ChatSelectCellView>().Destroy();
             }
         }
 
