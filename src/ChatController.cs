@@ -249,7 +249,7 @@ public class ChatController : MonoBehaviour
         _contentRoot.SetActive(true);
         _backgroundCloseButton.gameObject.SetActive(true);
         // The scroll waits one frame inside a coroutine, so the window object must be active.
-        _chatWindowView.GetComponent<ChatWindowView>().MoveBottonChat();
+        _chatWindowView.MoveBottonChat();
 
 
     }
