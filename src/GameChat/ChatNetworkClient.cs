@@ -134,16 +134,16 @@ namespace GameChat
             IList<ChatOtherGuildData> guildDataList = null;
             // Both fetches are started before either is awaited, so they run at the same time; the
             // callback fires only after both have finished.
-            var coroutine1 = StartCoroutine(FetchPrivateChatUserCandidateList(data =>
+            var userListCoroutine = StartCoroutine(FetchPrivateChatUserCandidateList(data =>
             {
                 userDataList = data;
             }));
-            var coroutine2 = StartCoroutine(FetchBouryakuGuildChatCandidateList(data => {
+            var guildListCoroutine = StartCoroutine(FetchBouryakuGuildChatCandidateList(data => {
                 guildDataList = data;
             }));
 
-            yield return coroutine1;
-            yield return coroutine2;
+            yield return userListCoroutine;
+            yield return guildListCoroutine;
             
             callback(userDataList, guildDataList);
         }
