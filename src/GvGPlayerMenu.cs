@@ -58,7 +58,7 @@ public class GvGPlayerMenu : MonoBehaviour {
         //自分の部将データ取得
         GvGPlayer gvgPlayer = store.MyGvGPlayer;
         //部将情報取得
-        var instantiationScript = new BusyoInfoGet();
+        var busyoInfoGet = new BusyoInfoGet();
 
         //軍功表示
         var KunKou = SkillBoard.transform.parent.transform.Find("Kunkou").transform.Find("Value").GetComponent<Text>();
@@ -66,7 +66,7 @@ public class GvGPlayerMenu : MonoBehaviour {
 
         //名前表示
         var Name = SkillBoard.transform.Find("Name").transform.Find("Value").GetComponent<Text>();
-        Name.text = gvgPlayer.UserName; ;
+        Name.text = gvgPlayer.UserName;
 
         var hp = SkillBoard.transform.Find("Hp").transform.Find("Value").GetComponent<Text>();
         var atk = SkillBoard.transform.Find("Atk").transform.Find("Value").GetComponent<Text>();
@@ -89,10 +89,10 @@ public class GvGPlayerMenu : MonoBehaviour {
 
         // Master maxima are scaled per stat: HP by 100, ATK and DFC by 10, SPD unscaled; the
         // slider ranges below use these products.
-        int hpmax = instantiationScript.getMaxHp(gvgPlayer.GvGBusyoId) * 100;
-        int atkmax = instantiationScript.getMaxAtk(gvgPlayer.GvGBusyoId) * 10;
-        int dfcmax = instantiationScript.getMaxDfc(gvgPlayer.GvGBusyoId) * 10;
-        int spdmax = instantiationScript.getMaxSpd(gvgPlayer.GvGBusyoId);
+        int hpmax = busyoInfoGet.getMaxHp(gvgPlayer.GvGBusyoId) * 100;
+        int atkmax = busyoInfoGet.getMaxAtk(gvgPlayer.GvGBusyoId) * 10;
+        int dfcmax = busyoInfoGet.getMaxDfc(gvgPlayer.GvGBusyoId) * 10;
+        int spdmax = busyoInfoGet.getMaxSpd(gvgPlayer.GvGBusyoId);
 
         //部将管理ボード・コンポーネント取得
         GameObject hrContent = HRBoard.transform.Find("ScrollView").transform.Find("Content").gameObject;
@@ -108,25 +108,25 @@ public class GvGPlayerMenu : MonoBehaviour {
         //兵糧
         var HyourouNow = SkillBoard.transform.parent.transform.Find("Hyourou").transform.Find("Value").GetComponent<Text>();
         // The food count is shown against a fixed cap of 100.
-        HyourouNow.text = hyourou.ToString() + "/" + "100";
+        HyourouNow.text = hyourou.ToString() + "/" + Hyourou.MAX;
         //部将ダマ
-        var BuseyoDamaNow = SkillBoard.transform.parent.transform.Find("BusyoDama").transform.Find("Value").GetComponent<Text>();
-        BuseyoDamaNow.text = busyoDama.ToString();
+        var BusyoDamaNow = SkillBoard.transform.parent.transform.Find("BusyoDama").transform.Find("Value").GetComponent<Text>();
+        BusyoDamaNow.text = busyoDama.ToString();
 
         var senpou = new Senpou();
         var saku = new Saku();
         GvGController gvgCtrl = GameObject.Find("GvGController").GetComponent<GvGController>();
-        int senpouId = instantiationScript.getSenpouId(gvgPlayer.GvGBusyoId);
+        int senpouId = busyoInfoGet.getSenpouId(gvgPlayer.GvGBusyoId);
         string senpouName = senpou.getName(senpouId, gvgCtrl.langId);
-        int sakuId = instantiationScript.getSakuId(gvgPlayer.GvGBusyoId);
+        int sakuId = busyoInfoGet.getSakuId(gvgPlayer.GvGBusyoId);
         string sakuName = saku.getSakuName(sakuId, gvgCtrl.langId);
 
         //戦法
         var SenpouText = SkillBoard.transform.Find("Senpou").transform.Find("Value").GetComponent<Text>();
         SenpouText.text = senpouName;
         //策
-        var Sakuvan = SkillBoard.transform.Find("Saku").transform.Find("Value").GetComponent<Text>();
-        Sakuvan.text = sakuName;
+        var SakuText = SkillBoard.transform.Find("Saku").transform.Find("Value").GetComponent<Text>();
+        SakuText.text = sakuName;
 
         //戦法アップグレード
         int ugSenpou = 0;
@@ -216,9 +216,9 @@ public class GvGPlayerMenu : MonoBehaviour {
 
         if (gvgPlayer.GvGDaimyoId != 0) {
             //家紋スプライト取得
-            string corpSpritesPath2 = "Prefabs/Kamon/MyDaimyoKamon/" + gvgPlayer.GvGDaimyoId;
+            string kamonSpritePath = "Prefabs/Kamon/MyDaimyoKamon/" + gvgPlayer.GvGDaimyoId;
             objRank.transform.Find("Kamon").GetComponent<Image>().sprite
-            = Resources.Load(corpSpritesPath2, typeof(Sprite)) as Sprite;
+            = Resources.Load(kamonSpritePath, typeof(Sprite)) as Sprite;
         }
 
         //HPMAXの表示変更
@@ -255,7 +255,7 @@ public class GvGPlayerMenu : MonoBehaviour {
             objNextRank.transform.Find("NextExp").GetComponent<Text>().text = NeedKunkou.ToString();
         }
         //兵種スプライト取得
-        string heisyu = instantiationScript.getHeisyu(gvgPlayer.GvGBusyoId);
+        string heisyu = busyoInfoGet.getHeisyu(gvgPlayer.GvGBusyoId);
         string corpSpritesPathHeisyu = "Prefabs/Player/Sprite/unit" + heisyu;
 
         Color white = new Color(1f, 1f, 1f, 1.0f);
