@@ -239,7 +239,6 @@ public class GvGAddParametor : MonoBehaviour
 			// component is one level deeper under a same-named child.
 			board.transform.Find("SenpouAdd").GetComponent<GvGAddParametor>().up = 0;
 			board.transform.Find("SakuAdd").GetComponent<GvGAddParametor>().up = 0;
-			//@021----
 			int senpouExp = 0;
 			int sakuExp = 0;
 			// Level 20 is the cap; at the cap the cost stays 0.
@@ -259,9 +258,8 @@ public class GvGAddParametor : MonoBehaviour
 			saku.transform.Find("Need").transform.Find("Value").GetComponent<Text>().text = "-" + sakuExp.ToString();
 			saku.GetComponent<GvGAddParametor>().need = sakuExp;
 			saku.GetComponent<GvGAddParametor>().needUnit = sakuExp;
-			//@021----
 		}
-		//@009-- アップさせた分がhaveを超える場合は、upのアップをやめる
+		// アップさせた分がhaveを超える場合は、upのアップをやめる
 		else {
 			int tmpUp = this.up + this.unit;
 			// The pending rise must fit in the gap between the slider's maximum and its current
@@ -305,7 +303,6 @@ public class GvGAddParametor : MonoBehaviour
 				message.makeMessage(message.getMessage(291));
 			}
 		}
-		//@009--
 		return;
 	}
 
@@ -331,7 +328,7 @@ public class GvGAddParametor : MonoBehaviour
 
 			// Cost is the missing share of max HP as a percentage, rounded up. Example: max 250,
 			// current 100, so plusHp 150 and cost ceil(100*150/250) = 60.
-			int minusHyourou = Mathf.CeilToInt(100 * ((float)plusHp / (float)maxValue));
+			int minusHyourou = Mathf.CeilToInt(100 * ((float)plusHp / maxValue));
 			// 兵糧を取得
 			int myhyourou = Hyourou.get();
 			// Provisions are tried first; premium tokens are offered only when provisions fall
@@ -409,7 +406,7 @@ public class GvGAddParametor : MonoBehaviour
 		if (AppUtil.isInGvGKassen ()) {
 			// 直接フィールドからHP増やしを押したとき、大きいボードを中央に表示する
 			hpAddConfirmBoard.GetComponent<RectTransform>().localScale = new Vector3(1.3f,1f,0f);
-			hpAddConfirmBoard.GetComponent<RectTransform>().localPosition = (Vector2)new Vector2(0f,0f);
+			hpAddConfirmBoard.GetComponent<RectTransform>().localPosition = new Vector2(0f,0f);
 		} else {
 			// 部隊編成から呼び出すとき
 			if(gameObject != null) {
