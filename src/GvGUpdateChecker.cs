@@ -169,7 +169,7 @@ public class GvGUpdateChecker : MonoBehaviour
                     {
                         listPlayer.Add(bouryaku.TargetUserId);
                     }
-                    GvGDataStore.getGvGPlayerListAsyncFromUserId(listPlayer, (e, listPlayer2) =>
+                    GvGDataStore.getGvGPlayerListAsyncFromUserId(listPlayer, (e, listGvGPlayer) =>
                     {
                         if (e != null)
                         {
@@ -177,7 +177,7 @@ public class GvGUpdateChecker : MonoBehaviour
                             isPauseTsuihou = false;
                             return;
                         }
-                        StartCoroutine(getFilteredVoteList(list, listPlayer2));
+                        StartCoroutine(getFilteredVoteList(list, listGvGPlayer));
                     });
                 }
                 else
@@ -272,14 +272,14 @@ public class GvGUpdateChecker : MonoBehaviour
                     {
                         listPlayer.Add(bouryaku.TargetUserId);
                     }
-                    GvGDataStore.getGvGPlayerListAsyncFromUserId(listPlayer, (e, listPlayer2) =>
+                    GvGDataStore.getGvGPlayerListAsyncFromUserId(listPlayer, (e, listGvGPlayer) =>
                     {
                         if (e != null)
                         {
                             Debug.Log("get playerinfo error");
                             return;
                         }
-                        updateSlotChouryakuFromButton(list, listPlayer2);
+                        updateSlotChouryakuFromButton(list, listGvGPlayer);
                     });
                 }
                 else
@@ -362,14 +362,14 @@ public class GvGUpdateChecker : MonoBehaviour
 
         while (this.gameObject)
         {
-            bool isKasenTime = IsKassenTime();
-            if (!isKasenTime)
+            bool isKassenTime = IsKassenTime();
+            if (!isKassenTime)
             {
                 removeButtonForOutsideKassenTime();
 
                 // The reset is scheduled only once, on the check where battle hours have just
                 // ended.
-                if (isKasenTime != isKassenTimeOld)
+                if (isKassenTime != isKassenTimeOld)
                 {
                     // Random.Range with int arguments excludes the upper bound, so the delay is 60
                     // to 79 seconds. Each client picks its own value, so clients do not all reset
@@ -386,7 +386,7 @@ public class GvGUpdateChecker : MonoBehaviour
                 removeAllButton(NAME_DOUMEI);
                 removeAllButton(NAME_TSUIHOU);
             }
-            isKassenTimeOld = isKasenTime;
+            isKassenTimeOld = isKassenTime;
             yield return new WaitForSeconds(intervalCheckKassenTime);
         }
     }
@@ -643,19 +643,19 @@ public class GvGUpdateChecker : MonoBehaviour
             // A kuni icon gets at most one animation child named KassenAnim. That name is what the
             // existence check here and the removal in RemoveNoExistButtonForKassen look for. The
             // animation keeps a reference to its list button.
-            GameObject obj2 = GameObject.Find("KuniIconView").transform.Find(kuniId.ToString()).gameObject;
-            if (!obj2.transform.Find("KassenAnim"))
+            GameObject kuniIcon = GameObject.Find("KuniIconView").transform.Find(kuniId.ToString()).gameObject;
+            if (!kuniIcon.transform.Find("KassenAnim"))
             {
                 string pref = "Prefabs/GvG/Common/KassenAnim";
-                GameObject obj3 = (GameObject)Resources.Load(pref);
-                GameObject anim = UnityEngine.Object.Instantiate(obj3) as GameObject;
-                anim.transform.SetParent(obj2.transform);
+                GameObject animPrefab = (GameObject)Resources.Load(pref);
+                GameObject anim = UnityEngine.Object.Instantiate(animPrefab);
+                anim.transform.SetParent(kuniIcon.transform);
                 anim.transform.localScale = new Vector2(1, 1);
                 anim.transform.localPosition = new Vector2(0, 20);
                 anim.name = "KassenAnim";
 
-                GvGAttackButton script2 = anim.GetComponent<GvGAttackButton>();
-                script2.btn = slot;
+                GvGAttackButton animButton = anim.GetComponent<GvGAttackButton>();
+                animButton.btn = slot;
             }
         }
     }
@@ -824,12 +824,12 @@ public class GvGUpdateChecker : MonoBehaviour
     /// Matches on the advice entry's ObjectId, so refreshing an entry updates its existing button
     /// instead of adding a second one.
     /// </summary>
-    GameObject getExistButtonWithSameInfo(List<GameObject> list, GvGBouryaku gvgBouryau)
+    GameObject getExistButtonWithSameInfo(List<GameObject> list, GvGBouryaku gvgBouryaku)
     {
         foreach (var obj in list)
         {
             GvGBouryaku exist = getInfoFromChouryakuButtonObject(obj);
-            if (exist.ObjectId == gvgBouryau.ObjectId)
+            if (exist.ObjectId == gvgBouryaku.ObjectId)
             {
                 return obj;
             }
@@ -851,10 +851,10 @@ public class GvGUpdateChecker : MonoBehaviour
             {
                 return script.GvGBouryaku;
             }
-            GvGTsuihouButton script2 = obj.GetComponent<GvGTsuihouButton>();
-            if (script2)
+            GvGTsuihouButton tsuihouButton = obj.GetComponent<GvGTsuihouButton>();
+            if (tsuihouButton)
             {
-                return script2.GvGBouryaku;
+                return tsuihouButton.GvGBouryaku;
             }
         }
         return null;
@@ -911,15 +911,15 @@ public class GvGUpdateChecker : MonoBehaviour
     /// </summary>
     void updateButtonTitle(GameObject slot, int daimyoId, string title, string caption)
     {
-        Image image1 = slot.GetComponent<Image>();
-        image1.sprite = AppUtil.getDaimyoIcon(daimyoId);
+        Image icon = slot.GetComponent<Image>();
+        icon.sprite = AppUtil.getDaimyoIcon(daimyoId);
 
-        GameObject obj1 = slot.transform.Find("Image").gameObject;
-        GameObject obj2 = obj1.transform.Find("Kuni").gameObject;
-        obj2.GetComponent<Text>().text = title;
+        GameObject imageObj = slot.transform.Find("Image").gameObject;
+        GameObject kuniObj = imageObj.transform.Find("Kuni").gameObject;
+        kuniObj.GetComponent<Text>().text = title;
 
-        GameObject obj3 = slot.transform.Find("Join").gameObject;
-        obj3.GetComponent<Text>().text = caption;
+        GameObject joinObj = slot.transform.Find("Join").gameObject;
+        joinObj.GetComponent<Text>().text = caption;
     }
 
     /// <summary>
@@ -1067,10 +1067,10 @@ public class GvGUpdateChecker : MonoBehaviour
             {
                 return script.GvGGaikou;
             }
-            GvGDoumeihakiButton script2 = obj.GetComponent<GvGDoumeihakiButton>();
-            if (script2)
+            GvGDoumeihakiButton doumeihakiButton = obj.GetComponent<GvGDoumeihakiButton>();
+            if (doumeihakiButton)
             {
-                return script2.GvGGaikou;
+                return doumeihakiButton.GvGGaikou;
             }
         }
         return null;
