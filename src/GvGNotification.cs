@@ -107,8 +107,7 @@ public class GvGNotification
 		}
 		// A template with more placeholders than keys throws FormatException; extra keys are
 		// ignored.
-		string result = string.Format(format, args.ToArray());
-		return result;
+		return string.Format(format, args.ToArray());
 	}
 	
 	/// <summary>
