@@ -101,20 +101,20 @@ public class GvGController : MonoBehaviour
             waitPanel.CloseMain();
             doneGvGPlayerCountFlg = true;
             // rank id情報をクリアしておく
-            SetOldGvGRank(0);
+            SetOldGvGRank(DEFAULT_RANK_ID);
             //名前を付ける用のパネル
-            GameObject destroyObj = GameObject.Find("Panel").gameObject;
+            GameObject panel = GameObject.Find("Panel").gameObject;
 
             string touchBackForOnePrefab = "Prefabs/Common/TouchBackForOne";
             GameObject createTouchBack = Instantiate(Resources.Load(touchBackForOnePrefab)) as GameObject;
-            createTouchBack.transform.SetParent(destroyObj.transform);
+            createTouchBack.transform.SetParent(panel.transform);
             createTouchBack.transform.localScale = new Vector2(1, 1);
             createTouchBack.transform.localPosition = new Vector2(0, 0);
             Destroy(createTouchBack.GetComponent<Button>());
 
             string firstgvgBoardPrefab = "Prefabs/GvG/FirstGvGBoard";
             GameObject createFirstGvGBoard = Instantiate(Resources.Load(firstgvgBoardPrefab)) as GameObject;
-            createFirstGvGBoard.transform.SetParent(destroyObj.transform);
+            createFirstGvGBoard.transform.SetParent(panel.transform);
             createFirstGvGBoard.transform.localScale = new Vector2(1.3f, 1.3f);
             createFirstGvGBoard.transform.localPosition = new Vector2(0, 0);
 
@@ -126,7 +126,7 @@ public class GvGController : MonoBehaviour
 
             // The panel's button is moved to the top of the draw order so the new overlays do not
             // cover it.
-            destroyObj.transform.Find("Button").transform.SetAsLastSibling();
+            panel.transform.Find("Button").transform.SetAsLastSibling();
         }
 
         // The map is drawn only once the kuni list, the player, and the timer are all ready. All
@@ -181,7 +181,7 @@ public class GvGController : MonoBehaviour
             if (oldScenarioId != gvgInfo.ScenarioId) {
                 // 前回立ち上げた時と時代が違ってたらランク情報をクリアしておく
                 SetOldScenarioId(gvgInfo.ScenarioId);
-                SetOldGvGRank(0);
+                SetOldGvGRank(DEFAULT_RANK_ID);
             }
 
             this.GvGDataStore.GvGInfo = gvgInfo;
@@ -228,10 +228,10 @@ public class GvGController : MonoBehaviour
                 // loop polls every frame instead of showing a year counted from the start of time.
                 continue;
             }
-            TimeSpan timSpan = current - gvgInfo.StartDate;
+            TimeSpan timeSpan = current - gvgInfo.StartDate;
             // One in-game year passes per real day since the season start. For example, a start
             // year of 1560 on day 3 of the season shows 1563.
-            int yearNum = startYear + timSpan.Days;
+            int yearNum = startYear + timeSpan.Days;
             textYear.text = string.Empty + yearNum;
             // 季節は６時間ごと切り替わり
             int seasonId = current.Hour / 6;
@@ -298,9 +298,9 @@ public class GvGController : MonoBehaviour
     /// and updates the header only if this controller exists.
     /// </summary>
     public static void UpdateHyourouAndBusyoDama(GvGPlayer gvgPlayer) {
-        GvGDataStore dataStorew = GameObject.Find("GvGDataStore").GetComponent<GvGDataStore>();
-        dataStorew.MyGvGPlayer.Kunkou = gvgPlayer.Kunkou;
-        dataStorew.MyGvGPlayer.KunkouAcm = gvgPlayer.KunkouAcm;
+        GvGDataStore dataStore = GameObject.Find("GvGDataStore").GetComponent<GvGDataStore>();
+        dataStore.MyGvGPlayer.Kunkou = gvgPlayer.Kunkou;
+        dataStore.MyGvGPlayer.KunkouAcm = gvgPlayer.KunkouAcm;
 
         GameObject gvgControllerObj = GameObject.Find("GvGController");
         if (gvgControllerObj) {
@@ -391,19 +391,19 @@ public class GvGController : MonoBehaviour
 
         // ランクに変更があったかチェックする
         // oldGvGRank：現在のランク
-        // get_rankId：戦の結果更新したランク
+        // newRankId：戦の結果更新したランク
         int oldGvGRank = GetOldGvGRank();
-        int get_rankId = GvGDataStore.getInstance().MyGvGPlayer.RankId;
-        if (oldGvGRank != get_rankId) {
-            SetOldGvGRank(get_rankId);
+        int newRankId = GvGDataStore.getInstance().MyGvGPlayer.RankId;
+        if (oldGvGRank != newRankId) {
+            SetOldGvGRank(newRankId);
             // A lower rank is still saved, but silently, so a later rise is measured from it.
-            if (get_rankId > oldGvGRank && get_rankId >= 2) {   // 階級C以上に上がればお知らせ
+            if (newRankId > oldGvGRank && newRankId >= 2) {   // 階級C以上に上がればお知らせ
                 isWorkAlert = true;
                 AudioSource[] audioSources = GameObject.Find("SEController").GetComponents<AudioSource>();
                 audioSources[3].Play();
 
-                GvGRank g_Rank = new GvGRank();
-                string instantiateText = string.Format(Message.GetMessage(405), g_Rank.getRank(get_rankId));
+                GvGRank gvgRank = new GvGRank();
+                string instantiateText = string.Format(Message.GetMessage(405), gvgRank.getRank(newRankId));
                 Message.MakeMessage(instantiateText);
                 // 兵力が増えるので、最大値をセットしてhpを全回復させる
                 int hpMax = GvGDataStore.getInstance().MyGvGPlayer.GetTotalHP();
@@ -567,8 +567,8 @@ public class GvGController : MonoBehaviour
 
         foreach (GvGKuni gvgKuni in gvgKuniList) {
             //地図上の国を大名の支配している国に変更する
-            string DaimyoId = gvgKuni.gvgKuniId.ToString();
-            GameObject mapObject = KuniMap.transform.Find(DaimyoId).gameObject;
+            string kuniIdStr = gvgKuni.gvgKuniId.ToString();
+            GameObject mapObject = KuniMap.transform.Find(kuniIdStr).gameObject;
             float colorR = daimyo.getColorR(gvgKuni.gvgDaimyoId);
             float colorG = daimyo.getColorG(gvgKuni.gvgDaimyoId);
             float colorB = daimyo.getColorB(gvgKuni.gvgDaimyoId);
@@ -578,7 +578,7 @@ public class GvGController : MonoBehaviour
             Color color = new Color(colorR / 255, colorG / 255, colorB / 255, 1f);
             mapObject.GetComponent<Image>().color = color;
 
-            Transform childTransform = KuniIconView.transform.Find(DaimyoId);
+            Transform childTransform = KuniIconView.transform.Find(kuniIdStr);
             GameObject iconObject = (childTransform != null) ? childTransform.gameObject : null;
             // Icons created on an earlier pass keep their position and their static menu data.
             // Only the owner-dependent fields below are updated on each pass.
@@ -586,7 +586,7 @@ public class GvGController : MonoBehaviour
             if (iconObject == null) {
                 iconObject = Instantiate(Resources.Load(daimyoIconPrefab)) as GameObject;
                 iconObject.transform.SetParent(KuniIconView.transform);
-                iconObject.name = DaimyoId;
+                iconObject.name = kuniIdStr;
                 iconObject.transform.localScale = new Vector2(1, 1);
                 int locationX = kuniInfo.getLocationX(gvgKuni.gvgKuniId);
                 int locationY = kuniInfo.getLocationY(gvgKuni.gvgKuniId);
