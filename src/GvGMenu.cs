@@ -145,11 +145,11 @@ public class GvGMenu : MonoBehaviour
         //時刻変数を初期化
         ntpDate = new DateTime(1900, 1, 1);
         //受け取った秒数情報をDouble型のデータに変換
-        double high = (double)BitConverter.ToUInt32(new byte[]{ rcvData[43], rcvData[42], rcvData[41], rcvData[40] }, 0);
+        double high = BitConverter.ToUInt32(new byte[]{ rcvData[43], rcvData[42], rcvData[41], rcvData[40] }, 0);
         // Bytes 40 to 47 of an NTP reply are the transmit timestamp: a big-endian 32-bit count of
         // whole seconds since 1900-01-01, then a 32-bit fraction. Each group is reversed into
         // little-endian order before BitConverter reads it.
-        double low = (double)BitConverter.ToUInt32(new byte[] { rcvData[47], rcvData[46], rcvData[45], rcvData[44] }, 0);
+        double low = BitConverter.ToUInt32(new byte[] { rcvData[47], rcvData[46], rcvData[45], rcvData[44] }, 0);
         //1900年1月1日からの現在までの秒数に、受信して変換した秒数を足して、変数に代入
         ntpDate += TimeSpan.FromSeconds(high + (low / uint.MaxValue));
         //日本時間にするために必要な時間を足して、変数に代入
@@ -494,16 +494,16 @@ public class GvGMenu : MonoBehaviour
                                                     {
                                                         // hpRecord sums KunkouAcm while kunkouRecord sums
                                                         // max HP. Only kunkouRecord is shown, under HpValue.
-                                                        int hpRecord = ((IEnumerable<GvGPlayer>)gvgPlayerList).Sum(record => record.KunkouAcm);
+                                                        int hpRecord = gvgPlayerList.Sum(record => record.KunkouAcm);
                                                         int kunkouRecord = 0;
                                                         foreach (GvGPlayer player in gvgPlayerList)
                                                         {
                                                             kunkouRecord += GvGDataStore.getPlayerMaxHp(player);
 
                                                         }
-                                                        int atkRecord = ((IEnumerable<GvGPlayer>)gvgPlayerList).Sum(record => record.ATK);
-                                                        int dfcRecord = ((IEnumerable<GvGPlayer>)gvgPlayerList).Sum(record => record.DFC);
-                                                        int spdRecord = ((IEnumerable<GvGPlayer>)gvgPlayerList).Sum(record => record.SPD);
+                                                        int atkRecord = gvgPlayerList.Sum(record => record.ATK);
+                                                        int dfcRecord = gvgPlayerList.Sum(record => record.DFC);
+                                                        int spdRecord = gvgPlayerList.Sum(record => record.SPD);
 
                                                         menuObj.transform.Find("BusyoNoValue").GetComponent<Text>().text = gvgPlayerList.Count.ToString();
                                                         // A province with no castle records is still shown
