@@ -381,31 +381,31 @@ public class GvGMenu : MonoBehaviour
                                                     // Disabled buttons are shown in grey, with RGB
                                                     // 60/255 on both image and text, and the Button
                                                     // component is turned off so they cannot be pressed.
-                                                    Color imagetColor = new Color((float)60 / 255, (float)60 / 255, (float)60 / 255, 1);
+                                                    Color disabledColor = new Color((float)60 / 255, (float)60 / 255, (float)60 / 255, 1);
                                                     if (gvgMyKuniFlg == false)
                                                     {
-                                                        GameObject obj_0 = menuObj.transform.Find("Naisei").gameObject;
-                                                        obj_0.GetComponent<Button>().enabled = false;
-                                                        obj_0.GetComponent<Image>().color = imagetColor;
-                                                        obj_0.transform.Find("Text").GetComponent<Text>().color = imagetColor;
+                                                        GameObject naiseiObj = menuObj.transform.Find("Naisei").gameObject;
+                                                        naiseiObj.GetComponent<Button>().enabled = false;
+                                                        naiseiObj.GetComponent<Image>().color = disabledColor;
+                                                        naiseiObj.transform.Find("Text").GetComponent<Text>().color = disabledColor;
 
                                                         // A player with GvGDaimyoId 0 belongs to no daimyo.
                                                         // Such a player may still move into foreign
                                                         // provinces, so Move stays enabled for them.
                                                         if (gvgPlayer.GvGDaimyoId != 0)
                                                         {
-                                                            GameObject obj_1 = menuObj.transform.Find("Move").gameObject;
-                                                            obj_1.GetComponent<Button>().enabled = false;
-                                                            obj_1.GetComponent<Image>().color = imagetColor;
-                                                            obj_1.transform.Find("Text").GetComponent<Text>().color = imagetColor;
+                                                            GameObject moveObj = menuObj.transform.Find("Move").gameObject;
+                                                            moveObj.GetComponent<Button>().enabled = false;
+                                                            moveObj.GetComponent<Image>().color = disabledColor;
+                                                            moveObj.transform.Find("Text").GetComponent<Text>().color = disabledColor;
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        GameObject obj_2 = menuObj.transform.Find("Gaikou").gameObject;
-                                                        obj_2.GetComponent<Button>().enabled = false;
-                                                        obj_2.GetComponent<Image>().color = imagetColor;
-                                                        obj_2.transform.Find("Text").GetComponent<Text>().color = imagetColor;
+                                                        GameObject gaikouObj = menuObj.transform.Find("Gaikou").gameObject;
+                                                        gaikouObj.GetComponent<Button>().enabled = false;
+                                                        gaikouObj.GetComponent<Image>().color = disabledColor;
+                                                        gaikouObj.transform.Find("Text").GetComponent<Text>().color = disabledColor;
 
                                                         // Move is either disabled, when the target is the
                                                         // current location, or given a from/to pair. It
@@ -414,17 +414,17 @@ public class GvGMenu : MonoBehaviour
                                                         int myLocation = GameObject.Find("GvGDataStore").GetComponent<GvGDataStore>().MyGvGPlayer.Location;
                                                         if (dtlBoard.kuniId == myLocation)
                                                         {
-                                                            GameObject obj_3 = menuObj.transform.Find("Move").gameObject;
-                                                            obj_3.GetComponent<Button>().enabled = false;
-                                                            obj_3.GetComponent<Image>().color = imagetColor;
-                                                            obj_3.transform.Find("Text").GetComponent<Text>().color = imagetColor;
+                                                            GameObject moveObj = menuObj.transform.Find("Move").gameObject;
+                                                            moveObj.GetComponent<Button>().enabled = false;
+                                                            moveObj.GetComponent<Image>().color = disabledColor;
+                                                            moveObj.transform.Find("Text").GetComponent<Text>().color = disabledColor;
                                                         }
 
 
                                                         else
                                                         {
-                                                            GameObject obj_4 = menuObj.transform.Find("Move").gameObject;
-                                                            GvGMenuMove menu = obj_4.GetComponent<GvGMenuMove>();
+                                                            GameObject moveObj = menuObj.transform.Find("Move").gameObject;
+                                                            GvGMenuMove menu = moveObj.GetComponent<GvGMenuMove>();
                                                             menu.locationFrom = myLocation;
                                                             menu.locationTo = dtlBoard.kuniId;
                                                             menu.langId = langId;
@@ -436,10 +436,10 @@ public class GvGMenu : MonoBehaviour
                                                     // open and not the player's own.
                                                     if (gvgOpenKuniFlg == false || gvgMyKuniFlg == true)
                                                     {
-                                                        GameObject obj_5 = menuObj.transform.Find("Attack").gameObject;
-                                                        obj_5.GetComponent<Button>().enabled = false;
-                                                        obj_5.GetComponent<Image>().color = imagetColor;
-                                                        obj_5.transform.Find("Text").GetComponent<Text>().color = imagetColor;
+                                                        GameObject attackObj = menuObj.transform.Find("Attack").gameObject;
+                                                        attackObj.GetComponent<Button>().enabled = false;
+                                                        attackObj.GetComponent<Image>().color = disabledColor;
+                                                        attackObj.transform.Find("Text").GetComponent<Text>().color = disabledColor;
                                                     }
                                                     // A player with no daimyo gets only Move or Join.
                                                     // The four daimyo actions are removed entirely, not
@@ -492,13 +492,13 @@ public class GvGMenu : MonoBehaviour
                                                     // Otherwise the prefab's default texts remain.
                                                     if (gvgMyKuniFlg == true || gvgBouryakuList.Count > 0 || (gvgPlayer.GvGDaimyoId == 0 && gvgPlayer.Location == gvgKuniId))
                                                     {
-                                                        // hpRecord sums KunkouAcm while kunkouRecord sums
-                                                        // max HP. Only kunkouRecord is shown, under HpValue.
-                                                        int hpRecord = gvgPlayerList.Sum(record => record.KunkouAcm);
-                                                        int kunkouRecord = 0;
+                                                        // kunkouRecord sums KunkouAcm and hpRecord sums max
+                                                        // HP. Only hpRecord is shown, under HpValue.
+                                                        int kunkouRecord = gvgPlayerList.Sum(record => record.KunkouAcm);
+                                                        int hpRecord = 0;
                                                         foreach (GvGPlayer player in gvgPlayerList)
                                                         {
-                                                            kunkouRecord += GvGDataStore.getPlayerMaxHp(player);
+                                                            hpRecord += GvGDataStore.getPlayerMaxHp(player);
 
                                                         }
                                                         int atkRecord = gvgPlayerList.Sum(record => record.ATK);
@@ -514,7 +514,7 @@ public class GvGMenu : MonoBehaviour
                                                             validShiroCount = 1;
                                                         }
                                                         menuObj.transform.Find("ShiroValue").GetComponent<Text>().text = validShiroCount.ToString();
-                                                        menuObj.transform.Find("HpValue").GetComponent<Text>().text = kunkouRecord.ToString();
+                                                        menuObj.transform.Find("HpValue").GetComponent<Text>().text = hpRecord.ToString();
                                                         menuObj.transform.Find("AtkValue").GetComponent<Text>().text = atkRecord.ToString();
                                                         menuObj.transform.Find("DfcValue").GetComponent<Text>().text = dfcRecord.ToString();
                                                         menuObj.transform.Find("SpdValue").GetComponent<Text>().text = spdRecord.ToString();
