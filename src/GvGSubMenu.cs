@@ -159,10 +159,10 @@ public class GvGSubMenu : MonoBehaviour {
 
             slot.transform.Find("RankName").GetComponent<Text>().text = GvGRank.getRank(gvgPlayer.RankId);
             string sashimonoPath = "Prefabs/Sashimono/" + gvgPlayer.GvGBusyoId;
-            GameObject tmpObj = (GameObject)Resources.Load(sashimonoPath);
+            GameObject sashimonoObj = (GameObject)Resources.Load(sashimonoPath);
             // The sashimono prefab must exist with a SpriteRenderer; a missing resource makes
-            // tmpObj null here.
-            slot.transform.Find("Sashimono").GetComponent<Image>().sprite = tmpObj.GetComponent<SpriteRenderer>().sprite;
+            // sashimonoObj null here.
+            slot.transform.Find("Sashimono").GetComponent<Image>().sprite = sashimonoObj.GetComponent<SpriteRenderer>().sprite;
 
             slot.transform.Find("KunkouAcm").transform.Find("Value").GetComponent<Text>().text = gvgPlayer.KunkouAcm.ToString();
             slot.transform.Find("HP").transform.Find("Value").GetComponent<Text>().text = maxHp.ToString();
@@ -241,8 +241,8 @@ public class GvGSubMenu : MonoBehaviour {
                     int childTotalHp = GvGRank.getTotalChildHp(gvgPlayer.RankId, gvgPlayer.HP);
                     int maxHp = gvgPlayer.HP + childTotalHp;
                     string sashimonoPath = "Prefabs/Sashimono/" + gvgPlayer.GvGBusyoId;
-                    GameObject tmpObj = (GameObject)Resources.Load(sashimonoPath);
-                    Player.transform.Find("Sashimono").GetComponent<Image>().sprite = tmpObj.GetComponent<SpriteRenderer>().sprite;
+                    GameObject sashimonoObj = (GameObject)Resources.Load(sashimonoPath);
+                    Player.transform.Find("Sashimono").GetComponent<Image>().sprite = sashimonoObj.GetComponent<SpriteRenderer>().sprite;
 
                     Player.transform.Find("RankName").GetComponent<Text>().text = GvGRank.getRank(gvgPlayer.RankId);
                     Player.transform.Find("Rank").GetComponent<Text>().text = myRank.ToString();
@@ -280,10 +280,10 @@ public class GvGSubMenu : MonoBehaviour {
                 
 
                 int myDaimyoTotalHp = 0;
-                int myDaimyoTotalKunkoutAcm = 0;
+                int myDaimyoTotalKunkouAcm = 0;
 
                 foreach (GvGPlayer gvgPlayer in gvgPlayerList) {
-                    GameObject slot = (GameObject)Instantiate((GameObject)Resources.Load(path));
+                    GameObject slot = Instantiate((GameObject)Resources.Load(path));
                     slot.transform.SetParent(Content.transform);
                     slot.transform.localScale = new Vector2(1, 1);
                     slot.GetComponent<GvGMenuDaimyo>().gvgPlayer = gvgPlayer;
@@ -301,7 +301,7 @@ public class GvGSubMenu : MonoBehaviour {
                     // The totals add the same max HP and KunkouAcm shown in each slot. An empty
                     // list leaves both at 0 and the member count at 0.
                     myDaimyoTotalHp += maxHp;
-                    myDaimyoTotalKunkoutAcm += gvgPlayer.KunkouAcm;
+                    myDaimyoTotalKunkouAcm += gvgPlayer.KunkouAcm;
 
                     //CPUの場合は場所は表示できない
                     if (!gvgPlayer.IsCPU) {
@@ -322,7 +322,7 @@ public class GvGSubMenu : MonoBehaviour {
                 }
                 DaimyoBoardInstance.transform.Find("BusyoNo").transform.Find("Value").GetComponent<Text>().text = gvgPlayerList.Count.ToString();
                 DaimyoBoardInstance.transform.Find("TotalHp").transform.Find("Value").GetComponent<Text>().text = myDaimyoTotalHp.ToString();
-                DaimyoBoardInstance.transform.Find("TotalKunkouAcm").transform.Find("Value").GetComponent<Text>().text = myDaimyoTotalKunkoutAcm.ToString();
+                DaimyoBoardInstance.transform.Find("TotalKunkouAcm").transform.Find("Value").GetComponent<Text>().text = myDaimyoTotalKunkouAcm.ToString();
                 // BoardInstance is the field set in OnClick, the same object passed in as
                 // DaimyoBoardInstance.
                 BoardInstance.SetActive(true);
@@ -439,15 +439,15 @@ public class GvGSubMenu : MonoBehaviour {
     /// </summary>
     void disableUIForClear(GameObject board) {
         board.transform.Find("UpperView/HR").gameObject.SetActive(false);
-        GameObject gameObject = board.transform.Find("Skill").gameObject;
-        gameObject.transform.Find("HpNow/HpNowAdd").gameObject.SetActive(false);
-        gameObject.transform.Find("HpAdd/HpAdd").gameObject.SetActive(false);
-        gameObject.transform.Find("DfcAdd/DfcAdd").gameObject.SetActive(false);
-        gameObject.transform.Find("SpdAdd/SpdAdd").gameObject.SetActive(false);
-        gameObject.transform.Find("AtkAdd/AtkAdd").gameObject.SetActive(false);
-        gameObject.transform.Find("SenpouAdd").gameObject.SetActive(false);
-        gameObject.transform.Find("SakuAdd").gameObject.SetActive(false);
-        gameObject.transform.Find("Confirm").gameObject.SetActive(false);
-        gameObject.transform.Find("Reset").gameObject.SetActive(false);
+        GameObject skill = board.transform.Find("Skill").gameObject;
+        skill.transform.Find("HpNow/HpNowAdd").gameObject.SetActive(false);
+        skill.transform.Find("HpAdd/HpAdd").gameObject.SetActive(false);
+        skill.transform.Find("DfcAdd/DfcAdd").gameObject.SetActive(false);
+        skill.transform.Find("SpdAdd/SpdAdd").gameObject.SetActive(false);
+        skill.transform.Find("AtkAdd/AtkAdd").gameObject.SetActive(false);
+        skill.transform.Find("SenpouAdd").gameObject.SetActive(false);
+        skill.transform.Find("SakuAdd").gameObject.SetActive(false);
+        skill.transform.Find("Confirm").gameObject.SetActive(false);
+        skill.transform.Find("Reset").gameObject.SetActive(false);
     }
 }
