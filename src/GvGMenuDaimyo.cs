@@ -48,11 +48,11 @@ public class GvGMenuDaimyo : MonoBehaviour {
 		//ドラック停止
 		busyoIllustration.GetComponent<DragHandler> ().enabled = false;
 		//サイズ設定
-		RectTransform rencta = busyoIllustration.GetComponent<RectTransform> ();
+		RectTransform busyoRect = busyoIllustration.GetComponent<RectTransform> ();
 		// Fixed offset and size place the general's portrait in the board's corner; with the 7x
 		// scale a 40x40 size shows as 280x280.
-		rencta.anchoredPosition3D = new Vector3 (180, 370, 0);
-		rencta.sizeDelta = new Vector2 (40, 40);
+		busyoRect.anchoredPosition3D = new Vector3 (180, 370, 0);
+		busyoRect.sizeDelta = new Vector2 (40, 40);
 		//foot Text 非表示
 		busyoIllustration.transform.Find ("Text").GetComponent<Text> ().enabled = false;
 
@@ -120,8 +120,8 @@ public class GvGMenuDaimyo : MonoBehaviour {
 		// throws.
 		object senpouParam = entityS.param[senpouId-1];
 		System.Type type = senpouParam.GetType (); // 型定義から、フィールドを参照する。
-		string num = "lv" + gvgPlayer.SenpouLv;
-		FieldInfo field = type.GetField(num);
+		string fieldName = "lv" + gvgPlayer.SenpouLv;
+		FieldInfo field = type.GetField(fieldName);
 		int senpouKanzi = (int)field.GetValue(senpouParam);
 
 		int senpouEach = (int)entityS.param[senpouId-1].each;
