@@ -195,8 +195,8 @@ public class GvGStart : MonoBehaviour {
 				.ToDictionary (pair => pair.Key, pair => pair.Value);
 
 
-			foreach (int sortdBusyoId in sortedBusyoIdNumMap.Keys) {
-				Debug.Log (sortdBusyoId + ">>>" + sortedBusyoIdNumMap [sortdBusyoId]);
+			foreach (int sortedDaimyoId in sortedBusyoIdNumMap.Keys) {
+				Debug.Log (sortedDaimyoId + ">>>" + sortedBusyoIdNumMap [sortedDaimyoId]);
 			}
 
 
