@@ -66,9 +66,9 @@ public class WaitPanel : MonoBehaviour {
 	}
 	
 	private void OpenBoard(string name) {
-		Transform transform = this.transform.Find(name);
-		if (transform) {
-			MoveBoard moveBoard = transform.GetComponent<MoveBoard>();
+		Transform board = this.transform.Find(name);
+		if (board) {
+			MoveBoard moveBoard = board.GetComponent<MoveBoard>();
 			if(moveBoard) {
 				moveBoard.runFlg = true;
 			}
