@@ -145,11 +145,11 @@ public class GvGMenu : MonoBehaviour
         //時刻変数を初期化
         ntpDate = new DateTime(1900, 1, 1);
         //受け取った秒数情報をDouble型のデータに変換
-        double high = (double)BitConverter.ToUInt32(new byte[]{ rcvData[43], rcvData[42], rcvData[41], rcvData[40] }, 0);
+        double high = BitConverter.ToUInt32(new byte[]{ rcvData[43], rcvData[42], rcvData[41], rcvData[40] }, 0);
         // Bytes 40 to 47 of an NTP reply are the transmit timestamp: a big-endian 32-bit count of
         // whole seconds since 1900-01-01, then a 32-bit fraction. Each group is reversed into
         // little-endian order before BitConverter reads it.
-        double low = (double)BitConverter.ToUInt32(new byte[] { rcvData[47], rcvData[46], rcvData[45], rcvData[44] }, 0);
+        double low = BitConverter.ToUInt32(new byte[] { rcvData[47], rcvData[46], rcvData[45], rcvData[44] }, 0);
         //1900年1月1日からの現在までの秒数に、受信して変換した秒数を足して、変数に代入
         ntpDate += TimeSpan.FromSeconds(high + (low / uint.MaxValue));
         //日本時間にするために必要な時間を足して、変数に代入
@@ -381,31 +381,31 @@ public class GvGMenu : MonoBehaviour
                                                     // Disabled buttons are shown in grey, with RGB
                                                     // 60/255 on both image and text, and the Button
                                                     // component is turned off so they cannot be pressed.
-                                                    Color imagetColor = new Color((float)60 / 255, (float)60 / 255, (float)60 / 255, 1);
+                                                    Color disabledColor = new Color((float)60 / 255, (float)60 / 255, (float)60 / 255, 1);
                                                     if (gvgMyKuniFlg == false)
                                                     {
-                                                        GameObject obj_0 = menuObj.transform.Find("Naisei").gameObject;
-                                                        obj_0.GetComponent<Button>().enabled = false;
-                                                        obj_0.GetComponent<Image>().color = imagetColor;
-                                                        obj_0.transform.Find("Text").GetComponent<Text>().color = imagetColor;
+                                                        GameObject naiseiObj = menuObj.transform.Find("Naisei").gameObject;
+                                                        naiseiObj.GetComponent<Button>().enabled = false;
+                                                        naiseiObj.GetComponent<Image>().color = disabledColor;
+                                                        naiseiObj.transform.Find("Text").GetComponent<Text>().color = disabledColor;
 
                                                         // A player with GvGDaimyoId 0 belongs to no daimyo.
                                                         // Such a player may still move into foreign
                                                         // provinces, so Move stays enabled for them.
                                                         if (gvgPlayer.GvGDaimyoId != 0)
                                                         {
-                                                            GameObject obj_1 = menuObj.transform.Find("Move").gameObject;
-                                                            obj_1.GetComponent<Button>().enabled = false;
-                                                            obj_1.GetComponent<Image>().color = imagetColor;
-                                                            obj_1.transform.Find("Text").GetComponent<Text>().color = imagetColor;
+                                                            GameObject moveObj = menuObj.transform.Find("Move").gameObject;
+                                                            moveObj.GetComponent<Button>().enabled = false;
+                                                            moveObj.GetComponent<Image>().color = disabledColor;
+                                                            moveObj.transform.Find("Text").GetComponent<Text>().color = disabledColor;
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        GameObject obj_2 = menuObj.transform.Find("Gaikou").gameObject;
-                                                        obj_2.GetComponent<Button>().enabled = false;
-                                                        obj_2.GetComponent<Image>().color = imagetColor;
-                                                        obj_2.transform.Find("Text").GetComponent<Text>().color = imagetColor;
+                                                        GameObject gaikouObj = menuObj.transform.Find("Gaikou").gameObject;
+                                                        gaikouObj.GetComponent<Button>().enabled = false;
+                                                        gaikouObj.GetComponent<Image>().color = disabledColor;
+                                                        gaikouObj.transform.Find("Text").GetComponent<Text>().color = disabledColor;
 
                                                         // Move is either disabled, when the target is the
                                                         // current location, or given a from/to pair. It
@@ -414,17 +414,17 @@ public class GvGMenu : MonoBehaviour
                                                         int myLocation = GameObject.Find("GvGDataStore").GetComponent<GvGDataStore>().MyGvGPlayer.Location;
                                                         if (dtlBoard.kuniId == myLocation)
                                                         {
-                                                            GameObject obj_3 = menuObj.transform.Find("Move").gameObject;
-                                                            obj_3.GetComponent<Button>().enabled = false;
-                                                            obj_3.GetComponent<Image>().color = imagetColor;
-                                                            obj_3.transform.Find("Text").GetComponent<Text>().color = imagetColor;
+                                                            GameObject moveObj = menuObj.transform.Find("Move").gameObject;
+                                                            moveObj.GetComponent<Button>().enabled = false;
+                                                            moveObj.GetComponent<Image>().color = disabledColor;
+                                                            moveObj.transform.Find("Text").GetComponent<Text>().color = disabledColor;
                                                         }
 
 
                                                         else
                                                         {
-                                                            GameObject obj_4 = menuObj.transform.Find("Move").gameObject;
-                                                            GvGMenuMove menu = obj_4.GetComponent<GvGMenuMove>();
+                                                            GameObject moveObj = menuObj.transform.Find("Move").gameObject;
+                                                            GvGMenuMove menu = moveObj.GetComponent<GvGMenuMove>();
                                                             menu.locationFrom = myLocation;
                                                             menu.locationTo = dtlBoard.kuniId;
                                                             menu.langId = langId;
@@ -436,10 +436,10 @@ public class GvGMenu : MonoBehaviour
                                                     // open and not the player's own.
                                                     if (gvgOpenKuniFlg == false || gvgMyKuniFlg == true)
                                                     {
-                                                        GameObject obj_5 = menuObj.transform.Find("Attack").gameObject;
-                                                        obj_5.GetComponent<Button>().enabled = false;
-                                                        obj_5.GetComponent<Image>().color = imagetColor;
-                                                        obj_5.transform.Find("Text").GetComponent<Text>().color = imagetColor;
+                                                        GameObject attackObj = menuObj.transform.Find("Attack").gameObject;
+                                                        attackObj.GetComponent<Button>().enabled = false;
+                                                        attackObj.GetComponent<Image>().color = disabledColor;
+                                                        attackObj.transform.Find("Text").GetComponent<Text>().color = disabledColor;
                                                     }
                                                     // A player with no daimyo gets only Move or Join.
                                                     // The four daimyo actions are removed entirely, not
@@ -492,18 +492,18 @@ public class GvGMenu : MonoBehaviour
                                                     // Otherwise the prefab's default texts remain.
                                                     if (gvgMyKuniFlg == true || gvgBouryakuList.Count > 0 || (gvgPlayer.GvGDaimyoId == 0 && gvgPlayer.Location == gvgKuniId))
                                                     {
-                                                        // hpRecord sums KunkouAcm while kunkouRecord sums
-                                                        // max HP. Only kunkouRecord is shown, under HpValue.
-                                                        int hpRecord = ((IEnumerable<GvGPlayer>)gvgPlayerList).Sum(record => record.KunkouAcm);
-                                                        int kunkouRecord = 0;
+                                                        // kunkouRecord sums KunkouAcm and hpRecord sums max
+                                                        // HP. Only hpRecord is shown, under HpValue.
+                                                        int kunkouRecord = gvgPlayerList.Sum(record => record.KunkouAcm);
+                                                        int hpRecord = 0;
                                                         foreach (GvGPlayer player in gvgPlayerList)
                                                         {
-                                                            kunkouRecord += GvGDataStore.getPlayerMaxHp(player);
+                                                            hpRecord += GvGDataStore.getPlayerMaxHp(player);
 
                                                         }
-                                                        int atkRecord = ((IEnumerable<GvGPlayer>)gvgPlayerList).Sum(record => record.ATK);
-                                                        int dfcRecord = ((IEnumerable<GvGPlayer>)gvgPlayerList).Sum(record => record.DFC);
-                                                        int spdRecord = ((IEnumerable<GvGPlayer>)gvgPlayerList).Sum(record => record.SPD);
+                                                        int atkRecord = gvgPlayerList.Sum(record => record.ATK);
+                                                        int dfcRecord = gvgPlayerList.Sum(record => record.DFC);
+                                                        int spdRecord = gvgPlayerList.Sum(record => record.SPD);
 
                                                         menuObj.transform.Find("BusyoNoValue").GetComponent<Text>().text = gvgPlayerList.Count.ToString();
                                                         // A province with no castle records is still shown
@@ -514,7 +514,7 @@ public class GvGMenu : MonoBehaviour
                                                             validShiroCount = 1;
                                                         }
                                                         menuObj.transform.Find("ShiroValue").GetComponent<Text>().text = validShiroCount.ToString();
-                                                        menuObj.transform.Find("HpValue").GetComponent<Text>().text = kunkouRecord.ToString();
+                                                        menuObj.transform.Find("HpValue").GetComponent<Text>().text = hpRecord.ToString();
                                                         menuObj.transform.Find("AtkValue").GetComponent<Text>().text = atkRecord.ToString();
                                                         menuObj.transform.Find("DfcValue").GetComponent<Text>().text = dfcRecord.ToString();
                                                         menuObj.transform.Find("SpdValue").GetComponent<Text>().text = spdRecord.ToString();
