@@ -311,8 +311,8 @@ public class GvGTimer : MonoBehaviour {
 		int totaLife = GetMyBusyoHp();
 
 		// DB書き込み
-		GameObject hoge = GameObject.Find (Consts.Name.shiro);
-		if(hoge != null){
+		GameObject shiroObj = GameObject.Find (Consts.Name.shiro);
+		if(shiroObj != null){
 			IsDBWorking = false;
 		}
 
@@ -361,7 +361,7 @@ public class GvGTimer : MonoBehaviour {
 		buttonExit.SetActive(false);
 
 		//得点表示
-		KuniInfo kuniInfo = new KuniInfo(); ;
+		KuniInfo kuniInfo = new KuniInfo();
 		var kuniName = kuniInfo.getKuniName( GvGDataStore.getInstance().KassenKuniId, AppUtil.getLangId());
 		var strShiroIndex = isAttack ? 369 : 370;
 
@@ -519,7 +519,7 @@ public class GvGTimer : MonoBehaviour {
 			// NOTE.
 			// Unityの仕様上、自分以外が対象の場合は"Others"、自分でも処理する場合は"All"とする必要あり
 			// "Other"をすると自分自身にはRPCが届かない'
-			photonView.RPC ("notifyTimerInfo", PhotonTargets.Others, (float)kassenSec, (float)phaseSec, remotePhase);
+			photonView.RPC ("notifyTimerInfo", PhotonTargets.Others, kassenSec, phaseSec, remotePhase);
 		}else{
 			// 枢城タイマーは必ずホストから送られるのでホストではないほうは書き換えてはならない
 			remainKassenSec = kassenSec;
@@ -611,8 +611,8 @@ public class GvGTimer : MonoBehaviour {
 		switch (gvgShiroInstance.Type){
 		case GvGShiroInstance.TYPE.Shiro:
 			//ラスボスは最低500残しておかないといけない
-			if ( hpNow < 500 && GvGDataStore.getInstance().KassenShiro.GvGStageId == 10) {
-				hpNow = 500;
+			if ( hpNow < GvGShiro.MIN_HP && GvGDataStore.getInstance().KassenShiro.GvGStageId == 10) {
+				hpNow = GvGShiro.MIN_HP;
 			}
 			GvGDataStore.updateShiroHP(objectId, hpNow);
 			break;
