@@ -213,7 +213,7 @@ public class GvGGameScene : MonoBehaviour
 
     private void restoreHyourouForKassen()
     {
-        Hyourou.add(10, true);
+        Hyourou.add(GvGAttackButton.USE_HYOUROU, true);
     }
 
     IEnumerator initDummyData()
@@ -616,7 +616,7 @@ public class GvGGameScene : MonoBehaviour
                         Message.MakeMessage(398);
                         GvGDataStore.getInstance().clearKassenParam(false, (NCMB.NCMBException e) =>
                         {
-                            Hyourou.add(10, true);
+                            Hyourou.add(GvGAttackButton.USE_HYOUROU, true);
                             switchSceneToMain(0);
                         });
                         return;
@@ -677,10 +677,10 @@ public class GvGGameScene : MonoBehaviour
 
     public Vector2 setCameraPosition(Vector2 pos)
     {
-        UnityEngine.GameObject gameObject = GameObject.Find("Main Camera").gameObject;
-        var cameraPos = gameObject.transform.position;
+        UnityEngine.GameObject mainCamera = GameObject.Find("Main Camera").gameObject;
+        var cameraPos = mainCamera.transform.position;
         cameraPos.x = Mathf.Clamp(pos.x, -scrollAreaRadius, scrollAreaRadius);
-        gameObject.transform.position = cameraPos;
+        mainCamera.transform.position = cameraPos;
         Debug.Log(string.Format("stageId:{0} jinkeiId:{1} userId:{2}\n", gvgDataStore.LocalPlayerInfo.StagePlaceId, gvgDataStore.LocalPlayerInfo.JinkeiId, gvgDataStore.LocalPlayerInfo.UserId) +
             "pos:" + pos.ToString() + "camera:" + cameraPos.ToString());
         return cameraPos;
@@ -1287,12 +1287,12 @@ public class GvGGameScene : MonoBehaviour
         sakuInfo = sak.getSakuInfo(myBusyoId, gvgDataStore.MyGvGPlayer.SakuLv);
         var path2 = "Prefabs/Saku/saku" + sakuInfo[0];
 
-        GameObject obj2 = (GameObject)Instantiate(Resources.Load(path2));
-        obj2.transform.SetParent(obj.transform);
-        obj2.transform.localScale = new Vector2(0.45f, 0.45f);
+        GameObject sakuObj = (GameObject)Instantiate(Resources.Load(path2));
+        sakuObj.transform.SetParent(obj.transform);
+        sakuObj.transform.localScale = new Vector2(0.45f, 0.45f);
 
         //自身をクリック不可に
-        var oldButton = obj2.GetComponent<Button>();
+        var oldButton = sakuObj.GetComponent<Button>();
         oldButton.enabled = false;
 
         obj.transform.SetParent(content.transform);
@@ -1460,22 +1460,22 @@ public class GvGGameScene : MonoBehaviour
     private void addCyouryakuButton(GvGBouryaku gvgBouryaku)
     {
         string stPath = "Prefabs/Saku/Slot";
-        GameObject randam = (GameObject)Instantiate(Resources.Load(stPath));
+        GameObject slot = (GameObject)Instantiate(Resources.Load(stPath));
 
         string path = "Prefabs/GvG/Kassen/SlotChouryaku";
         GameObject sb = (GameObject)Instantiate(Resources.Load(path));
-        sb.transform.SetParent(randam.transform);
+        sb.transform.SetParent(slot.transform);
         sb.transform.localScale = new Vector2(0.45f, 0.45f);
 
         sb.transform.Find("sakuIconText").gameObject.GetComponent<Text>().text = string.Format(Message.GetMessage(330),
                             Daimyo.getClanName(gvgBouryaku.FromGvGDaimyoId));
 
         //自身をクリック不可に
-        var oldButton = randam.GetComponent<Button>();
+        var oldButton = slot.GetComponent<Button>();
         oldButton.enabled = false;
 
-        randam.transform.SetParent(content.transform);
-        randam.transform.localScale = new Vector2(1f, 1f);
+        slot.transform.SetParent(content.transform);
+        slot.transform.localScale = new Vector2(1f, 1f);
         var chouryakuButton = sb.GetComponent<GvGChouryakuButton>();
         chouryakuButton.SetInfo(gvgBouryaku);
         return;
@@ -1726,7 +1726,7 @@ public class GvGGameScene : MonoBehaviour
 
     public static GvGPlayer getGvGPlayerFromAttackerObject(UnityEngine.GameObject attacker)
     {
-        var gvgPlayer = (GvGPlayer)null;
+        GvGPlayer gvgPlayer = null;
         var avator = attacker.GetComponent<GvGAvator>();
         if (avator != null && avator.PlayerInfo != null)
         {
