@@ -143,9 +143,9 @@ public class GvGSceneRPC : Photon.MonoBehaviour
         PhotonView[] objects = FindObjectsOfType<PhotonView>();
         if (objects != null)
         {
-            foreach (PhotonView tex in objects)
+            foreach (PhotonView view in objects)
             {
-                GameObject obj = tex.gameObject;
+                GameObject obj = view.gameObject;
                 if (obj != null)
                 {
                     GvGAvator avator = obj.GetComponent<GvGAvator>();
@@ -198,15 +198,15 @@ public class GvGSceneRPC : Photon.MonoBehaviour
 
 	// PhotonViewなViewIDを持ったオブジェクトの検索ネタ
 	public static int getPhotonViewId(GameObject gameObject) {
-		int num = 0;
+		int viewId = 0;
 		if (gameObject != null) {
             PhotonView photonObj = gameObject.GetComponent<PhotonView>();
             if (photonObj != null) {
-				num = photonObj.viewID;
+				viewId = photonObj.viewID;
 			}
 		}
-        Debug.Log("getPhotonViewId:" + num);
-        return num;
+        Debug.Log("getPhotonViewId:" + viewId);
+        return viewId;
 	}
 
 	// PhotonViewIDで対象のオブジェクトを検索（戻値はPhotonViewIDのオブジェクト）
@@ -214,9 +214,9 @@ public class GvGSceneRPC : Photon.MonoBehaviour
 	{
 		PhotonView[] objects = FindObjectsOfType<PhotonView>();
 		if (objects != null) {
-			foreach (PhotonView tex in objects) {
-				if (tex.viewID == viewId) {
-					return tex.gameObject;
+			foreach (PhotonView view in objects) {
+				if (view.viewID == viewId) {
+					return view.gameObject;
 				}
 			}
 		}
@@ -348,9 +348,9 @@ public class GvGSceneRPC : Photon.MonoBehaviour
         PhotonView[] objects = FindObjectsOfType<PhotonView>();
         if (objects != null)
         {
-            foreach (PhotonView tex in objects)
+            foreach (PhotonView view in objects)
             {
-                GameObject obj = tex.gameObject;
+                GameObject obj = view.gameObject;
                 if (obj != null)
                 {
                     GvGAvator avator = obj.GetComponent<GvGAvator>();
