@@ -33,10 +33,10 @@ public class GvGAvator : PunBehaviour {
 	}
 
     public void setMovable(bool isMovable) {
-        var pftRb = isMovable
+        var constraints = isMovable
                     ? RigidbodyConstraints2D.FreezeRotation
                     : RigidbodyConstraints2D.FreezeAll;
-		rigidbody2D.constraints = pftRb;
+		rigidbody2D.constraints = constraints;
     }
 
     public override void OnPhotonInstantiate(PhotonMessageInfo info) {
@@ -215,11 +215,11 @@ public class GvGAvator : PunBehaviour {
         }
 
         // 兵種:HP表示 変更
-        var oldbusyo = isAttack ? Consts.Name.BusyoDtlEnemy : Consts.Name.BusyoDtlPlayer;
-        var busyo = isAttack ? Consts.Name.BusyoDtlPlayer : Consts.Name.BusyoDtlEnemy;
-        var heisyu = prefab.transform.Find (oldbusyo).gameObject;
-        heisyu.name =busyo;
-        var minHpbar=heisyu.transform.Find (Consts.Name.MinHpBar);
+        var oldDetailName = isAttack ? Consts.Name.BusyoDtlEnemy : Consts.Name.BusyoDtlPlayer;
+        var detailName = isAttack ? Consts.Name.BusyoDtlPlayer : Consts.Name.BusyoDtlEnemy;
+        var detailObj = prefab.transform.Find (oldDetailName).gameObject;
+        detailObj.name =detailName;
+        var minHpbar=detailObj.transform.Find (Consts.Name.MinHpBar);
         var spSheet = isAttack 
             ? "Prefabs/PostKassen/Sprite/minHpBar2" 
             : "Prefabs/PostKassen/Sprite/minHpBar3";
@@ -273,8 +273,7 @@ public class GvGAvator : PunBehaviour {
     }
 
     public static object[] getSendingEnemyData(int busyoId) {
-        object[] array = {busyoId};
-        return array;
+        return new object[] {busyoId};
     }
 
     /// <summary>

@@ -25,13 +25,13 @@ public class GvGHukuheiInstance : Photon.PunBehaviour
 
 	public void setMovable(bool isMovable)
 	{
-		RigidbodyConstraints2D rcName;
+		RigidbodyConstraints2D constraints;
 		if (isMovable) {
-			rcName = RigidbodyConstraints2D.FreezeRotation;
+			constraints = RigidbodyConstraints2D.FreezeRotation;
 		} else {
-			rcName = RigidbodyConstraints2D.FreezeAll;
+			constraints = RigidbodyConstraints2D.FreezeAll;
 		}
-		rigidbody2D.constraints = rcName;
+		rigidbody2D.constraints = constraints;
 	}
 
 	public override void OnPhotonInstantiate(PhotonMessageInfo info)
