@@ -673,7 +673,7 @@ public class GvGPlayerInstance
 		float speedWork = spd / 10f;
 		// A Unity component's bool conversion is its null check. Units without melee attack take
 		// the ranged path.
-		if ((bool)prefab.GetComponent<PlayerAttack>())
+		if (prefab.GetComponent<PlayerAttack>())
 		{
 			prefab.GetComponent<PlayerAttack>().attack = calcAtk;
 			prefab.GetComponent<UnitMover>().speed = speedWork;

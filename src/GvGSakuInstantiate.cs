@@ -72,7 +72,7 @@ public class GvGSakuInstantiate : Photon.PunBehaviour
 
 				// Skill 5 spawns a unit whose life equals sakuEffect; sound sources 5 and 6 on
 				// SEController must exist.
-				if (sakuId==5) {
+				if (sakuId == (int)GvGConsts.Saku.YOUHEI) {
 					AudioSource[] audioSources = GameObject.Find("SEController").GetComponents<AudioSource>();
 					audioSources[5].Play();
 					audioSources[6].Play();
