@@ -53,15 +53,15 @@ public class GvGKassenConfirmDialog : MonoBehaviour
 		// Some scenes have no Canvas; the dialog then goes under Panel with a smaller horizontal
 		// scale.
 		GameObject canvas = GameObject.Find ("Canvas");
-		float scaleCloseHeight = 1.5f;
+		float scaleX = 1.5f;
 		if (canvas == null) {
 			canvas = GameObject.Find ("Panel");
-			scaleCloseHeight = 1.2f;
+			scaleX = 1.2f;
 		}
 		string pathTouchBack = "Prefabs/GvG/Kassen/TouchBackForGvGKassen";
 		GameObject gameTouchBack = Instantiate (Resources.Load (pathTouchBack)) as GameObject;
 		gameTouchBack.transform.SetParent (canvas.transform);
-		gameTouchBack.transform.localScale = new Vector2 (scaleCloseHeight, 1.5f);
+		gameTouchBack.transform.localScale = new Vector2 (scaleX, 1.5f);
 		gameTouchBack.transform.localPosition = new Vector2 (0, 0);
 		gameTouchBack.GetComponent<Image> ().color = new Color (0f, 0f, 0f, 0.9f); 
 		

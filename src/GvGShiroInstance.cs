@@ -115,8 +115,8 @@ public class GvGShiroInstance:Photon.PunBehaviour
 
 
 		//ステータス設定
-		string pass = GvGMenuNaisei.getShiroPrefabPath (life);
-		shiroObj.GetComponent<SpriteRenderer> ().sprite = Resources.Load (pass, typeof(Sprite)) as Sprite;
+		string path = GvGMenuNaisei.getShiroPrefabPath (life);
+		shiroObj.GetComponent<SpriteRenderer> ().sprite = Resources.Load (path, typeof(Sprite)) as Sprite;
 		shiroObj.GetComponent<EnemyHP> ().initLife = life;
 		shiroObj.GetComponent<EnemyHP> ().life = life;
 		_busyoInfo.transform.Find("MinHpBar").GetComponent<BusyoHPBar>().initLife = life;
@@ -159,8 +159,8 @@ public class GvGShiroInstance:Photon.PunBehaviour
 
 
 		//ステータス設定
-		string pass = GvGMenuNaiseiSlot.getToridePrefabPath (life);
-		torideObj.GetComponent<SpriteRenderer> ().sprite = Resources.Load (pass, typeof(Sprite)) as Sprite;
+		string path = GvGMenuNaiseiSlot.getToridePrefabPath (life);
+		torideObj.GetComponent<SpriteRenderer> ().sprite = Resources.Load (path, typeof(Sprite)) as Sprite;
 
 		// The fort prefab must already contain a BusyoDtlEnemy child with MinHpBar and NameLabel.
 		Transform enemyBar = torideObj.transform.Find ("BusyoDtlEnemy");
