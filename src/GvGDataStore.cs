@@ -1323,10 +1323,10 @@ public class GvGDataStore : MonoBehaviour
 	}
 
 	public static void getShiroListAsync(int kuniId, GvGDataStoreShiroCallback callback, bool isBuiltOnly = false) {
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGShiro.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGShiro.Column.gvgKuniId, kuniId);
+		NCMBQuery<NCMBObject> gvgShiroQuery = new NCMBQuery<NCMBObject>(GvGShiro.Table);
+		gvgShiroQuery.WhereEqualTo(GvGShiro.Column.gvgKuniId, kuniId);
 
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgShiroQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			List<GvGShiro> list = new List<GvGShiro>();
 			if (e != null) {
 				Debug.Log("Ther is no shiro : exception");
@@ -1347,12 +1347,12 @@ public class GvGDataStore : MonoBehaviour
 
 
 	public static void getTorideListAsync(int kuniId, GvGDataStoreTorideCallback callback) {
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGToride.Table);
+		NCMBQuery<NCMBObject> gvgTorideQuery = new NCMBQuery<NCMBObject>(GvGToride.Table);
         int limit = MAX_QUERY_LIMIT;
-        gvgPlayerQuery.Limit = limit;
-		gvgPlayerQuery.WhereEqualTo(GvGToride.Column.gvgKuniId, kuniId);
+        gvgTorideQuery.Limit = limit;
+		gvgTorideQuery.WhereEqualTo(GvGToride.Column.gvgKuniId, kuniId);
 
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgTorideQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			List<GvGToride> list = new List<GvGToride>();
 			if (e != null) {
 				Debug.Log("Ther is no toride : exception");
@@ -1370,11 +1370,11 @@ public class GvGDataStore : MonoBehaviour
 	}
 
 	public static void getTorideListWithStageIdAsync(int kuniId, int stageId, GvGDataStoreTorideCallback callback) {
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGToride.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGToride.Column.gvgKuniId, kuniId);
-		gvgPlayerQuery.WhereEqualTo(GvGToride.Column.gvgStageId, stageId);
+		NCMBQuery<NCMBObject> gvgTorideQuery = new NCMBQuery<NCMBObject>(GvGToride.Table);
+		gvgTorideQuery.WhereEqualTo(GvGToride.Column.gvgKuniId, kuniId);
+		gvgTorideQuery.WhereEqualTo(GvGToride.Column.gvgStageId, stageId);
 
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgTorideQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			List<GvGToride> list = new List<GvGToride>();
 			if (e != null) {
 				Debug.Log("Ther is no toride : exception");
@@ -1848,24 +1848,24 @@ public class GvGDataStore : MonoBehaviour
 		int fromDaimyoId, string bouryakuId, int location, BouryakuCallback callback) {
 		
 		List<GvGBouryaku> list = new List<GvGBouryaku>();
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
-		gvgPlayerQuery.Limit = MAX_QUERY_LIMIT;
+		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
+		gvgBouryakuQuery.Limit = MAX_QUERY_LIMIT;
 		if (userId != string.Empty) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.userId, userId);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.userId, userId);
 		}
 		if (bouryakuId == "Chouhou") {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouhou);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouhou);
 		}
 		if (targetDaimyoId != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, targetDaimyoId);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, targetDaimyoId);
 		}
 		if (fromDaimyoId != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, fromDaimyoId);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, fromDaimyoId);
 		}
 		if (location != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.location, location);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.location, location);
 		}
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -1903,11 +1903,11 @@ public class GvGDataStore : MonoBehaviour
 	public void getChouryakuListForSameDaimyo(int daimyoId, GvGDataStoreCallback<GvGBouryaku> callback) {
 		List<GvGBouryaku> list = new List<GvGBouryaku>();
 
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouryaku);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, daimyoId);
-		gvgPlayerQuery.Limit = MAX_QUERY_LIMIT;
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouryaku);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, daimyoId);
+		gvgBouryakuQuery.Limit = MAX_QUERY_LIMIT;
+		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -1933,11 +1933,11 @@ public class GvGDataStore : MonoBehaviour
 	public void getChouryakuListForSameUser(string targetUserId, GvGDataStoreCallback<GvGBouryaku> callback) {
 		List<GvGBouryaku> list = new List<GvGBouryaku>();
 
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouryaku);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.targetUserId, targetUserId);
-		gvgPlayerQuery.Limit = MAX_QUERY_LIMIT;
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouryaku);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.targetUserId, targetUserId);
+		gvgBouryakuQuery.Limit = MAX_QUERY_LIMIT;
+		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -1979,11 +1979,11 @@ public class GvGDataStore : MonoBehaviour
 	public void getTsuihouListForSameDaimyo(int daimyoId, GvGDataStoreCallback<GvGBouryaku> callback) {
 		List<GvGBouryaku> list = new List<GvGBouryaku>();
 
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Tsuihou);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, daimyoId);
+		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Tsuihou);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, daimyoId);
 
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -2050,9 +2050,9 @@ public class GvGDataStore : MonoBehaviour
 
 	public static void getGvGKassenTime(GvGDataStoreCallback<GvGKassenTime> callback) {
 		List<GvGKassenTime> list = new List<GvGKassenTime>();
-		NCMBQuery<NCMBObject> gvgInfoQuery = new NCMBQuery<NCMBObject>(GvGKassenTime.Table);
-		gvgInfoQuery.OrderByAscending(GvGKassenTime.Column.startTime);
-		gvgInfoQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
+		NCMBQuery<NCMBObject> gvgKassenTimeQuery = new NCMBQuery<NCMBObject>(GvGKassenTime.Table);
+		gvgKassenTimeQuery.OrderByAscending(GvGKassenTime.Column.startTime);
+		gvgKassenTimeQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else {
@@ -2073,11 +2073,11 @@ public class GvGDataStore : MonoBehaviour
 
 	public static void getChat(string chatChannelName, GvGDataStoreCallback<GvGChat> callback) {
 		List<GvGChat> list = new List<GvGChat>();
-		NCMBQuery<NCMBObject> gvgInfoQuery = new NCMBQuery<NCMBObject>(GvGChat.Table);
-		gvgInfoQuery.WhereEqualTo(GvGChat.Column.chatChannelName, chatChannelName);
-		gvgInfoQuery.OrderByDescending(GvGChat.Column.createDate);
-		gvgInfoQuery.Limit = 100;
-		gvgInfoQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
+		NCMBQuery<NCMBObject> gvgChatQuery = new NCMBQuery<NCMBObject>(GvGChat.Table);
+		gvgChatQuery.WhereEqualTo(GvGChat.Column.chatChannelName, chatChannelName);
+		gvgChatQuery.OrderByDescending(GvGChat.Column.createDate);
+		gvgChatQuery.Limit = 100;
+		gvgChatQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -2172,23 +2172,23 @@ public class GvGDataStore : MonoBehaviour
 	public void getGvGGaikouList(int daimyoId, GvGGaikou.Type type, GaikouCallback callback) {
 		List<GvGGaikou> list = new List<GvGGaikou>();
 
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, daimyoId);
+		NCMBQuery<NCMBObject> gvgGaikouQuery = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		gvgGaikouQuery.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, daimyoId);
 		if (type != GvGGaikou.Type.Dummy) {
 			if (type != GvGGaikou.Type.All) {
-				gvgPlayerQuery.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+				gvgGaikouQuery.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
 			}
 			if (type == GvGGaikou.Type.Kousyou || type ==  GvGGaikou.Type.Doumei || type == GvGGaikou.Type.All) {
-				NCMBQuery<NCMBObject> anotherGvGPlayerQuery = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-				anotherGvGPlayerQuery.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, daimyoId);
+				NCMBQuery<NCMBObject> anotherGvGGaikouQuery = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+				anotherGvGGaikouQuery.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, daimyoId);
 				if (type != GvGGaikou.Type.All) {
-					anotherGvGPlayerQuery.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+					anotherGvGGaikouQuery.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
 				}
-				gvgPlayerQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){gvgPlayerQuery, anotherGvGPlayerQuery});
+				gvgGaikouQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){gvgGaikouQuery, anotherGvGGaikouQuery});
 			}
 		}
-		gvgPlayerQuery.Limit = MAX_QUERY_LIMIT;
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
+		gvgGaikouQuery.Limit = MAX_QUERY_LIMIT;
+		gvgGaikouQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -2260,12 +2260,12 @@ public class GvGDataStore : MonoBehaviour
 
 	public static void getGvGVoteWithTargetObjId(GvGVote.VoteType type, string targetObjjId, GvGDataStoreCallback<GvGVote> callback) {
 		List<GvGVote> list = new List<GvGVote>();
-		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGVote.Table);
-		gvgBouryakuQuery.WhereEqualTo(GvGVote.Column.type, (int)type);
-		gvgBouryakuQuery.WhereEqualTo(GvGVote.Column.targetObjId, targetObjjId);
-		gvgBouryakuQuery.Limit = MAX_QUERY_LIMIT;
+		NCMBQuery<NCMBObject> gvgVoteQuery = new NCMBQuery<NCMBObject>(GvGVote.Table);
+		gvgVoteQuery.WhereEqualTo(GvGVote.Column.type, (int)type);
+		gvgVoteQuery.WhereEqualTo(GvGVote.Column.targetObjId, targetObjjId);
+		gvgVoteQuery.Limit = MAX_QUERY_LIMIT;
 
-		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgVoteQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -2705,21 +2705,21 @@ public class GvGDataStore : MonoBehaviour
 	public static void getGvGBouryakuAsync(GvGBouryaku.Type type, int fromDaimyoId, int toDaimyoId, int location, GvGDataStoreCallback<GvGBouryaku> callback) {
 		List<GvGBouryaku> list = new List<GvGBouryaku>();
 
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
-		gvgPlayerQuery.Limit = MAX_QUERY_LIMIT;
+		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
+		gvgBouryakuQuery.Limit = MAX_QUERY_LIMIT;
 		if (type != GvGBouryaku.Type.Dummy) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)type);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)type);
 		}
 		if (fromDaimyoId != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, fromDaimyoId);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, fromDaimyoId);
 		}
 		if (toDaimyoId != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, toDaimyoId);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, toDaimyoId);
 		}
 		if (location != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.location, location);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.location, location);
 		}
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log("getGvGBouryakuAsync: query " + e.ErrorMessage);
 			} else {
@@ -3053,9 +3053,9 @@ public class GvGDataStore : MonoBehaviour
     }
 
     public static void getRewardListAsync(GvGRewardCallback callback) {
-		NCMBQuery<NCMBObject> gvgShiroQuery = new NCMBQuery<NCMBObject>(GvGReward.Table);
+		NCMBQuery<NCMBObject> gvgRewardQuery = new NCMBQuery<NCMBObject>(GvGReward.Table);
 
-		gvgShiroQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgRewardQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			List<GvGReward> list = new List<GvGReward>();
 			if (e != null) {
 				Debug.Log("Ther is no shiro : exception");
