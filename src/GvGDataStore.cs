@@ -2457,17 +2457,17 @@ public class GvGDataStore : MonoBehaviour
 	public void getGvGGaikouListForCheck(GvGGaikou.Type type, int fromDaimyoId, int toDaimyoId, GvGDataStoreCallback<GvGGaikou> callback) {
 		List<GvGGaikou> list = new List<GvGGaikou>();
 
-		NCMBQuery<NCMBObject> queryGoroshi = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, fromDaimyoId);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, toDaimyoId);
+		NCMBQuery<NCMBObject> query = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		query.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+		query.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, fromDaimyoId);
+		query.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, toDaimyoId);
 
-		NCMBQuery<NCMBObject> queryGoroshiHan = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, toDaimyoId);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, fromDaimyoId);
+		NCMBQuery<NCMBObject> queryReverse = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		queryReverse.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+		queryReverse.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, toDaimyoId);
+		queryReverse.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, fromDaimyoId);
 
-		NCMBQuery<NCMBObject> mainQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){queryGoroshi, queryGoroshiHan});
+		NCMBQuery<NCMBObject> mainQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){query, queryReverse});
 		mainQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log("getGvGGaikouListForCheck: query " + e.ErrorMessage);
@@ -2488,11 +2488,11 @@ public class GvGDataStore : MonoBehaviour
 	public void getGaikouListWithToDaimyoId(GvGGaikou.Type type, int toDaimyoId, GvGDataStoreCallback<GvGGaikou> callback) {
 		List<GvGGaikou> list = new List<GvGGaikou>();
 
-		NCMBQuery<NCMBObject> queryGoroshi = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, toDaimyoId);
+		NCMBQuery<NCMBObject> query = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		query.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+		query.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, toDaimyoId);
 
-		queryGoroshi.FindAsync((List<NCMBObject> objList, NCMBException e) => {
+		query.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log("getGaikouListForSameDaimyo: query " + e.ErrorMessage);
 			} else {
@@ -2513,11 +2513,11 @@ public class GvGDataStore : MonoBehaviour
 	public void getGaikouListWithFromDaimyoId(GvGGaikou.Type type, int fromDaimyoId, GvGDataStoreCallback<GvGGaikou> callback) {
 		List<GvGGaikou> list = new List<GvGGaikou>();
 
-		NCMBQuery<NCMBObject> queryGoroshi = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, fromDaimyoId);
+		NCMBQuery<NCMBObject> query = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		query.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+		query.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, fromDaimyoId);
 
-		queryGoroshi.FindAsync((List<NCMBObject> objList, NCMBException e) => {
+		query.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log("getGaikouListForSameDaimyo: query " + e.ErrorMessage);
 			} else {
@@ -3087,17 +3087,17 @@ public class GvGDataStore : MonoBehaviour
 	// 同盟の大名一覧を取得する
 	public static void getDoumeiDaimyoList(int daimyoId, GvGDataStoreCallback<int> callback) {
 		List<int> list = new List<int>();
-		NCMBQuery<NCMBObject> queryGoroshi = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)GvGGaikou.Type.Doumei);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, daimyoId);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.isDoumei, true);
+		NCMBQuery<NCMBObject> queryFrom = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		queryFrom.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)GvGGaikou.Type.Doumei);
+		queryFrom.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, daimyoId);
+		queryFrom.WhereEqualTo(GvGGaikou.Column.isDoumei, true);
 
-		NCMBQuery<NCMBObject> queryGoroshiHan = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)GvGGaikou.Type.Doumei);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, daimyoId);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.isDoumei, true);
+		NCMBQuery<NCMBObject> queryTo = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		queryTo.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)GvGGaikou.Type.Doumei);
+		queryTo.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, daimyoId);
+		queryTo.WhereEqualTo(GvGGaikou.Column.isDoumei, true);
 
-		NCMBQuery<NCMBObject> mainQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){queryGoroshi, queryGoroshiHan});
+		NCMBQuery<NCMBObject> mainQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){queryFrom, queryTo});
 		mainQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log("getGvGGaikouListForCheck: query " + e.ErrorMessage);
