@@ -79,14 +79,12 @@ public class GvGDataStore : MonoBehaviour
     public static string getDBTableName(string name)
     {
         bool isUseDebugTable = getInstance().IsUseDebugTable;
-        string result = getDBTableName(isUseDebugTable, name);
-        return result;
+        return getDBTableName(isUseDebugTable, name);
     }
 
     public static string getDBTableName(bool isUseDebugTable, string name)
     {
-        string result = (isUseDebugTable) ? (PREFIX_DEBUG_TABLE + name) : name;
-        return result;
+        return (isUseDebugTable) ? (PREFIX_DEBUG_TABLE + name) : name;
     }
 
     public List<GvGPlayer> ListKassenAllPlayerInfo {
@@ -684,8 +682,7 @@ public class GvGDataStore : MonoBehaviour
     private static GvGKuni createGvGKuni(NCMBObject obj) {
 		int gvgKuniId = Convert.ToInt32(obj[GvGKuni.Column.gvgKuniId]);
 		int gvgKuniDaimyoId = Convert.ToInt32(obj[GvGKuni.Column.gvgDaimyoId]);
-		GvGKuni gvgKuni = new GvGKuni(gvgKuniId, gvgKuniDaimyoId);
-		return gvgKuni;
+		return new GvGKuni(gvgKuniId, gvgKuniDaimyoId);
 	}
 
 	public void getGvGKuni() {
@@ -787,7 +784,7 @@ public class GvGDataStore : MonoBehaviour
 		int kassenDoumeiDaimyoId = getColumnValue(obj, GvGPlayer.Column.kassenDoumeiDaimyoId, 0);
 		int location = getColumnValue(obj, GvGPlayer.Column.location, 0);
 
-		GvGPlayer gvgPlayer = new GvGPlayer(
+		return new GvGPlayer(
 			ObjectId:obj.ObjectId, 
 			UserId:Convert.ToString(obj[GvGPlayer.Column.userId]),
 			UserName:Convert.ToString(obj[GvGPlayer.Column.userName]),
@@ -812,7 +809,6 @@ public class GvGDataStore : MonoBehaviour
 			kassenDoumeiDaimyoId : kassenDoumeiDaimyoId,
 			location: location
 		);
-		return gvgPlayer;
 	}
 
 	// ギルドにプレイヤーが何人いるかを数える
@@ -1348,8 +1344,7 @@ public class GvGDataStore : MonoBehaviour
 
 	public static void getTorideListAsync(int kuniId, GvGDataStoreTorideCallback callback) {
 		NCMBQuery<NCMBObject> gvgTorideQuery = new NCMBQuery<NCMBObject>(GvGToride.Table);
-        int limit = MAX_QUERY_LIMIT;
-        gvgTorideQuery.Limit = limit;
+        gvgTorideQuery.Limit = MAX_QUERY_LIMIT;
 		gvgTorideQuery.WhereEqualTo(GvGToride.Column.gvgKuniId, kuniId);
 
 		gvgTorideQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
