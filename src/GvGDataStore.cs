@@ -2651,7 +2651,7 @@ public class GvGDataStore : MonoBehaviour
 
 	public static void updateShiroForReset(GvGShiro gvgShiro, NCMBCallback callback = null) {
 		NCMBObject gvgObj = new NCMBObject(GvGShiro.Table){ObjectId = gvgShiro.ObjectId};
-		gvgObj[GvGShiro.Column.hp] = 500;
+		gvgObj[GvGShiro.Column.hp] = GvGShiro.MIN_HP;
 		gvgObj[GvGShiro.Column.atk] = 0;
 		gvgObj[GvGShiro.Column.dfc] = 0;
 		gvgObj.SaveAsync((NCMBException e) => {
@@ -2973,7 +2973,7 @@ public class GvGDataStore : MonoBehaviour
 		query.Limit = limit;
 		query.Skip = skip;
 		query.WhereEqualTo(GvGPlayer.Column.inKassen, true);
-		query.WhereNotEqualTo(GvGVote.Column.gvgDaimyoId, 0);
+		query.WhereNotEqualTo(GvGPlayer.Column.gvgDaimyoId, 0);
 		query.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				UnityEngine.Debug.LogError("resetInKassenFlag: " + e.ErrorMessage);
