@@ -101,15 +101,15 @@ public class GvGSyncDataManager: MonoBehaviour {
 	/// changes, e.g. 3 then 4 fires once.
 	/// </summary>
 	private void CheckCounter(string column, int data) {
-		bool isFirstCheck = false;
+		bool isNewValue = false;
 		if(false == dicCounter.ContainsKey(column)) {
-			isFirstCheck = true;
+			isNewValue = true;
 		} else if(dicCounter[column] != data) {
-			isFirstCheck = true;
+			isNewValue = true;
 			CallbackFunction(column);
 		}
 
-		if(isFirstCheck) {
+		if(isNewValue) {
 			dicCounter[column] = data;
 		}
 	}
