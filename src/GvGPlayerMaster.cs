@@ -105,9 +105,9 @@ public class GvGPlayerMaster : MonoBehaviour
 	}
 
 	private IEnumerator ClearLoop(int max, NCMBCallback callback) {
-		int num = 10;
+		int batchSize = 10;
 		// Ceiling division into batches of 10, e.g. 25 rows give 3 batches.
-		int loopCount = (max / num) + (max % num > 0 ? 1 : 0);
+		int loopCount = (max / batchSize) + (max % batchSize > 0 ? 1 : 0);
 		int count = loopCount;
 		NCMBException result = null;
 		bool finished = false;
@@ -115,7 +115,7 @@ public class GvGPlayerMaster : MonoBehaviour
 			finished = false;
 			// Batches run one at a time; the skip value is passed only for logging, and each query
 			// takes the first rows left after the previous batch's deletions.
-			DeleteRecord (num, i * num,
+			DeleteRecord (batchSize, i * batchSize,
 				delegate(NCMBException e2) {
 					if (e2 != null) {
 						result = e2;
