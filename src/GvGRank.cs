@@ -35,8 +35,7 @@ public class GvGRank {
 	public string getRank(int rankId){
 
 		// rankId is 1-based; 0 or a value above the row count goes out of range.
-		string rank = rankMst.param[rankId-1].rank;
-		return rank;
+		return rankMst.param[rankId-1].rank;
 	}
 
 	/**
@@ -44,8 +43,7 @@ public class GvGRank {
 	 */
 	public int getNeedKunkou(int rankId){
 
-		int needKunkou = rankMst.param[rankId-1].needKunkou;
-		return needKunkou;
+		return rankMst.param[rankId-1].needKunkou;
 	}
 
 	/**
@@ -53,8 +51,7 @@ public class GvGRank {
 	 */
 	public int getTotalKunkou(int rankId){
 
-		int totalKunkou = rankMst.param[rankId-1].totalKunkou;
-		return totalKunkou;
+		return rankMst.param[rankId-1].totalKunkou;
 	}
 
 	/**
@@ -62,8 +59,7 @@ public class GvGRank {
 	 */
 	public int getTotalChildHp(int rankId, int hp){
 		//子供Hp * (ランクid-1）[※ランク2つ上がったら子供２体分のHP増える]
-		int totalChildHp = getChildHp(hp) * (rankId-1);
-		return totalChildHp;
+		return getChildHp(hp) * (rankId-1);
 	}
 	/**
 	 * 子供HP取得
@@ -88,7 +84,6 @@ public class GvGRank {
 	 * ランクの最高値を取得
 	 */
 	public int getMaxRankNo(){
-		int currentRank = rankMst.param.Count;
-		return currentRank;
+		return rankMst.param.Count;
 	}
 }
