@@ -168,7 +168,7 @@ public class GvGPlayer : SecureValue
 		GvGRank rank = new GvGRank();
 		int rankId = rank.getRankId(KunkouAcm);
 
-		int hp = rank.getTotalChildHp(rankId, HP);
-		return hp + HP;
+		int childHp = rank.getTotalChildHp(rankId, HP);
+		return childHp + HP;
 	}
 }
