@@ -34,7 +34,7 @@ public class GvGBouryaku
 	private int score;
 	private int location;
 
-	public GvGBouryaku(string ObjectId, string UserId, string TargetUserId, Type BouryakuId, DateTime StartDate, int FromGvGDaimyoId, int ToGvGDaimyoId, int MyDfc, int Location)
+	public GvGBouryaku(string ObjectId, string UserId, string TargetUserId, Type BouryakuId, DateTime StartDate, int FromGvGDaimyoId, int ToGvGDaimyoId, int Score, int Location)
 	{
 		this.ObjectId = ObjectId;
 		this.UserId = UserId;
@@ -43,7 +43,7 @@ public class GvGBouryaku
 		this.StartDate = StartDate;
 		this.FromGvGDaimyoId = FromGvGDaimyoId;
 		this.ToGvGDaimyoId = ToGvGDaimyoId;
-		this.Score = MyDfc;
+		this.Score = Score;
 		this.Location = Location;
 	}
 
