@@ -1567,7 +1567,7 @@ public class GvGDataStore : MonoBehaviour
 						}
 
 					}
-					Debug.Log(string.Format("checkKassenStatus finished {0}ms", (DateTime.Now.Ticks - startTime)/ 10000));
+					Debug.Log(string.Format("checkKassenStatus finished {0}ms", (DateTime.Now.Ticks - startTime)/ TimeSpan.TicksPerMillisecond));
 					if (callback != null) {
 						callback(e, dicDefence, dicAttack, dicDefenceDoumei, dicAttackDoumei);
 					}
@@ -1642,7 +1642,7 @@ public class GvGDataStore : MonoBehaviour
 							}
 						}
 					}
-					Debug.Log(string.Format("checkKassenStatus finished {0}ms", (DateTime.Now.Ticks - startTime)/ 10000));
+					Debug.Log(string.Format("checkKassenStatus finished {0}ms", (DateTime.Now.Ticks - startTime)/ TimeSpan.TicksPerMillisecond));
 					if (callback != null) {
 						callback(e, dicDefence, dicAttack, dicDefenceDoumei, dicAttackDoumei);
 					}
