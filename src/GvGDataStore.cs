@@ -79,14 +79,12 @@ public class GvGDataStore : MonoBehaviour
     public static string getDBTableName(string name)
     {
         bool isUseDebugTable = getInstance().IsUseDebugTable;
-        string result = getDBTableName(isUseDebugTable, name);
-        return result;
+        return getDBTableName(isUseDebugTable, name);
     }
 
     public static string getDBTableName(bool isUseDebugTable, string name)
     {
-        string result = (isUseDebugTable) ? (PREFIX_DEBUG_TABLE + name) : name;
-        return result;
+        return (isUseDebugTable) ? (PREFIX_DEBUG_TABLE + name) : name;
     }
 
     public List<GvGPlayer> ListKassenAllPlayerInfo {
@@ -684,8 +682,7 @@ public class GvGDataStore : MonoBehaviour
     private static GvGKuni createGvGKuni(NCMBObject obj) {
 		int gvgKuniId = Convert.ToInt32(obj[GvGKuni.Column.gvgKuniId]);
 		int gvgKuniDaimyoId = Convert.ToInt32(obj[GvGKuni.Column.gvgDaimyoId]);
-		GvGKuni gvgKuni = new GvGKuni(gvgKuniId, gvgKuniDaimyoId);
-		return gvgKuni;
+		return new GvGKuni(gvgKuniId, gvgKuniDaimyoId);
 	}
 
 	public void getGvGKuni() {
@@ -787,7 +784,7 @@ public class GvGDataStore : MonoBehaviour
 		int kassenDoumeiDaimyoId = getColumnValue(obj, GvGPlayer.Column.kassenDoumeiDaimyoId, 0);
 		int location = getColumnValue(obj, GvGPlayer.Column.location, 0);
 
-		GvGPlayer gvgPlayer = new GvGPlayer(
+		return new GvGPlayer(
 			ObjectId:obj.ObjectId, 
 			UserId:Convert.ToString(obj[GvGPlayer.Column.userId]),
 			UserName:Convert.ToString(obj[GvGPlayer.Column.userName]),
@@ -812,7 +809,6 @@ public class GvGDataStore : MonoBehaviour
 			kassenDoumeiDaimyoId : kassenDoumeiDaimyoId,
 			location: location
 		);
-		return gvgPlayer;
 	}
 
 	// ギルドにプレイヤーが何人いるかを数える
@@ -1323,10 +1319,10 @@ public class GvGDataStore : MonoBehaviour
 	}
 
 	public static void getShiroListAsync(int kuniId, GvGDataStoreShiroCallback callback, bool isBuiltOnly = false) {
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGShiro.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGShiro.Column.gvgKuniId, kuniId);
+		NCMBQuery<NCMBObject> gvgShiroQuery = new NCMBQuery<NCMBObject>(GvGShiro.Table);
+		gvgShiroQuery.WhereEqualTo(GvGShiro.Column.gvgKuniId, kuniId);
 
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgShiroQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			List<GvGShiro> list = new List<GvGShiro>();
 			if (e != null) {
 				Debug.Log("Ther is no shiro : exception");
@@ -1347,12 +1343,11 @@ public class GvGDataStore : MonoBehaviour
 
 
 	public static void getTorideListAsync(int kuniId, GvGDataStoreTorideCallback callback) {
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGToride.Table);
-        int limit = MAX_QUERY_LIMIT;
-        gvgPlayerQuery.Limit = limit;
-		gvgPlayerQuery.WhereEqualTo(GvGToride.Column.gvgKuniId, kuniId);
+		NCMBQuery<NCMBObject> gvgTorideQuery = new NCMBQuery<NCMBObject>(GvGToride.Table);
+        gvgTorideQuery.Limit = MAX_QUERY_LIMIT;
+		gvgTorideQuery.WhereEqualTo(GvGToride.Column.gvgKuniId, kuniId);
 
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgTorideQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			List<GvGToride> list = new List<GvGToride>();
 			if (e != null) {
 				Debug.Log("Ther is no toride : exception");
@@ -1370,11 +1365,11 @@ public class GvGDataStore : MonoBehaviour
 	}
 
 	public static void getTorideListWithStageIdAsync(int kuniId, int stageId, GvGDataStoreTorideCallback callback) {
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGToride.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGToride.Column.gvgKuniId, kuniId);
-		gvgPlayerQuery.WhereEqualTo(GvGToride.Column.gvgStageId, stageId);
+		NCMBQuery<NCMBObject> gvgTorideQuery = new NCMBQuery<NCMBObject>(GvGToride.Table);
+		gvgTorideQuery.WhereEqualTo(GvGToride.Column.gvgKuniId, kuniId);
+		gvgTorideQuery.WhereEqualTo(GvGToride.Column.gvgStageId, stageId);
 
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgTorideQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			List<GvGToride> list = new List<GvGToride>();
 			if (e != null) {
 				Debug.Log("Ther is no toride : exception");
@@ -1572,7 +1567,7 @@ public class GvGDataStore : MonoBehaviour
 						}
 
 					}
-					Debug.Log(string.Format("checkKassenStatus finished {0}ms", (DateTime.Now.Ticks - startTime)/ 10000));
+					Debug.Log(string.Format("checkKassenStatus finished {0}ms", (DateTime.Now.Ticks - startTime)/ TimeSpan.TicksPerMillisecond));
 					if (callback != null) {
 						callback(e, dicDefence, dicAttack, dicDefenceDoumei, dicAttackDoumei);
 					}
@@ -1647,7 +1642,7 @@ public class GvGDataStore : MonoBehaviour
 							}
 						}
 					}
-					Debug.Log(string.Format("checkKassenStatus finished {0}ms", (DateTime.Now.Ticks - startTime)/ 10000));
+					Debug.Log(string.Format("checkKassenStatus finished {0}ms", (DateTime.Now.Ticks - startTime)/ TimeSpan.TicksPerMillisecond));
 					if (callback != null) {
 						callback(e, dicDefence, dicAttack, dicDefenceDoumei, dicAttackDoumei);
 					}
@@ -1848,24 +1843,24 @@ public class GvGDataStore : MonoBehaviour
 		int fromDaimyoId, string bouryakuId, int location, BouryakuCallback callback) {
 		
 		List<GvGBouryaku> list = new List<GvGBouryaku>();
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
-		gvgPlayerQuery.Limit = MAX_QUERY_LIMIT;
+		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
+		gvgBouryakuQuery.Limit = MAX_QUERY_LIMIT;
 		if (userId != string.Empty) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.userId, userId);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.userId, userId);
 		}
 		if (bouryakuId == "Chouhou") {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouhou);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouhou);
 		}
 		if (targetDaimyoId != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, targetDaimyoId);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, targetDaimyoId);
 		}
 		if (fromDaimyoId != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, fromDaimyoId);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, fromDaimyoId);
 		}
 		if (location != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.location, location);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.location, location);
 		}
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -1903,11 +1898,11 @@ public class GvGDataStore : MonoBehaviour
 	public void getChouryakuListForSameDaimyo(int daimyoId, GvGDataStoreCallback<GvGBouryaku> callback) {
 		List<GvGBouryaku> list = new List<GvGBouryaku>();
 
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouryaku);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, daimyoId);
-		gvgPlayerQuery.Limit = MAX_QUERY_LIMIT;
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouryaku);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, daimyoId);
+		gvgBouryakuQuery.Limit = MAX_QUERY_LIMIT;
+		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -1933,11 +1928,11 @@ public class GvGDataStore : MonoBehaviour
 	public void getChouryakuListForSameUser(string targetUserId, GvGDataStoreCallback<GvGBouryaku> callback) {
 		List<GvGBouryaku> list = new List<GvGBouryaku>();
 
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouryaku);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.targetUserId, targetUserId);
-		gvgPlayerQuery.Limit = MAX_QUERY_LIMIT;
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Chouryaku);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.targetUserId, targetUserId);
+		gvgBouryakuQuery.Limit = MAX_QUERY_LIMIT;
+		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -1979,11 +1974,11 @@ public class GvGDataStore : MonoBehaviour
 	public void getTsuihouListForSameDaimyo(int daimyoId, GvGDataStoreCallback<GvGBouryaku> callback) {
 		List<GvGBouryaku> list = new List<GvGBouryaku>();
 
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Tsuihou);
-		gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, daimyoId);
+		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)GvGBouryaku.Type.Tsuihou);
+		gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, daimyoId);
 
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -2050,9 +2045,9 @@ public class GvGDataStore : MonoBehaviour
 
 	public static void getGvGKassenTime(GvGDataStoreCallback<GvGKassenTime> callback) {
 		List<GvGKassenTime> list = new List<GvGKassenTime>();
-		NCMBQuery<NCMBObject> gvgInfoQuery = new NCMBQuery<NCMBObject>(GvGKassenTime.Table);
-		gvgInfoQuery.OrderByAscending(GvGKassenTime.Column.startTime);
-		gvgInfoQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
+		NCMBQuery<NCMBObject> gvgKassenTimeQuery = new NCMBQuery<NCMBObject>(GvGKassenTime.Table);
+		gvgKassenTimeQuery.OrderByAscending(GvGKassenTime.Column.startTime);
+		gvgKassenTimeQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else {
@@ -2073,11 +2068,11 @@ public class GvGDataStore : MonoBehaviour
 
 	public static void getChat(string chatChannelName, GvGDataStoreCallback<GvGChat> callback) {
 		List<GvGChat> list = new List<GvGChat>();
-		NCMBQuery<NCMBObject> gvgInfoQuery = new NCMBQuery<NCMBObject>(GvGChat.Table);
-		gvgInfoQuery.WhereEqualTo(GvGChat.Column.chatChannelName, chatChannelName);
-		gvgInfoQuery.OrderByDescending(GvGChat.Column.createDate);
-		gvgInfoQuery.Limit = 100;
-		gvgInfoQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
+		NCMBQuery<NCMBObject> gvgChatQuery = new NCMBQuery<NCMBObject>(GvGChat.Table);
+		gvgChatQuery.WhereEqualTo(GvGChat.Column.chatChannelName, chatChannelName);
+		gvgChatQuery.OrderByDescending(GvGChat.Column.createDate);
+		gvgChatQuery.Limit = 100;
+		gvgChatQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -2172,23 +2167,23 @@ public class GvGDataStore : MonoBehaviour
 	public void getGvGGaikouList(int daimyoId, GvGGaikou.Type type, GaikouCallback callback) {
 		List<GvGGaikou> list = new List<GvGGaikou>();
 
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		gvgPlayerQuery.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, daimyoId);
+		NCMBQuery<NCMBObject> gvgGaikouQuery = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		gvgGaikouQuery.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, daimyoId);
 		if (type != GvGGaikou.Type.Dummy) {
 			if (type != GvGGaikou.Type.All) {
-				gvgPlayerQuery.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+				gvgGaikouQuery.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
 			}
 			if (type == GvGGaikou.Type.Kousyou || type ==  GvGGaikou.Type.Doumei || type == GvGGaikou.Type.All) {
-				NCMBQuery<NCMBObject> anotherGvGPlayerQuery = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-				anotherGvGPlayerQuery.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, daimyoId);
+				NCMBQuery<NCMBObject> anotherGvGGaikouQuery = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+				anotherGvGGaikouQuery.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, daimyoId);
 				if (type != GvGGaikou.Type.All) {
-					anotherGvGPlayerQuery.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+					anotherGvGGaikouQuery.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
 				}
-				gvgPlayerQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){gvgPlayerQuery, anotherGvGPlayerQuery});
+				gvgGaikouQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){gvgGaikouQuery, anotherGvGGaikouQuery});
 			}
 		}
-		gvgPlayerQuery.Limit = MAX_QUERY_LIMIT;
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
+		gvgGaikouQuery.Limit = MAX_QUERY_LIMIT;
+		gvgGaikouQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -2260,12 +2255,12 @@ public class GvGDataStore : MonoBehaviour
 
 	public static void getGvGVoteWithTargetObjId(GvGVote.VoteType type, string targetObjjId, GvGDataStoreCallback<GvGVote> callback) {
 		List<GvGVote> list = new List<GvGVote>();
-		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGVote.Table);
-		gvgBouryakuQuery.WhereEqualTo(GvGVote.Column.type, (int)type);
-		gvgBouryakuQuery.WhereEqualTo(GvGVote.Column.targetObjId, targetObjjId);
-		gvgBouryakuQuery.Limit = MAX_QUERY_LIMIT;
+		NCMBQuery<NCMBObject> gvgVoteQuery = new NCMBQuery<NCMBObject>(GvGVote.Table);
+		gvgVoteQuery.WhereEqualTo(GvGVote.Column.type, (int)type);
+		gvgVoteQuery.WhereEqualTo(GvGVote.Column.targetObjId, targetObjjId);
+		gvgVoteQuery.Limit = MAX_QUERY_LIMIT;
 
-		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgVoteQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log(e.ErrorMessage);
 			} else if (objList == null || objList.Count == 0) {
@@ -2457,17 +2452,17 @@ public class GvGDataStore : MonoBehaviour
 	public void getGvGGaikouListForCheck(GvGGaikou.Type type, int fromDaimyoId, int toDaimyoId, GvGDataStoreCallback<GvGGaikou> callback) {
 		List<GvGGaikou> list = new List<GvGGaikou>();
 
-		NCMBQuery<NCMBObject> queryGoroshi = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, fromDaimyoId);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, toDaimyoId);
+		NCMBQuery<NCMBObject> query = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		query.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+		query.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, fromDaimyoId);
+		query.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, toDaimyoId);
 
-		NCMBQuery<NCMBObject> queryGoroshiHan = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, toDaimyoId);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, fromDaimyoId);
+		NCMBQuery<NCMBObject> queryReverse = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		queryReverse.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+		queryReverse.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, toDaimyoId);
+		queryReverse.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, fromDaimyoId);
 
-		NCMBQuery<NCMBObject> mainQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){queryGoroshi, queryGoroshiHan});
+		NCMBQuery<NCMBObject> mainQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){query, queryReverse});
 		mainQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log("getGvGGaikouListForCheck: query " + e.ErrorMessage);
@@ -2488,11 +2483,11 @@ public class GvGDataStore : MonoBehaviour
 	public void getGaikouListWithToDaimyoId(GvGGaikou.Type type, int toDaimyoId, GvGDataStoreCallback<GvGGaikou> callback) {
 		List<GvGGaikou> list = new List<GvGGaikou>();
 
-		NCMBQuery<NCMBObject> queryGoroshi = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, toDaimyoId);
+		NCMBQuery<NCMBObject> query = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		query.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+		query.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, toDaimyoId);
 
-		queryGoroshi.FindAsync((List<NCMBObject> objList, NCMBException e) => {
+		query.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log("getGaikouListForSameDaimyo: query " + e.ErrorMessage);
 			} else {
@@ -2513,11 +2508,11 @@ public class GvGDataStore : MonoBehaviour
 	public void getGaikouListWithFromDaimyoId(GvGGaikou.Type type, int fromDaimyoId, GvGDataStoreCallback<GvGGaikou> callback) {
 		List<GvGGaikou> list = new List<GvGGaikou>();
 
-		NCMBQuery<NCMBObject> queryGoroshi = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, fromDaimyoId);
+		NCMBQuery<NCMBObject> query = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		query.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)type);
+		query.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, fromDaimyoId);
 
-		queryGoroshi.FindAsync((List<NCMBObject> objList, NCMBException e) => {
+		query.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log("getGaikouListForSameDaimyo: query " + e.ErrorMessage);
 			} else {
@@ -2656,7 +2651,7 @@ public class GvGDataStore : MonoBehaviour
 
 	public static void updateShiroForReset(GvGShiro gvgShiro, NCMBCallback callback = null) {
 		NCMBObject gvgObj = new NCMBObject(GvGShiro.Table){ObjectId = gvgShiro.ObjectId};
-		gvgObj[GvGShiro.Column.hp] = 500;
+		gvgObj[GvGShiro.Column.hp] = GvGShiro.MIN_HP;
 		gvgObj[GvGShiro.Column.atk] = 0;
 		gvgObj[GvGShiro.Column.dfc] = 0;
 		gvgObj.SaveAsync((NCMBException e) => {
@@ -2705,21 +2700,21 @@ public class GvGDataStore : MonoBehaviour
 	public static void getGvGBouryakuAsync(GvGBouryaku.Type type, int fromDaimyoId, int toDaimyoId, int location, GvGDataStoreCallback<GvGBouryaku> callback) {
 		List<GvGBouryaku> list = new List<GvGBouryaku>();
 
-		NCMBQuery<NCMBObject> gvgPlayerQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
-		gvgPlayerQuery.Limit = MAX_QUERY_LIMIT;
+		NCMBQuery<NCMBObject> gvgBouryakuQuery = new NCMBQuery<NCMBObject>(GvGBouryaku.Table);
+		gvgBouryakuQuery.Limit = MAX_QUERY_LIMIT;
 		if (type != GvGBouryaku.Type.Dummy) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)type);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.bouryakuId, (int)type);
 		}
 		if (fromDaimyoId != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, fromDaimyoId);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.fromGvGDaimyoId, fromDaimyoId);
 		}
 		if (toDaimyoId != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, toDaimyoId);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.toGvGDaimyoId, toDaimyoId);
 		}
 		if (location != 0) {
-			gvgPlayerQuery.WhereEqualTo(GvGBouryaku.Column.location, location);
+			gvgBouryakuQuery.WhereEqualTo(GvGBouryaku.Column.location, location);
 		}
-		gvgPlayerQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgBouryakuQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			if (e != null) {
 				Debug.Log("getGvGBouryakuAsync: query " + e.ErrorMessage);
 			} else {
@@ -2978,7 +2973,7 @@ public class GvGDataStore : MonoBehaviour
 		query.Limit = limit;
 		query.Skip = skip;
 		query.WhereEqualTo(GvGPlayer.Column.inKassen, true);
-		query.WhereNotEqualTo(GvGVote.Column.gvgDaimyoId, 0);
+		query.WhereNotEqualTo(GvGPlayer.Column.gvgDaimyoId, 0);
 		query.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				UnityEngine.Debug.LogError("resetInKassenFlag: " + e.ErrorMessage);
@@ -3053,9 +3048,9 @@ public class GvGDataStore : MonoBehaviour
     }
 
     public static void getRewardListAsync(GvGRewardCallback callback) {
-		NCMBQuery<NCMBObject> gvgShiroQuery = new NCMBQuery<NCMBObject>(GvGReward.Table);
+		NCMBQuery<NCMBObject> gvgRewardQuery = new NCMBQuery<NCMBObject>(GvGReward.Table);
 
-		gvgShiroQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
+		gvgRewardQuery.FindAsync((List<NCMBObject> objList ,NCMBException e) => {
 			List<GvGReward> list = new List<GvGReward>();
 			if (e != null) {
 				Debug.Log("Ther is no shiro : exception");
@@ -3087,17 +3082,17 @@ public class GvGDataStore : MonoBehaviour
 	// 同盟の大名一覧を取得する
 	public static void getDoumeiDaimyoList(int daimyoId, GvGDataStoreCallback<int> callback) {
 		List<int> list = new List<int>();
-		NCMBQuery<NCMBObject> queryGoroshi = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)GvGGaikou.Type.Doumei);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, daimyoId);
-		queryGoroshi.WhereEqualTo(GvGGaikou.Column.isDoumei, true);
+		NCMBQuery<NCMBObject> queryFrom = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		queryFrom.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)GvGGaikou.Type.Doumei);
+		queryFrom.WhereEqualTo(GvGGaikou.Column.fromGvGDaimyoId, daimyoId);
+		queryFrom.WhereEqualTo(GvGGaikou.Column.isDoumei, true);
 
-		NCMBQuery<NCMBObject> queryGoroshiHan = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)GvGGaikou.Type.Doumei);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, daimyoId);
-		queryGoroshiHan.WhereEqualTo(GvGGaikou.Column.isDoumei, true);
+		NCMBQuery<NCMBObject> queryTo = new NCMBQuery<NCMBObject>(GvGGaikou.Table);
+		queryTo.WhereEqualTo(GvGGaikou.Column.gaikouId, (int)GvGGaikou.Type.Doumei);
+		queryTo.WhereEqualTo(GvGGaikou.Column.toGvGDaimyoId, daimyoId);
+		queryTo.WhereEqualTo(GvGGaikou.Column.isDoumei, true);
 
-		NCMBQuery<NCMBObject> mainQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){queryGoroshi, queryGoroshiHan});
+		NCMBQuery<NCMBObject> mainQuery = NCMBQuery<NCMBObject>.Or(new List<NCMBQuery<NCMBObject>>(){queryFrom, queryTo});
 		mainQuery.FindAsync((List<NCMBObject> objList, NCMBException e) => {
 			if (e != null) {
 				Debug.Log("getGvGGaikouListForCheck: query " + e.ErrorMessage);
