@@ -140,7 +140,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
                                     // 500 HP is the mark at which a castle is no longer under
                                     // construction; the badge shows the HP still missing, e.g. 420
                                     // HP shows 残80.
-                                    int wip = 500 - gvgShiro.HP;
+                                    int wip = GvGShiro.MIN_HP - gvgShiro.HP;
                                     slot.transform.Find("Wip").transform.Find("Value").GetComponent<Text>().text = "残" + wip.ToString();
                                     slot.transform.Find("Hp").GetComponent<Text>().text = gvgShiro.HP.ToString();
                                     // sumHp is kept in step by hand in both branches so the slot's
@@ -393,7 +393,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
                 var shiroAddObj = this.transform.parent.transform.parent.gameObject;
                 var contentObj = shiroAddObj.transform.Find("ScrollView").transform.Find("Content").gameObject;
                 // At most 10 castles can exist, matching the stage ids 1 to 10 below.
-                if (contentObj.transform.childCount < 10)
+                if (contentObj.transform.childCount < GvGShiro.MAX_SHIRO)
                 {
                     hyourou = Hyourou.get();
                     int busyoDama = BusyoDama.get();
@@ -571,7 +571,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
                         // WIPの場合
                         if (slot.transform.Find("Wip"))
                         {
-                            int wip = 500 - gvgShiro.HP;
+                            int wip = GvGShiro.MIN_HP - gvgShiro.HP;
                             slot.transform.Find("Wip").transform.Find("Value").GetComponent<Text>().text = "残" + wip.ToString();
                             slot.transform.Find("Hp").GetComponent<Text>().text = gvgShiro.HP.ToString();
                             slot.GetComponent<GvGMenuNaiseiSlot>().sumHp = slot.GetComponent<GvGMenuNaiseiSlot>().sumHp + addAtk;
@@ -964,7 +964,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
                 int hp = slot.gvgShiro.HP;
                 // A castle at 500 HP or more leaves construction. Its badge is removed, the slot
                 // is selected again, and a lightning effect is played.
-                if (hp >= 500)
+                if (hp >= GvGShiro.MIN_HP)
                 {
                     Destroy(childSlot.transform.Find("Wip").gameObject);
                     childSlot.GetComponent<GvGMenuNaiseiSlot>().wipFlg = false;
@@ -982,7 +982,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
                 }
                 else
                 {
-                    childSlot.transform.Find("Wip").transform.Find("Value").GetComponent<Text>().text = "残" + (500 - hp).ToString();
+                    childSlot.transform.Find("Wip").transform.Find("Value").GetComponent<Text>().text = "残" + (GvGShiro.MIN_HP - hp).ToString();
                     childSlot.GetComponent<GvGMenuNaiseiSlot>().wipFlg = true;
                 }
             }
@@ -1124,14 +1124,14 @@ public class GvGAddParametorNaisei : MonoBehaviour
                 objSlot.GetComponent<GvGMenuNaiseiSlot>().sumHp = 100;
                 // Under 500 HP the slot gets a construction badge and wipFlg, which blocks
                 // building another castle until this one reaches 500.
-                if (hp < 500)
+                if (hp < GvGShiro.MIN_HP)
                 {
                     var prefab = "Prefabs/GvG/Naisei/Wip";
                     GameObject objWip = GameObject.Instantiate(Resources.Load(prefab)) as GameObject;
                     objWip.transform.SetParent(objSlot.transform);
                     objWip.transform.localScale = new Vector2(40, 35);
                     objWip.transform.localPosition = new Vector2(0, -15);
-                    objWip.transform.Find("Value").GetComponent<Text>().text = "残" + (500 - hp).ToString();
+                    objWip.transform.Find("Value").GetComponent<Text>().text = "残" + (GvGShiro.MIN_HP - hp).ToString();
                     // The badge is renamed to "Wip" because other code finds it by that name.
                     objWip.name = "Wip";
                     objSlot.GetComponent<GvGMenuNaiseiSlot>().wipFlg = true;

@@ -158,14 +158,14 @@ public class GvGMenuNaisei : MonoBehaviour {
                 gmns.Naisei = Kuni;
                 // A castle under 500 HP counts as under construction. The label shows the HP still
                 // missing, so 320 HP shows "残180". Only these slots get the ShiroUp panel.
-                if (gvgShiro.HP < 500) {
+                if (gvgShiro.HP < GvGShiro.MIN_HP) {
                     string wip = "Prefabs/GvG/Naisei/Wip";
                     GameObject wipSet = Instantiate(Resources.Load(wip)) as GameObject;
                     wipSet.transform.SetParent(data.transform);
                     //サイズを合わせる
                     wipSet.transform.localScale = new Vector2(40.0f, 35.0f);
                     wipSet.transform.localPosition = new Vector2(0, -15.0f);
-                    wipSet.transform.Find("Value").GetComponent<Text>().text = "残" + (500 - gvgShiro.HP).ToString();
+                    wipSet.transform.Find("Value").GetComponent<Text>().text = "残" + (GvGShiro.MIN_HP - gvgShiro.HP).ToString();
                     wipSet.name = "Wip";
                     gmns.wipFlg = true;
                     gmns.ShiroUp = ShiroUp;
@@ -207,7 +207,7 @@ public class GvGMenuNaisei : MonoBehaviour {
             Stage stage = new Stage();
             string defSTName = stage.getStageName(gvgKuniId, 10, langId);
             //登録成功したらOnClickに移行する
-            InsertShiroWithGettingObjectId(gvgKuniId, 10, defSTName, 500, 0,0);
+            InsertShiroWithGettingObjectId(gvgKuniId, 10, defSTName, GvGShiro.MIN_HP, 0,0);
         }
         // The wait panel is also closed after the empty-list branch starts the insert, before the
         // insert has finished.

@@ -161,7 +161,7 @@ public class GvGMenuNaiseiArea : MonoBehaviour
                     confirmCs.shiroFlg = true;
                     // The HP slider here tops out at 500, matching GvGShiro.MIN_HP, the HP at
                     // which a castle counts as built.
-                    hpSlider.maxValue = 500f;
+                    hpSlider.maxValue = GvGShiro.MIN_HP;
                     hpSlider.value = this.gvgShiro.HP;
                     confirmShiro.transform.Find("Confirm").GetComponent<GvGAddParametorNaisei>().slot = slot;
                     confirmShiro.transform.Find("Confirm").GetComponent<GvGAddParametorNaisei>().paramInit(null);
