@@ -426,7 +426,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
                                 // This only changes the cost icon; the payment choice is made by
                                 // busyoDamaFlg further down.
                                 Sprite busyoDamaSprite = (Sprite)Resources.Load("Prefabs/Common/Sprite/busyoDama", typeof(Sprite));
-                                objBoat.transform.Find("minusItem").GetComponent<Image>().sprite = busyoDamaSprite; ;
+                                objBoat.transform.Find("minusItem").GetComponent<Image>().sprite = busyoDamaSprite;
                             }
 
                             // 追加で建設可能な城の名前を取得する
@@ -529,27 +529,27 @@ public class GvGAddParametorNaisei : MonoBehaviour
             int busyoDama1 = BusyoDama.get() - need;
 
             // 各値の増加量
-            int addAtk;
-            int addKunkuon;
+            int addValue;
+            int addKunkou;
             // HP rises by the full busyoDama cost, while ATK and DFC rise by a tenth of it; points
             // are always a tenth, e.g. 300 gives HP +300 or ATK +30 and 30 points.
             if (Slider.name != "HpSlider")
             {
-                addAtk = (need / 10);
-                addKunkuon = addAtk;
+                addValue = (need / 10);
+                addKunkou = addValue;
             }
             else
             {
-                addAtk = need;
-                addKunkuon = (need / 10);
+                addValue = need;
+                addKunkou = (need / 10);
             }
             BusyoDama.set(busyoDama1, true);
             GvGDataStore GvGDataStore = GameObject.Find("GvGDataStore").GetComponent<GvGDataStore>();
             GvGPlayer GvGPlayer = GvGDataStore.MyGvGPlayer;
-            GvGDataStore.addKunkou(GvGPlayer.ObjectId, addKunkuon, null);
+            GvGDataStore.addKunkou(GvGPlayer.ObjectId, addKunkou, null);
 
-            GvGPlayer.Kunkou = GvGPlayer.Kunkou + addKunkuon;
-            GvGPlayer.KunkouAcm = GvGPlayer.KunkouAcm + addKunkuon;
+            GvGPlayer.Kunkou = GvGPlayer.Kunkou + addKunkou;
+            GvGPlayer.KunkouAcm = GvGPlayer.KunkouAcm + addKunkou;
             headerUpdate(GvGPlayer);
 
             // The target castle or fort comes from the Confirm instance, because this popup's own
@@ -564,8 +564,8 @@ public class GvGAddParametorNaisei : MonoBehaviour
                 if (Slider.name == "HpSlider")
                 {
                     // パラメータ増加
-                    GvGDataStore.addGvGShiroHp(gvgShiro.ObjectId, addAtk);
-                    gvgShiro.HP = gvgShiro.HP + addAtk;
+                    GvGDataStore.addGvGShiroHp(gvgShiro.ObjectId, addValue);
+                    gvgShiro.HP = gvgShiro.HP + addValue;
                     if (slot != null)
                     {
                         // WIPの場合
@@ -574,12 +574,12 @@ public class GvGAddParametorNaisei : MonoBehaviour
                             int wip = GvGShiro.MIN_HP - gvgShiro.HP;
                             slot.transform.Find("Wip").transform.Find("Value").GetComponent<Text>().text = "残" + wip.ToString();
                             slot.transform.Find("Hp").GetComponent<Text>().text = gvgShiro.HP.ToString();
-                            slot.GetComponent<GvGMenuNaiseiSlot>().sumHp = slot.GetComponent<GvGMenuNaiseiSlot>().sumHp + addAtk;
+                            slot.GetComponent<GvGMenuNaiseiSlot>().sumHp = slot.GetComponent<GvGMenuNaiseiSlot>().sumHp + addValue;
                         }
                         else
                         {
-                            slot.transform.Find("Hp").GetComponent<Text>().text = (slot.GetComponent<GvGMenuNaiseiSlot>().sumHp + addAtk).ToString();
-                            slot.GetComponent<GvGMenuNaiseiSlot>().sumHp = slot.GetComponent<GvGMenuNaiseiSlot>().sumHp + addAtk;
+                            slot.transform.Find("Hp").GetComponent<Text>().text = (slot.GetComponent<GvGMenuNaiseiSlot>().sumHp + addValue).ToString();
+                            slot.GetComponent<GvGMenuNaiseiSlot>().sumHp = slot.GetComponent<GvGMenuNaiseiSlot>().sumHp + addValue;
                         }
                     }
                 }
@@ -587,13 +587,13 @@ public class GvGAddParametorNaisei : MonoBehaviour
                 {
                     if (Slider.name == "AtkSlider")
                     {
-                        GvGDataStore.addGvGShiroAtk(gvgShiro.ObjectId, addAtk);
-                        gvgShiro.ATK = gvgShiro.ATK + addAtk;
+                        GvGDataStore.addGvGShiroAtk(gvgShiro.ObjectId, addValue);
+                        gvgShiro.ATK = gvgShiro.ATK + addValue;
                     }
                     else if (Slider.name == "DfcSlider")
                     {
-                        GvGDataStore.addGvGShiroDfc(gvgShiro.ObjectId, addAtk);
-                        gvgShiro.DFC = gvgShiro.DFC + addAtk;
+                        GvGDataStore.addGvGShiroDfc(gvgShiro.ObjectId, addValue);
+                        gvgShiro.DFC = gvgShiro.DFC + addValue;
                     }
                 }
                 var prefab = "Prefabs/Naisei/DestroyAnim";
@@ -628,20 +628,20 @@ public class GvGAddParametorNaisei : MonoBehaviour
                 if (Slider.name == "HpSlider")
                 {
                     // パラメータ増加
-                    GvGDataStore.addGvGTorideHp(gvgToride.ObjectId, addAtk);
-                    gvgToride.HP = gvgToride.HP + addAtk;
-                    slot.transform.Find("Hp").GetComponent<Text>().text = (slot.GetComponent<GvGMenuNaiseiSlot>().sumHp + addAtk).ToString();
-                    slot.GetComponent<GvGMenuNaiseiSlot>().sumHp = slot.GetComponent<GvGMenuNaiseiSlot>().sumHp + addAtk;
+                    GvGDataStore.addGvGTorideHp(gvgToride.ObjectId, addValue);
+                    gvgToride.HP = gvgToride.HP + addValue;
+                    slot.transform.Find("Hp").GetComponent<Text>().text = (slot.GetComponent<GvGMenuNaiseiSlot>().sumHp + addValue).ToString();
+                    slot.GetComponent<GvGMenuNaiseiSlot>().sumHp = slot.GetComponent<GvGMenuNaiseiSlot>().sumHp + addValue;
                 }
                 if (Slider.name == "AtkSlider")
                 {
-                    GvGDataStore.addGvGTorideAtk(gvgToride.ObjectId, addAtk);
-                    gvgToride.ATK = gvgToride.ATK + addAtk;
+                    GvGDataStore.addGvGTorideAtk(gvgToride.ObjectId, addValue);
+                    gvgToride.ATK = gvgToride.ATK + addValue;
                 }
                 if (Slider.name == "DfcSlider")
                 {
-                    GvGDataStore.addGvGTorideDfc(gvgToride.ObjectId, addAtk);
-                    gvgToride.DFC = gvgToride.DFC + addAtk;
+                    GvGDataStore.addGvGTorideDfc(gvgToride.ObjectId, addValue);
+                    gvgToride.DFC = gvgToride.DFC + addValue;
                 }
 
                 // 爆発エフェクト
@@ -675,7 +675,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
         else
         {
             // 押した時に加算される指定する値
-            int beforeUp = up + unit;
+            int afterUp = up + unit;
 
             // 現在の数値と配分中の値がMaxを越えない場合
             if (up < Slider.maxValue - Slider.value)
@@ -688,7 +688,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
                     Confirm.need += needUnit;
                     MinusText.text = "-" + Confirm.need.ToString();
                     PlusText.text = "+" + (Confirm.need / 10);
-                    up = beforeUp;
+                    up = afterUp;
                     Text.text = "+" + up.ToString();
                 }
                 else
