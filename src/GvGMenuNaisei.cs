@@ -140,7 +140,7 @@ public class GvGMenuNaisei : MonoBehaviour {
             string gvgShiroSlot = "Prefabs/GvG/Naisei/ShiroSlot";
             Stage st = new Stage();
             bool flg = false;//初めの値は破棄する
-            GameObject priZ = null;
+            GameObject firstSlot = null;
             foreach (GvGShiro gvgShiro in GvGShiroList) {
                 //ヒエラルキー上の名前は城ID、表示用の名称は別で格納
                 GameObject data = Instantiate(Resources.Load(gvgShiroSlot)) as GameObject;
@@ -183,7 +183,7 @@ public class GvGMenuNaisei : MonoBehaviour {
                 //初期化で一番最初のOnClickを呼び出す
                 if (!flg) {
                     flg = true;
-                    priZ = data;
+                    firstSlot = data;
                 }
             }
             GameObject shiroSlider = Kuni.transform.Find("ShirNo").gameObject;
@@ -199,9 +199,9 @@ public class GvGMenuNaisei : MonoBehaviour {
             gvgShiroSlotObj.transform.parent.GetComponent<ScrollRect>().horizontalNormalizedPosition = 0.0f;
 
             // Calls the first slot's OnClick so the detail panel opens already filled. Because
-            // priZ is set whenever the list is non-empty, it is never null here.
-            priZ.GetComponent<GvGMenuNaiseiSlot>().OnClick();
-            EventSystem.current.SetSelectedGameObject(priZ);
+            // firstSlot is set whenever the list is non-empty, it is never null here.
+            firstSlot.GetComponent<GvGMenuNaiseiSlot>().OnClick();
+            EventSystem.current.SetSelectedGameObject(firstSlot);
         } else {
             //城データが0件の場合に城を作る
             Stage stage = new Stage();
@@ -235,7 +235,7 @@ public class GvGMenuNaisei : MonoBehaviour {
     /// 70% medium, 70% and over large. For example, 45000 HP gives 45.0, so medium.
     /// </summary>
     public static string getShiroPrefabPath(int shiroHP) {
-        float p = (((float)shiroHP / 100000.0f) * 100);
+        float p = ((shiroHP / 100000.0f) * 100);
         //小プレハブが
         string path = "Prefabs/Naisei/Shiro/Sprite/shiro_s";
 
