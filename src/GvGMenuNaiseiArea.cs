@@ -121,9 +121,9 @@ public class GvGMenuNaiseiArea : MonoBehaviour
                     // reference.
                     confirmCs.slot = slot;
 
-                    int hyouro = Hyourou.get(); // 現在の兵糧
+                    int hyourou = Hyourou.get(); // 現在の兵糧
                     // 不足を補わないといけない
-                    if(hyouro < 50) {
+                    if(hyourou < 50) {
                         int busyoDama = BusyoDama.get(); // 現在の武将玉
                         if(busyoDama >= 50) { // 武将玉が足りてるなら、武将玉で補えるよボタンを表示
                             string prefabPath = "Prefabs/Common/Sprite/busyoDama";
