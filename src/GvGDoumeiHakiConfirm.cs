@@ -26,8 +26,8 @@ public class GvGDoumeiHakiConfirm {
 		} else {
 			// Opening from the menu costs nothing here but requires at least 50 hyourou; below
 			// that the movie offer appears instead of the dialog.
-			int mizu = Hyourou.get ();
-			if (mizu < 50) {
+			int hyourou = Hyourou.get ();
+			if (hyourou < 50) {
 				Message.HyourouMovieMessage (true);
 			} else {
 				ShowDialog (message, myGvGPlayer, gaikouObject, gvgGaikou, isFromMenu);
@@ -41,27 +41,26 @@ public class GvGDoumeiHakiConfirm {
 
 		// The prefab is parented under the scene object named "Panel", so that object must exist
 		// when this runs.
-		GameObject gvgPlayerMenu = UnityEngine.Object.Instantiate (Resources.Load (path)) as GameObject;
-		gvgPlayerMenu.transform.SetParent (GameObject.Find("Panel").transform);
-		gvgPlayerMenu.transform.localScale = new Vector2 (1, 1);
-		gvgPlayerMenu.transform.localPosition = new Vector2 (0, 0);
+		GameObject dialog = UnityEngine.Object.Instantiate (Resources.Load (path)) as GameObject;
+		dialog.transform.SetParent (GameObject.Find("Panel").transform);
+		dialog.transform.localScale = new Vector2 (1, 1);
+		dialog.transform.localPosition = new Vector2 (0, 0);
 		if (message != null) {
-			gvgPlayerMenu.transform.Find ("Text").GetComponent<Text> ().text = message;
+			dialog.transform.Find ("Text").GetComponent<Text> ().text = message;
 		}
 
-		GvGMenuGaikou gvgMenuGaikou = gvgPlayerMenu.transform.Find("DoumeiHakiConfirm").GetComponent<GvGMenuGaikou> ();
+		GvGMenuGaikou gvgMenuGaikou = dialog.transform.Find("DoumeiHakiConfirm").GetComponent<GvGMenuGaikou> ();
 		gvgMenuGaikou.setInfo (myGvGPlayer, gaikouObject, gvgGaikou);
 
 		// When opened outside the menu, the dialog is reused as a vote prompt: item and count
 		// controls are hidden and the No button is rewired.
 		if (!isFromMenu) {
-			string doumeiHakei = Message.GetMessage (343);
-			gvgPlayerMenu.transform.Find ("DoumeiHakiConfirm").transform.Find ("Text").GetComponent<Text> ().text = doumeiHakei;
+			dialog.transform.Find ("DoumeiHakiConfirm").transform.Find ("Text").GetComponent<Text> ().text = Message.GetMessage (343);
 			
-			GameObject ConfirmNo = gvgPlayerMenu.transform.Find ("ConfirmNo").gameObject;
+			GameObject ConfirmNo = dialog.transform.Find ("ConfirmNo").gameObject;
 			ConfirmNo.transform.Find("Text").GetComponent<Text> ().text = Message.GetMessage(344);
 			
-			foreach(Transform child in gvgPlayerMenu.transform) {
+			foreach(Transform child in dialog.transform) {
 				string name = child.gameObject.name;
 				if (name == "item" || name == "plus" || name == "minus" || name == "kunkouMinus") {
 					child.gameObject.SetActive(false);
@@ -81,9 +80,9 @@ public class GvGDoumeiHakiConfirm {
 			ConfirmNo.name = BUTTON_NO;
 		} else {
 			// From the menu the close button is hidden and the QA button takes its place.
-			GameObject close = gvgPlayerMenu.transform.Find ("close").gameObject;
+			GameObject close = dialog.transform.Find ("close").gameObject;
 			Vector3 pos = close.transform.localPosition;
-			gvgPlayerMenu.transform.Find ("QA").localPosition = pos;
+			dialog.transform.Find ("QA").localPosition = pos;
 			close.SetActive(false);
 		}
 	}
