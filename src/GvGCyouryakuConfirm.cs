@@ -112,7 +112,7 @@ public class GvGCyouryakuConfirm
         GameObject prefab = Resources.Load(prefabUrl) as GameObject;
 
         //Prefabからインスタンス(ゲームオブジェクト)を生成
-        GameObject confirmDialog = UnityEngine.Object.Instantiate(prefab) as GameObject;
+        GameObject confirmDialog = UnityEngine.Object.Instantiate(prefab);
 
         //生成したオブジェクトを「Panel」の子階層へ移動（生成したオブジェクトをシーン上に配置）
         confirmDialog.transform.SetParent(GameObject.Find("Panel").transform);
@@ -136,10 +136,9 @@ public class GvGCyouryakuConfirm
         GameObject content = confirmDialog.transform.Find("ScrollView").transform.Find("Content").gameObject;
 
         GvGRank gvgRank = new GvGRank();
-        // Despite its name, lastPlayerPrefab holds the first slot, which after sorting is the top
-        // player.
+        // firstSlot keeps the first slot made, which after sorting is the top player.
         bool isFirst = false;
-        GameObject lastPlayerPrefab = null;
+        GameObject firstSlot = null;
         foreach (GvGPlayer enemy in listEnemyPlayer)
         {
             //Prefabからインスタンス(ゲームオブジェクト)を生成
@@ -179,12 +178,12 @@ public class GvGCyouryakuConfirm
             if (!isFirst)
             {
                 isFirst = true;
-                lastPlayerPrefab = prefabEnemy;
+                firstSlot = prefabEnemy;
             }
         }
         // Pre-selects that slot. The list must be non-empty here, which both callers ensure.
-        lastPlayerPrefab.GetComponent<GvGMenuBouryaku>().OnClick();
-        EventSystem.current.SetSelectedGameObject(lastPlayerPrefab);
+        firstSlot.GetComponent<GvGMenuBouryaku>().OnClick();
+        EventSystem.current.SetSelectedGameObject(firstSlot);
         // スクロールビューを左端に合わせる
         confirmDialog.transform.Find("ScrollView").GetComponent<ScrollRect>().horizontalNormalizedPosition = 0;
     }
