@@ -1,5 +1,4 @@
-using UnityEngine
-;
+using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
@@ -65,7 +64,7 @@ public class GvGMenuBouryaku : MonoBehaviour
 			// SE再生　決定
 			SEController[0].Play();
 
-			GameObject prefabBouryaku = Instantiate(Bouryaku) as GameObject;
+			GameObject prefabBouryaku = Instantiate(Bouryaku);
 
 			// パネルを生成
 			prefabBouryaku.transform.SetParent(GameObject.Find("Panel").transform);
@@ -596,8 +595,8 @@ public class GvGMenuBouryaku : MonoBehaviour
 			if (EnableBoard.transform.Find("KuniIconView") == false)
 			{
 				// KuniIconView_div を生成
-				GameObject prefabKuniMapIconView = Instantiate(GameObject.Find("Panel").transform.Find("KuniMap").gameObject) as GameObject;
-				GameObject prefabKuniIconView = Instantiate(GameObject.Find("Panel").transform.Find("KuniIconView").gameObject) as GameObject;
+				GameObject prefabKuniMapIconView = Instantiate(GameObject.Find("Panel").transform.Find("KuniMap").gameObject);
+				GameObject prefabKuniIconView = Instantiate(GameObject.Find("Panel").transform.Find("KuniIconView").gameObject);
 
 				prefabKuniMapIconView.transform.SetParent(EnableBoard.transform);
 				// Sibling index 3 puts the map copy at a fixed spot in the draw order, so the icon
@@ -620,12 +619,12 @@ public class GvGMenuBouryaku : MonoBehaviour
 
 				// 表示制御
 				List<int> gvgDaimyoIdList = new List<int>();
-				Color red = new Color(100f / 255f, 130f / 255f, 255f / 255f, 1);
+				Color doneColor = new Color(100f / 255f, 130f / 255f, 255f / 255f, 1);
 				foreach (GvGBouryaku gvgBouryaku in this.GvGBouryakuList)
 				{
 					// Each record's Location must match an icon child's name. Those icons are
 					// tinted and flagged as done.
-					prefabKuniIconView.transform.Find(gvgBouryaku.Location.ToString()).GetComponent<Image>().color = red;
+					prefabKuniIconView.transform.Find(gvgBouryaku.Location.ToString()).GetComponent<Image>().color = doneColor;
 					prefabKuniIconView.transform.Find(gvgBouryaku.Location.ToString()).GetComponent<GvGMenu>().cyouhouDoneFlg = true;
 					// This collects the distinct target clans whose players will be fetched.
 					if (!gvgDaimyoIdList.Contains(gvgBouryaku.ToGvGDaimyoId))
@@ -1055,23 +1054,23 @@ public class GvGMenuBouryaku : MonoBehaviour
 													else { valueDisagree += gvgVote.Kokudaka; }
 												}
 												//パーセンテージの取得
-												float gasshaoPercentage = 0;
+												float agreePercentage = 0;
 												if (valueAgree != 0 || valueDisagree != 0)
 												{
 													// The percentage is weighted by Kokudaka. For
 													// example, 300 agree and 100 disagree give 75%. The
 													// check above keeps this from dividing by zero.
-													gasshaoPercentage = valueAgree / (valueAgree + valueDisagree) * 100;
+													agreePercentage = valueAgree / (valueAgree + valueDisagree) * 100;
 												}
 
 												//スロットの更新
 												if (slot != null)
 												{
-													slot.transform.Find("AgreeValue").GetComponent<Text>().text = Mathf.CeilToInt(gasshaoPercentage).ToString() + "%";
+													slot.transform.Find("AgreeValue").GetComponent<Text>().text = Mathf.CeilToInt(agreePercentage).ToString() + "%";
 													// The text shows agree over total Kokudaka, for
 													// example "300/400".
 													slot.transform.Find("AgreeKunkouValue").GetComponent<Text>().text = valueAgree.ToString() + "/" + (valueAgree + valueDisagree).ToString();
-													slot.transform.Find("AgreeSlider").GetComponent<Slider>().value = gasshaoPercentage;
+													slot.transform.Find("AgreeSlider").GetComponent<Slider>().value = agreePercentage;
 													slot.GetComponent<GvGMenuBouryaku>().GvGVoteList = gvgVoteList;
 												}
 											}
@@ -1515,7 +1514,7 @@ public class GvGMenuBouryaku : MonoBehaviour
 			prefabText.transform.localScale = new Vector2(1f, 1f);
 			prefabText.transform.localPosition = new Vector2(0, 280);
 
-			float gasshaoPercentage = 0;
+			float agreePercentage = 0;
 
 			if (totalAgree != 0 || totalDisagree != 0)
 			{
@@ -1523,14 +1522,14 @@ public class GvGMenuBouryaku : MonoBehaviour
 				// 500 gives 40% even if fewer votes were cast.
 				if (bosuTotal != 0)
 				{
-					gasshaoPercentage = totalAgree / (bosuTotal) * 100;
+					agreePercentage = totalAgree / (bosuTotal) * 100;
 				}
 				else
 				{
-					gasshaoPercentage = totalAgree / (totalAgree + totalDisagree) * 100;
+					agreePercentage = totalAgree / (totalAgree + totalDisagree) * 100;
 				}
 			}
-			prefabText.transform.Find("AgreeValue").GetComponent<Text>().text = Mathf.CeilToInt(gasshaoPercentage).ToString() + "%";
+			prefabText.transform.Find("AgreeValue").GetComponent<Text>().text = Mathf.CeilToInt(agreePercentage).ToString() + "%";
 
 			if(bosuTotal != 0)
 			{
@@ -1541,7 +1540,7 @@ public class GvGMenuBouryaku : MonoBehaviour
 				prefabText.transform.Find("AgreeKunkouValue").GetComponent<Text>().text = totalAgree.ToString() + "/" + (totalAgree + totalDisagree).ToString();
 			}
 			// The slider value is on a 0–100 scale, so the slider's range must be set to match.
-			prefabText.transform.Find("AgreeSlider").GetComponent<Slider>().value = gasshaoPercentage;
+			prefabText.transform.Find("AgreeSlider").GetComponent<Slider>().value = agreePercentage;
 		}
 	}
 }
