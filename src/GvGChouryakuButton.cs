@@ -249,7 +249,7 @@ public class GvGChouryakuButton : MonoBehaviour
     /// </summary>
     IEnumerator setBetrayInfo(String objectId){
       bool isEndDaimyo = false;
-      bool isEndKokudaka = false;
+      bool isEndKunkou = false;
       bool isEndBetray = false;
       bool isEndDelete = false;
       bool isEndDoumeiDaimyo = false;
@@ -283,7 +283,7 @@ public class GvGChouryakuButton : MonoBehaviour
                   Debug.LogError(e.ErrorMessage);
                   isError = true;
               }
-              isEndKokudaka = true;
+              isEndKunkou = true;
           }
           );
       }
@@ -297,7 +297,7 @@ public class GvGChouryakuButton : MonoBehaviour
                   Debug.LogError(e.ErrorMessage);
                   isError = true;
               }
-              isEndKokudaka = true;
+              isEndKunkou = true;
           }
           );
       }
@@ -361,7 +361,7 @@ public class GvGChouryakuButton : MonoBehaviour
 
       //待ち
       yield return new WaitUntil(() => isEndDaimyo);
-      yield return new WaitUntil(() => isEndKokudaka);
+      yield return new WaitUntil(() => isEndKunkou);
       yield return new WaitUntil(() => isEndDoumeiDaimyo);
       yield return new WaitUntil(() => isEndBetray);
       yield return new WaitUntil(() => isEndDelete);
