@@ -183,7 +183,7 @@ public class GvGVote {
 		}
 		// The multiply happens in int before the float cast, so a total over about 21 million
 		// overflows; max of zero yields infinity or NaN.
-		return (float)(kokudaka * 100) / (float)max;
+		return (float)(kokudaka * 100) / max;
 	}
 
 	/// <summary>
