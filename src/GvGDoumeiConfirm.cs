@@ -65,16 +65,16 @@ public class GvGDoumeiConfirm
 			
 			// GvGStart is removed so that No no longer triggers its original action.
 			Object.Destroy (gameNo.GetComponent<GvGStart> ());
-			var modaoMenu = gameNo.AddComponent<GvGMenuGaikou>();
-			modaoMenu.setInfo (myGvGPlayer, gaikouObject, gvgGaikou);
+			var noMenu = gameNo.AddComponent<GvGMenuGaikou>();
+			noMenu.setInfo (myGvGPlayer, gaikouObject, gvgGaikou);
 			
 			Button button = gameNo.GetComponent<Button>();
 			if (button) {
-				button.onClick.AddListener(modaoMenu.OnClick);
+				button.onClick.AddListener(noMenu.OnClick);
 			}
 			
 			// Renamed so handlers can recognise this as the reject button.
-			gameNo.name = BUTTON_NO;			//modaoMenuするとき名前消えるので
+			gameNo.name = BUTTON_NO;			//noMenuするとき名前消えるので
 		} else {
 			GameObject gameClose = game.transform.Find ("close").gameObject;
 			Vector3 vec = gameClose.transform.localPosition;
