@@ -140,7 +140,7 @@ public class GvGMenuNaisei : MonoBehaviour {
             string gvgShiroSlot = "Prefabs/GvG/Naisei/ShiroSlot";
             Stage st = new Stage();
             bool flg = false;//初めの値は破棄する
-            GameObject priZ = null;
+            GameObject firstSlot = null;
             foreach (GvGShiro gvgShiro in GvGShiroList) {
                 //ヒエラルキー上の名前は城ID、表示用の名称は別で格納
                 GameObject data = Instantiate(Resources.Load(gvgShiroSlot)) as GameObject;
@@ -158,14 +158,14 @@ public class GvGMenuNaisei : MonoBehaviour {
                 gmns.Naisei = Kuni;
                 // A castle under 500 HP counts as under construction. The label shows the HP still
                 // missing, so 320 HP shows "残180". Only these slots get the ShiroUp panel.
-                if (gvgShiro.HP < 500) {
+                if (gvgShiro.HP < GvGShiro.MIN_HP) {
                     string wip = "Prefabs/GvG/Naisei/Wip";
                     GameObject wipSet = Instantiate(Resources.Load(wip)) as GameObject;
                     wipSet.transform.SetParent(data.transform);
                     //サイズを合わせる
                     wipSet.transform.localScale = new Vector2(40.0f, 35.0f);
                     wipSet.transform.localPosition = new Vector2(0, -15.0f);
-                    wipSet.transform.Find("Value").GetComponent<Text>().text = "残" + (500 - gvgShiro.HP).ToString();
+                    wipSet.transform.Find("Value").GetComponent<Text>().text = "残" + (GvGShiro.MIN_HP - gvgShiro.HP).ToString();
                     wipSet.name = "Wip";
                     gmns.wipFlg = true;
                     gmns.ShiroUp = ShiroUp;
@@ -183,7 +183,7 @@ public class GvGMenuNaisei : MonoBehaviour {
                 //初期化で一番最初のOnClickを呼び出す
                 if (!flg) {
                     flg = true;
-                    priZ = data;
+                    firstSlot = data;
                 }
             }
             GameObject shiroSlider = Kuni.transform.Find("ShirNo").gameObject;
@@ -199,15 +199,15 @@ public class GvGMenuNaisei : MonoBehaviour {
             gvgShiroSlotObj.transform.parent.GetComponent<ScrollRect>().horizontalNormalizedPosition = 0.0f;
 
             // Calls the first slot's OnClick so the detail panel opens already filled. Because
-            // priZ is set whenever the list is non-empty, it is never null here.
-            priZ.GetComponent<GvGMenuNaiseiSlot>().OnClick();
-            EventSystem.current.SetSelectedGameObject(priZ);
+            // firstSlot is set whenever the list is non-empty, it is never null here.
+            firstSlot.GetComponent<GvGMenuNaiseiSlot>().OnClick();
+            EventSystem.current.SetSelectedGameObject(firstSlot);
         } else {
             //城データが0件の場合に城を作る
             Stage stage = new Stage();
             string defSTName = stage.getStageName(gvgKuniId, 10, langId);
             //登録成功したらOnClickに移行する
-            InsertShiroWithGettingObjectId(gvgKuniId, 10, defSTName, 500, 0,0);
+            InsertShiroWithGettingObjectId(gvgKuniId, 10, defSTName, GvGShiro.MIN_HP, 0,0);
         }
         // The wait panel is also closed after the empty-list branch starts the insert, before the
         // insert has finished.
@@ -235,7 +235,7 @@ public class GvGMenuNaisei : MonoBehaviour {
     /// 70% medium, 70% and over large. For example, 45000 HP gives 45.0, so medium.
     /// </summary>
     public static string getShiroPrefabPath(int shiroHP) {
-        float p = (((float)shiroHP / 100000.0f) * 100);
+        float p = ((shiroHP / 100000.0f) * 100);
         //小プレハブが
         string path = "Prefabs/Naisei/Shiro/Sprite/shiro_s";
 

@@ -121,9 +121,9 @@ public class GvGMenuNaiseiArea : MonoBehaviour
                     // reference.
                     confirmCs.slot = slot;
 
-                    int hyouro = Hyourou.get(); // 現在の兵糧
+                    int hyourou = Hyourou.get(); // 現在の兵糧
                     // 不足を補わないといけない
-                    if(hyouro < 50) {
+                    if(hyourou < 50) {
                         int busyoDama = BusyoDama.get(); // 現在の武将玉
                         if(busyoDama >= 50) { // 武将玉が足りてるなら、武将玉で補えるよボタンを表示
                             string prefabPath = "Prefabs/Common/Sprite/busyoDama";
@@ -161,7 +161,7 @@ public class GvGMenuNaiseiArea : MonoBehaviour
                     confirmCs.shiroFlg = true;
                     // The HP slider here tops out at 500, matching GvGShiro.MIN_HP, the HP at
                     // which a castle counts as built.
-                    hpSlider.maxValue = 500f;
+                    hpSlider.maxValue = GvGShiro.MIN_HP;
                     hpSlider.value = this.gvgShiro.HP;
                     confirmShiro.transform.Find("Confirm").GetComponent<GvGAddParametorNaisei>().slot = slot;
                     confirmShiro.transform.Find("Confirm").GetComponent<GvGAddParametorNaisei>().paramInit(null);
