@@ -773,7 +773,7 @@ public class GvGAddParametorNaisei : MonoBehaviour
         }
         else
         {
-            BusyoDama.set(BusyoDama.get() + need, true);
+            BusyoDama.add(need, true);
         }
         GvGDataStore GvGDataStore = GameObject.Find("GvGDataStore").GetComponent<GvGDataStore>();
         GvGPlayer GvGPlayer = GvGDataStore.MyGvGPlayer;
