@@ -68,8 +68,8 @@ public class Hyourou : SecureValue {
     }
 
     // 時間更新
-    public static void UpdateLastTime(bool isForceFlash = true) {
-        System.DateTime now = System.DateTime.Now;
+    public static void UpdateLastTime(bool isForceFlash = true, double offsetSec = 0) {
+        System.DateTime now = System.DateTime.Now.AddSeconds(offsetSec);
         PreviewLabs.PlayerPrefs.SetString(KEY_LASTTIME, now.ToString());
         if (isForceFlash) {
             PreviewLabs.PlayerPrefs.Flush(false);
@@ -111,8 +111,7 @@ public class Hyourou : SecureValue {
 		}
 		// Stamping now less the seconds already toward the next point keeps the same absence
 		// from being counted again, and keeps those seconds.
-		PreviewLabs.PlayerPrefs.SetString(KEY_LASTTIME, System.DateTime.Now.AddSeconds(remain_sec - MAX_TIMER).ToString());
-		PreviewLabs.PlayerPrefs.Flush(false);
+		Hyourou.UpdateLastTime(true, remain_sec - MAX_TIMER);
 
 		return remain_sec;
 	}
